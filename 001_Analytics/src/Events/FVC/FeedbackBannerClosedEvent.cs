@@ -1,0 +1,9 @@
+namespace Analytics.Events.FVC
+{
+    /// <summary>
+    /// Marker event for NPS tracking with no data.
+    /// </summary>
+    public class FeedbackBannerClosedEvent : IEvent
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace VideoDownloader.PremiumPack
+{
+	/// <summary>
+	/// Shows the premium pack offer for a premium format, with a callback that restores the
+	/// non-premium value.
+	/// </summary>
+	public interface IConversionPremiumPackPresenter
+	{
+		void ShowConversionPremiumPack(Action restoreUnpremiumValue, string premiumFormat);
+	}
+}

@@ -1,0 +1,13 @@
+using Common;
+
+namespace VideoDownloader.Services
+{
+   /// <summary>
+   /// Maps playlist ids to their output folders.
+   /// </summary>
+   public interface IPlaylistXmlReader
+   {
+       SerializableDictionary<string, string> GetPlaylistDictionary();
+       void AddPlaylistToPlaylistDictionaty(string id, string outputDirectory);
+   }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Forms;
+
+namespace VideoDownloader.Tools
+{
+    internal static class MinimizeToTrayExtensionClass
+    {
+        /// <summary>
+        /// Holds one MinimizeToTray per window; entries are never removed, so a window stays
+        /// referenced after it closes.
+        /// </summary>
+        private static Dictionary<Window, MinimizeToTray> _list = new Dictionary<Window, MinimizeToTray>();
+
+        public static void EnableHideToTray(this Window window)
+        {
+            // The first call only registers the window, because the constructor already
+            // subscribes. Later calls subscribe again, and calling Enable twice without Disable
+            // subscribes the handler twice.
+            if (_list.ContainsKey(window))
+            {
+                MinimizeToTray minimizeToTray;
+                _list.TryGetValue(window, out minimizeToTray);
+                if (minimizeToTray != null)
+                {
+                    minimizeToTray.Enable();
+                    return;
+                }
+            }
+            else
+            {
+                _list.Add(window, new MinimizeToTray(window));
+            }
+        }
+
+        public static void DisableHideToTray(this Window window)
+        {
+            if (!_list.ContainsKey(window)) return;
+            MinimizeToTray minimizeToTray;
+            _list.TryGetValue(window, out minimizeToTray);
+            if (minimizeToTray != null) minimizeToTray.Disable();
+        }
+
+        private class MinimizeToTray
+        {
+            private Window _window;
+            private NotifyIcon _notifyIcon;
+            private bool _firstTime = true;
+
+            public MinimizeToTray(Window window)
+            {
+                if (window == null) return;
+                _window = window;
+                _window.StateChanged += HandleStateChanged;
+            }
+
+            private void HandleStateChanged(object sender, EventArgs e)
+            {
+                // The tray icon is created lazily on the first state change and takes the icon of
+                // the executable.
+                if (_notifyIcon == null)
+                {
+                    if(Assembly.GetEntryAssembly().Location == null) return;
+                    _notifyIcon = new NotifyIcon
+                                      {Icon = Icon.ExtractAssociatedIcon(Assembly.GetEntryAssembly().Location)};
+                    _notifyIcon.MouseClick += HandleNotifyIconOrBalloonClicked;
+                    _notifyIcon.BalloonTipClicked += HandleNotifyIconOrBalloonClicked;
+                }
+                _notifyIcon.Text = _window.Title;
+
+                bool isMinimized = _window.WindowState == WindowState.Minimized;
+                // While minimized the window lives only in the tray. Any other state shows it in
+                // the taskbar and hides the tray icon.
+                _window.ShowInTaskbar = !isMinimized;
+                _notifyIcon.Visible = isMinimized;
+
+                // The balloon is shown only on the first minimize for each window.
+                if (isMinimized && _firstTime)
+                {
+                    _notifyIcon.ShowBalloonTip(500, null, _window.Title, ToolTipIcon.None);
+                    _firstTime = false;
+                }
+            }
+
+            private void HandleNotifyIconOrBalloonClicked(object sender, EventArgs e)
+            {
+                _window.WindowState = WindowState.Normal;
+            }
+
+            public void Enable()
+            {
+                _window.StateChanged += HandleStateChanged;
+            }
+
+            public void Disable()
+            {
+                _window.StateChanged -= HandleStateChanged;
+            }
+
+        }
+    }
+}

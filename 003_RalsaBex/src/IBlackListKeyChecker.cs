@@ -1,0 +1,7 @@
+namespace RalsaBex
+{
+    public interface IBlackListKeyChecker
+    {
+        bool KeyIsNotInBlackList(string key);
+    }
+}

@@ -1,0 +1,48 @@
+namespace RalsaBex
+{
+    /// <summary>
+    /// App-wide message kinds exchanged between view models.
+    /// </summary>
+    public enum ViewModelMessage
+    {
+        LoginPasswordChanged,
+        LoginCompleted,
+        LoginCancelled,
+
+        CapsLockStatus,
+        MediaFileStatusChanged,
+
+        QualitySelectViewGridColumnSizeChanged,
+
+        MainWindowActivateRequested,
+
+        BrowserPluginMessageReceived,
+
+        ApplicationClosing,
+
+        /// <summary>
+        /// These announce that a view model of the named kind now exists.
+        /// </summary>
+        AutomationViewModelCreated,
+        CollapsePanelViewModelCreated,
+        MultiImageThumbnailViewModelCreated,
+        AdvertisingViewModelCreated,
+
+        MainViewShowed,
+
+        AddAccountConfirmed,
+        EditAccountConfirmed,
+        AddAccountCancelled,
+        EditAccountCancelled,
+        AccountChanged,
+        CloseAccountDropOuts,
+        CloseCaptureErrorMessageDropOuts,
+        ClosePersistentDownloadsDropOuts,
+
+        OutputFoldersUpdated,
+
+        ItemSelectionUpdated,
+
+        PremiumPackActivated,
+    }
+}
