@@ -1,13 +1,22 @@
 namespace VideoDownloader.Enums
 {
+    /// <summary>
+    /// What a task does once the video is fetched.
+    /// </summary>
     public enum DownloadAction
     {
         NotSelected,
         DownoadOnly,
         ConvertOnly,
-        Both
+        Both,
+        Download,
+        ExtractAudio,
+        DownloadAndConvert
     }
 
+    /// <summary>
+    /// Unit in which a size value is given.
+    /// </summary>
     public enum InputSize
     {
         Bytes,
