@@ -32,13 +32,4 @@ namespace VideoDownloader.Models
         void ShowAlreadyHaveKeyView();
 
     }
-
-    /// <summary>
-    /// Reports purchase form views and the chosen payment method for the super sale pack.
-    /// </summary>
-    interface ISuperSalePackAnalyticsSender
-    {
-        void SendShowPurchaseForm();
-        void SendPurchaseChoise(string paymentMethod);
-    }
 }
