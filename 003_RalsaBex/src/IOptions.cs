@@ -13,6 +13,7 @@ namespace RalsaBex
         string LicenseKey { get; set; }
         string EnvironmentName { get; set; }
         bool PremiumPackActivated { get; set; }
+        bool DownloadsGiftObtained { get; set; }
         string SuperSalePackLicenseKey { get; set; }
         ILicenseChecker PremiumPackLicenseChecker { get; }
         void WriteToRegistry();

@@ -17,11 +17,23 @@ namespace RalsaBex
             get; set;
         }
 
-        public KeyValidationResult(bool isKeyValid, bool isKeyBlackListed, string key)
+        public bool IsKeyExpired
+        {
+            get; set;
+        }
+
+        public bool IsKeyActivatedOnAnotherMachine
+        {
+            get; set;
+        }
+
+        public KeyValidationResult(bool isKeyValid, bool isKeyBlackListed, string key, bool isKeyExpired, bool isKeyActivatedOnAnotherMachine)
         {
             IsKeyValid = isKeyValid;
             IsKeyBlackListed = isKeyBlackListed;
             Key = key;
+            IsKeyExpired = isKeyExpired;
+            IsKeyActivatedOnAnotherMachine = isKeyActivatedOnAnotherMachine;
         }
     }
 }

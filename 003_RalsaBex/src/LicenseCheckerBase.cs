@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization; 
 using Common;
 using Common.Tools;
-using Common.Tools.Cryptography;
 using Common.Tools.LicenseValidation;
 
 namespace RalsaBex
@@ -29,6 +28,8 @@ namespace RalsaBex
         protected abstract void RemoveLicense(string key);
         
         public abstract void UpdateLicense();
+
+        public void UpdateLicense(bool shouldRemoveBadKey) => UpdateLicense();
 
         public abstract bool IsLicenseValid();
         #endregion

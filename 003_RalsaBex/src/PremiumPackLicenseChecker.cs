@@ -2,15 +2,9 @@ using System;
 using System.Xml.Serialization; 
 using Common;
 using Common.Tools;
-using Common.Tools.Cryptography;
 using Common.Mediator;
-using Common.Watcher;
 using Common.Statistics;
-using Common.CrazyError;
 using Common.Tools.LicenseValidation;
-using Common.Extensions;
-using Common.Watcher.TaskSchedule;
-using Common.Statistics.Models;
 
 namespace RalsaBex
 {
@@ -78,7 +72,7 @@ namespace RalsaBex
                 if (!IsLicenseValid())
                 {
                     new StatisticsCollectorBuilder()
-                        .WithStatisticsSender(StatisticsSenders.Instance.PremiumPack)
+                        .WithStatisticsSender(StatisticsSenders.Instance.PremiumPack())
                         .SetPremiumPackDeactivationInfo()
                         .GetCollector()
                         .SendMessage();

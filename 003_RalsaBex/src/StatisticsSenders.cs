@@ -5,7 +5,8 @@ using Common.Models;
 namespace RalsaBex
 {
     /// <summary>
-    /// Singleton that builds statistics senders. Each property access creates a new sender.
+    /// Singleton that builds statistics senders. Each call creates a new sender; the application
+    /// settings do not change what is built.
     /// </summary>
     public class StatisticsSenders
     {
@@ -61,21 +62,15 @@ namespace RalsaBex
 
         #region FVD Statistics
 
-        public Common.Statistics.IStatisticsSender Quality
+        public Common.Statistics.IStatisticsSender Quality(ApplicationSettings applicationSettings = null)
         {
-            get
-            {
-                // Unlike PremiumPack, this passes its config name without the "configs/" prefix.
-                return Common.Statistics.StatisticsSenderCreator.Create("qualityStatisticsConfig", "quality_statistics.config", "quality_selection.php", _environmentProvider);
-            }
+            // Unlike PremiumPack, this passes its config name without the "configs/" prefix.
+            return Common.Statistics.StatisticsSenderCreator.Create("qualityStatisticsConfig", "quality_statistics.config", "quality_selection.php", _environmentProvider);
         }
 
-        public Common.Statistics.IStatisticsSender PremiumPack
+        public Common.Statistics.IStatisticsSender PremiumPack(ApplicationSettings applicationSettings = null)
         {
-            get
-            {
-                return Common.Statistics.StatisticsSenderCreator.Create("premiumPackConfig", GetConfigsPath("premiumPack.config"), GetScriptsPath("premiumPack.php"), _environmentProvider);
-            }
+            return Common.Statistics.StatisticsSenderCreator.Create("premiumPackConfig", GetConfigsPath("premiumPack.config"), GetScriptsPath("premiumPack.php"), _environmentProvider);
         }
 
         #endregion FVD Statistics

@@ -1,16 +1,10 @@
 using System;
 
 using Common;
-using Common.CrazyError;
-using Common.Extensions;
 using Common.Mediator;
-using Common.RateTable;
 using Common.Statistics;
-using Common.Statistics.Models;
 using Common.Tools;
 using Common.Tools.LicenseValidation;
-using Common.Watcher;
-using Common.Watcher.TaskSchedule;
 
 namespace RalsaBex
 {
@@ -60,6 +54,10 @@ namespace RalsaBex
                 LicenseUpdated(this, EventArgs.Empty);
             }
         }
+
+        public void UpdateLicense(bool shouldRemoveBadKey) => UpdateLicense();
+
+        public bool IsLicenseValid() => _isLicenseKeyValid;
 
         public bool EnsureLicenseIsValid()
         {

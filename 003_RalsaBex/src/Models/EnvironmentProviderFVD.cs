@@ -1,6 +1,7 @@
 using System;
 
 using Common.Models;
+using Common.Tools;
 
 namespace RalsaBex.Models
 {

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Globalization;
 using Common;
-using Common.Advertising;
 using Common.Models;
 using Common.Tools;
 using Microsoft.Win32;
@@ -30,6 +29,7 @@ namespace RalsaBex.Models
         private const string PremiumPackActivatedString = "PremiumPackActivated";
         private const string SuperSalePackLicenseKeyString = "SuperSalePackLicenseKey";
         private const string EnvironmentNameString = "EnvironmentName";
+        private const string DownloadsGiftObtainedString = "DownloadsGiftObtained";
 
         private const string EnUsString = "en-US";
 
@@ -37,6 +37,7 @@ namespace RalsaBex.Models
 
         public string LicenseKey { get; set; }
         public string EnvironmentName { get; set; }
+        public bool DownloadsGiftObtained { get; set; }
         public ILicenseChecker PremiumPackLicenseChecker { get; private set; }
         public int PremiumPackAlreadyShownTimes { get; set; }
         public int SuperSalePackAlreadyShownTimes { get; set; }
@@ -127,6 +128,7 @@ namespace RalsaBex.Models
                 }
                 // Stored encoded as bool.ToString(), that is "True" or "False".
                 _regedit.SetValue(PremiumPackActivatedString, DataProtection.EncodeString(PremiumPackActivated.ToString()));
+                _regedit.SetValue(DownloadsGiftObtainedString, DownloadsGiftObtained);
                 if (!string.IsNullOrWhiteSpace(EnvironmentName))
                 {
                     _regedit.SetValue(EnvironmentNameString, EnvironmentName);
@@ -151,6 +153,7 @@ namespace RalsaBex.Models
             PremiumPackAlreadyShownTimes = _regedit.GetValue(PremiumPackAlreadyShownTimesString, 0);
             SuperSalePackAlreadyShownTimes = _regedit.GetValue(SuperSalePackAlreadyShownTimesString, 0);
             EnvironmentName = _regedit.GetValue(EnvironmentNameString, string.Empty);
+            DownloadsGiftObtained = _regedit.GetValue(DownloadsGiftObtainedString, false);
             try
             {
                 CultureInfo = new CultureInfo(_regedit.GetValue(CultureString, EnUsString));

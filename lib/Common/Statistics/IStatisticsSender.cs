@@ -1,0 +1,7 @@
+namespace Common.Statistics
+{
+    public interface IStatisticsSender
+    {
+        void Send(byte[] data);
+    }
+}
