@@ -93,6 +93,12 @@ namespace RalsaBex
                 .PermitReentry(SuperSalePackStateMachineTrigger.UserClickedCardOneYearButtonOnTwoPricesWindow)
                 .OnEntryFrom(SuperSalePackStateMachineTrigger.UserClickedCardOneYearButtonOnTwoPricesWindow, OnCardClickedOnSuperSaleWindow)
                 .Permit(SuperSalePackStateMachineTrigger.UserClickedCloseOnTwoPricesWindow, State.BannerOnMainWindowShown);
+
+            // The pack's install and display clicks may come in any state and change nothing here.
+            foreach (State state in Enum.GetValues(typeof(State)))
+            {
+                _stateMachine.Configure(state).Ignore(SuperSalePackStateMachineTrigger.Install).Ignore(SuperSalePackStateMachineTrigger.DisplayClicked);
+            }
         }
 
         /// <summary>

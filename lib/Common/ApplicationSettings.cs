@@ -1,3 +1,5 @@
+using System;
+
 namespace Common
 {
     /// <summary>
@@ -15,6 +17,21 @@ namespace Common
         public ApplicationSettings(ApplicationType applicationType)
         {
             _applicationType = applicationType;
+            Instance = this;
         }
+
+        /// <summary>
+        /// The settings built last, for code that is not handed them.
+        /// </summary>
+        public static ApplicationSettings Instance { get; private set; }
+
+        public Guid UserID { get; set; }
+        public string Version { get; set; }
+        public string CurrentApplicationShortName { get; set; }
+
+        /// <summary>
+        /// Whether the user allowed usage statistics; analytics send nothing while it is false.
+        /// </summary>
+        public bool IsStatisticsInstalled { get; set; }
     }
 }

@@ -5,8 +5,13 @@ using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
+using Common;
+using GAnalytics.Common;
 using GAnalytics.GAnalytics;
+using RalsaBex.Statistics;
 using VideoDownloader.Models;
+using VideoDownloader.Models.Analytics;
+using VideoDownloader.Monetization.Packs;
 using Xunit;
 
 namespace VideoDownloader.Tests
@@ -72,11 +77,60 @@ namespace VideoDownloader.Tests
         }
 
         [Fact]
-        public void Collector_WhileDisabled_SendsNothing()
+        public void MappedApplicationEvent_PostsItsHit_OnlyWhileStatisticsInstalled()
         {
-            var collector = GAnalyticsAsyncCollector.Create("UA-00000000-1", "client-1", () => false);
+            var settings = new ApplicationSettings(ApplicationSettings.ApplicationType.Release)
+            {
+                UserID = Guid.NewGuid(), Version = "1.2", CurrentApplicationShortName = "FVD", IsStatisticsInstalled = true
+            };
+            var mappings = new FvdAnalyticsMappings();
+            var collector = new VideoDuationConstraintAnalyticsCollectorProvider(mappings.GetGoogleAnalyticsMapping(),
+                mappings.GetGoogleAnalyticsParametrizedMapping()).GetInstance();
 
-            new GAnalyticsCategorizedCollector(collector, "Premium Pack").SendEventHit("show_speed_box");
+            collector.Send(ApplicationEvents.ShowRemoveBrandingBannerPositive);
+            settings.IsStatisticsInstalled = false;
+            collector.Send(ApplicationEvents.ShowRemoveBrandingBannerPositive);
+
+            var hit = Assert.Single(_handler.Hits);
+            Assert.Equal(settings.UserID.ToString(), hit["cid"]);
+            Assert.Equal(("UA-XXXXXXXX-XX", "Paid Pack", "show_banner"), (hit["tid"], hit["ec"], hit["ea"]));
+            Assert.Equal(("FVD", "1.2", "start"), (hit["an"], hit["av"], hit["sc"]));
+        }
+
+        [Fact]
+        public void SuperSaleFunnel_EachEventReachesSuperSalePackAnalyticsSender()
+        {
+            var settings = new ApplicationSettings(ApplicationSettings.ApplicationType.Release) { UserID = Guid.NewGuid(), IsStatisticsInstalled = true };
+            // Wired as VideoDownloaderApp.CreateSuperSalePackStateMachine wires it.
+            var machine = new FvdSuperSalePackStateMachine();
+            var sender = new SuperSalePackAnalyticsSender(SalesPipelineCollectors.GetForPremiumPackSalesPipeline(settings));
+            machine.SuperSaleBannerOnMainWindowShown += (o, args) => sender.SendBannerOnMainWindowShown();
+            machine.PurchaseFormShownOnMainPageBanner += (o, args) => sender.SendShowPurchaseForm();
+            machine.PayPalClickedOnSuperSaleWindow += (o, args) => sender.SendPurchaseChoise("paypal");
+            machine.CardClickedOnSuperSaleWindow += (o, args) => sender.SendPurchaseChoise("card");
+
+            foreach (var trigger in new[]
+            {
+                SuperSalePackStateMachineTrigger.SuperSaleBannerOnMainWindowShown, SuperSalePackStateMachineTrigger.Install,
+                SuperSalePackStateMachineTrigger.UserClickedBannerOnMainPage, SuperSalePackStateMachineTrigger.PremiumPackPurchaseFormShown,
+                SuperSalePackStateMachineTrigger.DisplayClicked, SuperSalePackStateMachineTrigger.UserClickedPayPalOneYearButtonOnTwoPricesWindow,
+                SuperSalePackStateMachineTrigger.UserClickedCardOneYearButtonOnTwoPricesWindow
+            })
+            {
+                machine.Fire(trigger);
+            }
+
+            Assert.Equal(new[] { "show_banner ", "show_purchase_form ", "pay_selected paypal", "pay_selected card" },
+                _handler.Hits.Select(hit => hit["ea"] + " " + (hit.ContainsKey("el") ? hit["el"] : "")));
+            Assert.All(_handler.Hits, hit => Assert.Equal(("UA-00000000-48", settings.UserID.ToString(), "Super Sale"), (hit["tid"], hit["cid"], hit["ec"])));
+        }
+
+        [Fact]
+        public void SalesPipeline_WhileStatisticsNotInstalled_SendsNothing()
+        {
+            var settings = new ApplicationSettings(ApplicationSettings.ApplicationType.Release) { IsStatisticsInstalled = false };
+
+            new SuperSalePackAnalyticsSender(SalesPipelineCollectors.GetForPremiumPackSalesPipeline(settings)).SendShowPurchaseForm();
 
             Assert.Empty(_handler.Hits);
         }

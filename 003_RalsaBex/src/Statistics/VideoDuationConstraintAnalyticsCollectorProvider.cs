@@ -39,7 +39,7 @@ namespace RalsaBex.Statistics
               SessionedGAnalyticsCollector.Create(
                   "UA-XXXXXXXX-XX",
                   ApplicationSettings.Instance.UserID.ToString(),
-                  ApplicationSettings.CurrentApplicationShortName,
+                  ApplicationSettings.Instance.CurrentApplicationShortName,
                   ApplicationSettings.Instance.Version,
                   () => ApplicationSettings.Instance.IsStatisticsInstalled,
                   _gaMapping,
