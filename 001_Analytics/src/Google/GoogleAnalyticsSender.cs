@@ -68,7 +68,7 @@ namespace Analytics.Google
         /// Switch order matters for derived types: a case placed above a subtype would hide it.
         /// Unknown events return false.
         /// </summary>
-        public bool Send(IEvent @event)
+        public virtual bool Send(IEvent @event)
         {
             switch (@event)
             {
@@ -178,7 +178,7 @@ namespace Analytics.Google
         /// With a null label the "el" field is omitted; the builder turns into form content through
         /// an implicit cast.
         /// </summary>
-        private void SendGoogleAnalyticsEvent(string trackingId, string category, string action, string label = null)
+        protected void SendGoogleAnalyticsEvent(string trackingId, string category, string action, string label = null)
         {
             var googleAnalyticsContent = (FormUrlEncodedContent)Build.HttpContentForGoogleAnalytics
                 .WithTrackingId(trackingId)
