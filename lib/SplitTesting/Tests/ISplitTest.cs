@@ -1,3 +1,5 @@
+using Analytics;
+
 namespace SplitTesting.Tests
 {
     /// <summary>
@@ -15,7 +17,7 @@ namespace SplitTesting.Tests
         SplitTestGroup CurrentGroup { get; set; }
     }
 
-    public class SplitTestGroup
+    public class SplitTestGroup : IExperimentGroup
     {
         public SplitTestGroup(string groupName)
         {
