@@ -27,6 +27,7 @@ using Common.Tools;
 using Common.Tools.AutonomousRemoteSettings;
 using Common.Tools.HashCalculators;
 using Common.Tools.License;
+using ILicenseChecker = Common.Tools.License.ILicenseChecker;
 using Common.Tools.LicenseValidation;
 using Common.Tools.LicenseValidation.LocalBannedKeyStorage;
 using Common.Tools.Monetization;
@@ -37,7 +38,6 @@ using FmHtmlParser;
 using FmUpdater;
 using RalsaBex;
 using RalsaBex.Models;
-using RalsaBex.StatisticsSenders;
 using GAnalytics;
 using GAnalytics.Common;
 using GAnalytics.GAnalytics;
@@ -303,7 +303,7 @@ namespace VideoDownloader
                 premiumPackLicenceStatusChecker,
                 new LocalBanKeyChecker(new FvdBuiltInBannedKeyStorage()), "FVD", premiumPackLicenseInvalidCondition);
 
-            var premiumPackStatisticCollector = new StatisticsCollectorBuilder(_applicationSettings.UserID).WithStatisticsSender(Instance.PremiumPack(_applicationSettings))
+            var premiumPackStatisticCollector = new StatisticsCollectorBuilder(_applicationSettings.UserID).WithStatisticsSender(StatisticsSenders.Instance.PremiumPack(_applicationSettings))
                                                                                                            .SetPremiumPackDeactivationInfo()
                                                                                                            .GetCollector();
 

@@ -7,14 +7,12 @@ using Common.Tools.LicenseValidation;
 namespace RalsaBex
 {
     /// <summary>
-    /// Shared base for premium license checkers. A key is accepted when either the premium
-    /// validator or the sale validator passes it.
+    /// Shared base for premium license managers. A key is checked by the licence checker given,
+    /// which accepts it when one of its validators and then the activation server pass it.
     /// </summary>
     public abstract class LicenseCheckerBase : ILicenseChecker
     {
-        private readonly IValidator _validator;
-        private readonly IValidator _superSaleKeyValidator;
-        private readonly ILicenceStatusChecker _licenceStatusChecker;
+        private readonly Common.Tools.License.ILicenseChecker _licenseChecker;
 
         /// <summary>
         /// Subclasses read and write the stored key and the activation flag through this.
@@ -37,14 +35,10 @@ namespace RalsaBex
         #region Constructor
 
         protected LicenseCheckerBase(
-            IValidator validator, 
-            IValidator superSaleKeyValidator,
-            ILicenceStatusChecker licenceStatusChecker,
+            Common.Tools.License.ILicenseChecker licenseChecker,
             IOptions options)
         {
-            _validator = validator;
-            _superSaleKeyValidator = superSaleKeyValidator;
-            _licenceStatusChecker = licenceStatusChecker;
+            _licenseChecker = licenseChecker;
             _options = options;
         }
         #endregion
@@ -70,25 +64,7 @@ namespace RalsaBex
         /// <returns>Result of key check</returns>
         public KeyValidationResult CheckKey(string key, bool shouldRemoveBadKey = true)
         {
-            // The sale validator is tried only if the premium validator rejects the key. The
-            // status service is called only when one of them passes.
-            if (_validator.Check(key) || _superSaleKeyValidator.Check(key))
-            {
-              ActivationValidatorResponseModel licenseStatus = GetActivationStatus(key);
-              // Argument order matches SuperSalePackLicenseChecker.CheckKey: valid, banned, key, a
-              // false flag, and activated on another machine.
-              return new KeyValidationResult(!licenseStatus.IsBanned, licenseStatus.IsBanned, key, false, licenseStatus.ActivatedOnAnotherMachine);
-            }
-
-            // A key rejected by both validators is reported as neither valid nor banned.
-            return new KeyValidationResult(false, false, key, false, false);
-        }
-        /// <summary>
-        /// The product code "FVD" is fixed and is used for both premium and sale keys.
-        /// </summary>
-        private ActivationValidatorResponseModel GetActivationStatus(string key)
-        {
-            return _licenceStatusChecker.GetLicenceStatus(key, "FVD");
+            return _licenseChecker.CheckKey(key);
         }
         #endregion
 

@@ -44,5 +44,10 @@ namespace RalsaBex
         ItemSelectionUpdated,
 
         PremiumPackActivated,
+
+        /// <summary>
+        /// Sent before the premium pack licence is refreshed.
+        /// </summary>
+        RefreshPremiumPackLicence,
     }
 }

@@ -1,3 +1,5 @@
+using System;
+
 namespace Common.Statistics
 {
     /// <summary>
@@ -6,6 +8,14 @@ namespace Common.Statistics
     public class StatisticsCollectorBuilder
     {
         private readonly StatisticsCollector _collector = new StatisticsCollector();
+
+        /// <summary>
+        /// Every message carries the user's id.
+        /// </summary>
+        public StatisticsCollectorBuilder(Guid userId)
+        {
+            _collector.Add("UserID", userId);
+        }
 
         public StatisticsCollectorBuilder WithStatisticsSender(IStatisticsSender statisticsSender)
         {

@@ -7,6 +7,7 @@ using Common.Monetization;
 using Common.Services;
 using Common.Tools;
 using Common.Tools.License;
+using ILicenseChecker = Common.Tools.License.ILicenseChecker;
 using Common.Tools.Monetization;
 using Common.Tools.Web;
 using RalsaBex;

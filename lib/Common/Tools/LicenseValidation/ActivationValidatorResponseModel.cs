@@ -5,6 +5,11 @@ namespace Common.Tools.LicenseValidation
     /// </summary>
     public class ActivationValidatorResponseModel
     {
+        /// <summary>
+        /// The server's yes: the key is activated for this machine. False unless it says so.
+        /// </summary>
+        public bool IsActivated { get; set; }
+
         public bool IsBanned { get; set; }
 
         public bool ActivatedOnAnotherMachine { get; set; }

@@ -4,6 +4,7 @@ using Common;
 using Common.Tools;
 using Common.Mediator;
 using Common.Statistics;
+using Common.Tools.License;
 using Common.Tools.LicenseValidation;
 
 namespace RalsaBex
@@ -12,22 +13,31 @@ namespace RalsaBex
     /// Checks the premium pack key held in options and keeps the activation flag in options in step
     /// with the result.
     /// </summary>
-    public class PremiumPackLicenseChecker : LicenseCheckerBase
+    public class PremiumPackLicenseManager : LicenseCheckerBase, ILicenseManager
     {
+        private readonly IStatisticsCollector _deactivationStatisticsCollector;
         private bool _isLicenseKeyValid;
         private string _licenseKey;
         private bool _isInitialized;
 
         #region Constructor
 
-        public PremiumPackLicenseChecker(
+        /// <summary>
+        /// beforeLicenseRefreshed runs on every update, after the check and before the activation
+        /// flag is rewritten.
+        /// </summary>
+        public PremiumPackLicenseManager(
             IOptions options, 
-            IValidator validator, 
-            IValidator superSaleKeyValidator,
-            ILicenceStatusChecker licenceStatusChecker)
-            : base(validator, superSaleKeyValidator, licenceStatusChecker, options)
+            Common.Tools.License.ILicenseChecker licenseChecker,
+            IStatisticsCollector deactivationStatisticsCollector,
+            Action beforeLicenseRefreshed)
+            : base(licenseChecker, options)
         {
+            _deactivationStatisticsCollector = deactivationStatisticsCollector;
+            LicenseUpdated += (sender, args) => beforeLicenseRefreshed();
         }
+
+        public string Key => _options.LicenseKey;
 
         #endregion
 
@@ -71,11 +81,7 @@ namespace RalsaBex
             {
                 if (!IsLicenseValid())
                 {
-                    new StatisticsCollectorBuilder()
-                        .WithStatisticsSender(StatisticsSenders.Instance.PremiumPack())
-                        .SetPremiumPackDeactivationInfo()
-                        .GetCollector()
-                        .SendMessage();
+                    _deactivationStatisticsCollector.SendMessage();
                 }
             }
             // Setting this flag may raise PropertyChanged on options, which
