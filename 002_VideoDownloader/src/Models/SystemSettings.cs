@@ -10,6 +10,7 @@ namespace VideoDownloader.Models
     using Microsoft.Win32;
 
     using VideoDownloader.Enums;
+    using Common.Tools;
     using VideoDownloader.Tools;
 
     /// <summary>

@@ -42,6 +42,14 @@ namespace VideoDownloader.Services
                 throw new ArgumentException("path");
             }
         }
+
+        /// <summary>
+        /// When the folder was made, in local time.
+        /// </summary>
+        public DateTime GetCreationTime(string path)
+        {
+            return Directory.GetCreationTime(path);
+        }
     }
 
     internal static class Win32

@@ -76,7 +76,7 @@ namespace VideoDownloader.Services
         public IFolderInfoService InfoService
         {
             // Without an injected service, each access creates a new FolderInfoService.
-            get { return _infoService ?? new Common.Services.FolderInfoService(); }
+            get { return _infoService ?? new FolderInfoService(); }
             set { _infoService = value; }
         }
 

@@ -5,22 +5,29 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
-
+using System.Windows;
+using Common;
+using Common.Advertising;
+using Common.Tools;
 using FMDownloaderSDK;
 
 using Microsoft.Win32;
 
-using VideoDownloader.Enums;
-using VideoDownloader.Properties;
+using VideoDownloader.Model;
+using VideoDownloader.Model.Automation;
+using VideoDownloader.Model.Conversion;
+using VideoDownloader.Model.Enums;
+using VideoDownloader.Model.Parsing;
 using VideoDownloader.Tools;
 
-namespace VideoDownloader.Models
+namespace VideoDownloader.Settings
 {
     /// <summary>
     /// Process-wide settings read once from the registry under the current user; the path comes
-    /// from app config, account passwords are stored encrypted with DPAPI and logins in plain text.
+    /// from app config (the application's key when it names none), account passwords are stored
+    /// encrypted with DPAPI and logins in plain text.
     /// </summary>
-    public class UserSettings
+    public partial class UserSettings : IUserSettings
     {
         #region Registry key names
         private const string GeneralRegistryKey = "GeneralRegistryPath";
@@ -64,7 +71,36 @@ namespace VideoDownloader.Models
         private const string NicovideoAccountPasswordString = "NicovideoAccountP_{0}";
 
         private const string LastSelectedOptionsTabKey = "LastSelectedOptionsTab";
+        private const string LastSelectedAudioFoldersKey = "LastSelectedAudioFolders";
+        private const string LastSelectedPlaylistQualityKey = "LastSelectedPlaylistQuality";
+        private const string ITunesCheckBoxStatesKey = "iTunesCheckBoxStates";
+        private const string IsAutomationEnabledKey = "IsAutomationEnabled";
+        private const string AutomationQualityKey = "AutomationQuality";
+        private const string AutomationActionKey = "AutomationAction";
+        private const string AutomationOutputFolderKey = "AutomationOutputFolder";
+        private const string IsSnifferEnabledKey = "IsSnifferEnabled";
+        private const string MaxDownloadsKey = "MaxDownloads";
+        private const string MaxDownloadsInPlaylistKey = "MaxDownloadsInPlaylist";
+        private const string MaxDownloadSpeedKey = "MaxDownloadSpeed";
+        private const string MaxDetectsKey = "MaxDetects";
+        private const string LastSelectedAccountTypeKey = "LastSelectedAccountType";
+        private const string IsAdultProtecionEnabledKey = "IsAdultProtecionEnabled";
+        private const string MasterPasswordKey = "MasterPassword";
+        private const string DownloaderPersistentListFilenameKey = "DownloaderPersistentListFilename";
+        private const string MainPersistentListFilenameKey = "MainPersistentListFilename";
+        private const string HistoryFormPositionKey = "HistoryFormPosition";
+        private const string HistoryFormSizeKey = "HistoryFormSize";
+        private const string HistoryFormMaximazedKey = "HistoryFormMaximazed";
+        private const string HistoryListLayoutKey = "HistoryListLayout";
         #endregion
+
+        /// <summary>
+        /// The program's folder under the user's local application data, and the folders in it
+        /// for unfinished task lists and for the playlists' output folders.
+        /// </summary>
+        public static readonly string DefaultFVDPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "DorteTra");
+        public static readonly string DefaultPersistentPath = Path.Combine(DefaultFVDPath, "Persistent");
+        public static readonly string DefaultPlaylistsHistoryPath = Path.Combine(DefaultFVDPath, "PlaylistsHistory");
 
         /// <summary>
         /// The nested class delays the registry read until Instance is first used, because the CLR
@@ -73,7 +109,7 @@ namespace VideoDownloader.Models
         private class SingletonNested
         {
             /// <summary>
-            /// Becomes null when the config holds no registry path, so Instance can be null.
+            /// Becomes null when the config holds an empty registry path, so Instance can be null.
             /// </summary>
             internal static UserSettings Instance = GetSettingsFromRegistry();
         }
@@ -105,7 +141,7 @@ namespace VideoDownloader.Models
         #region Read
         /// <summary>
         /// Looks up the app config value for this key; a missing key or a read error is traced and
-        /// gives an empty string rather than an exception.
+        /// gives the application's own registry key rather than an exception.
         /// </summary>
         private static string GetRegistryPath(string key)
         {
@@ -117,7 +153,7 @@ namespace VideoDownloader.Models
             catch (Exception e)
             {
                 System.Diagnostics.Trace.TraceError(e.Message);
-                return string.Empty;
+                return ConstantPaths.WorkDownloaderRegistryKey;
             }
         }
 
@@ -168,33 +204,30 @@ namespace VideoDownloader.Models
 
         private static void LoadYoutubeAccounts(Regedit accountsRegedit, UserSettings settings)
         {
-            settings.YoutubeAccounts = new List<Account>();
             // With no stored count, one slot is tried; index 0 missing simply yields an empty
             // list.
             int youtubeAccountsCount = accountsRegedit.GetValue(YoutubeAccountsCountString, 1);
-            LoadAccounts(accountsRegedit, youtubeAccountsCount, settings.YoutubeAccounts, YoutubeAccountLoginString, YoutubeAccountPasswordString);
+            LoadAccounts(accountsRegedit, youtubeAccountsCount, settings.Accounts, SiteID.Youtube, YoutubeAccountLoginString, YoutubeAccountPasswordString);
 
         }
 
         private static void LoadFacebookAccounts(Regedit accountsRegedit, UserSettings settings)
         {
-            settings.FacebookAccounts = new List<Account>();
             int facebookAccountsCount = accountsRegedit.GetValue(FacebookAccountsCountString, 1);
-            LoadAccounts(accountsRegedit, facebookAccountsCount, settings.FacebookAccounts, FacebookAccountLoginSting, FacebookAccountPasswordString);
+            LoadAccounts(accountsRegedit, facebookAccountsCount, settings.Accounts, SiteID.Facebook, FacebookAccountLoginSting, FacebookAccountPasswordString);
         }
 
         private static void LoadNicovideoAccounts(Regedit accountsRegedit, UserSettings settings)
         {
-            settings.NicovideoAccounts = new List<Account>();
             int nicovideoAccountsCount = accountsRegedit.GetValue(NicovideoAccountsCountString, 1);
-            LoadAccounts(accountsRegedit, nicovideoAccountsCount, settings.NicovideoAccounts, NicovideoAccountLoginString, NicovideoAccountPasswordString);
+            LoadAccounts(accountsRegedit, nicovideoAccountsCount, settings.Accounts, SiteID.Niconico, NicovideoAccountLoginString, NicovideoAccountPasswordString);
         }
 
         /// <summary>
         /// Reads accountsCount slots, each with a login value and a password value indexed from 0,
         /// e.g. YoutubeAccountL_0 and YoutubeAccountP_0.
         /// </summary>
-        private static void LoadAccounts(Regedit accountsRegedit, int accountsCount, IList<Account> accounts,
+        private static void LoadAccounts(Regedit accountsRegedit, int accountsCount, IList<Account> accounts, SiteID site,
             string loginRegistryString, string passwordRegistryString)
         {
             if (accounts == null)
@@ -214,7 +247,7 @@ namespace VideoDownloader.Models
                     string password = passworBytes.UnprotectByDPAPI();
                     if (!string.IsNullOrEmpty(password))
                     {
-                        var account = new Account(login, password);
+                        var account = new Account(login, password, site);
                         accounts.Add(account);
                     }
                 }
@@ -245,17 +278,45 @@ namespace VideoDownloader.Models
                 System.Diagnostics.Trace.WriteLine("Loading last selected format ");
                 // The stored integers are cast straight to the enums; a value outside the defined
                 // members is kept as that number.
-                int selectedQuality = commonRegedit.GetValue(LastSelectedVideoKey, (int)QualityID.Standart);
-                settings.LastSelectedQuality = (QualityID)selectedQuality;
+                int selectedQuality = commonRegedit.GetValue(LastSelectedVideoKey, 0);
+                settings.LastSelectedQuality = selectedQuality;
 
-                int selectedAction = commonRegedit.GetValue(LastSelectedActionKey, (int)DownloadAction.NotSelected);
-                settings.LastSelectedAction = (DownloadAction)selectedAction;
+                int selectedAction = commonRegedit.GetValue(LastSelectedActionKey, (int)TaskAction.Download);
+                settings.LastSelectedAction = (TaskAction)selectedAction;
 
-                settings.LastSelectedConversion = (ConversionOutput)commonRegedit.GetValue(LastSelectedConversionKey, (int)ConversionOutput.MP3);
+                settings.LastSelectedConversion = (ConversionType)commonRegedit.GetValue(LastSelectedConversionKey, (int)ConversionType.None);
+                settings.LastSelectedPlaylistQuality = (PlaylistQuality)commonRegedit.GetValue(LastSelectedPlaylistQualityKey, (int)PlaylistQuality.HD);
+                settings.LastSelectedAccountType = (SiteID)commonRegedit.GetValue(LastSelectedAccountTypeKey, (int)SiteID.Youtube);
+                settings.AutomationQuality = (AutoQuality)commonRegedit.GetValue(AutomationQualityKey, 0);
+                settings.AutomationAction = (AutoAction)commonRegedit.GetValue(AutomationActionKey, 0);
+                // Stored as "conversion=flag" pairs joined by ';', e.g. "0=True;3=False".
+                settings.iTunesCheckBoxStates = commonRegedit.GetValue(ITunesCheckBoxStatesKey, string.Empty)
+                    .Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(pair => pair.Split('='))
+                    .Select(pair => new MutableTuple<ConversionType, bool>((ConversionType)int.Parse(pair[0]), bool.Parse(pair[1]))).ToList();
+
+                settings.IsAutomationEnabled = commonRegedit.GetValue(IsAutomationEnabledKey, false);
+                settings.AutomationOutputFolder = commonRegedit.GetValue(AutomationOutputFolderKey, string.Empty);
+                settings.IsSnifferEnabled = commonRegedit.GetValue(IsSnifferEnabledKey, true);
+                // 0 stands for no limit on downloads and speed.
+                settings.MaxDownloads = commonRegedit.GetValue(MaxDownloadsKey, 0);
+                settings.MaxDownloadsInPlaylist = commonRegedit.GetValue(MaxDownloadsInPlaylistKey, 1);
+                settings.MaxDownloadSpeed = commonRegedit.GetValue(MaxDownloadSpeedKey, 0);
+                settings.MaxDetects = commonRegedit.GetValue(MaxDetectsKey, 1);
+                settings.IsAdultProtecionEnabled = commonRegedit.GetValue(IsAdultProtecionEnabledKey, false);
+                settings.MasterPassword = commonRegedit.GetValue(MasterPasswordKey, new byte[0]).UnprotectByDPAPI();
+                settings.DownloaderPersistentListFilename = commonRegedit.GetValue(DownloaderPersistentListFilenameKey, Path.Combine(DefaultPersistentPath, "Downloader.dat"));
+                settings.MainPersistentListFilename = commonRegedit.GetValue(MainPersistentListFilenameKey, Path.Combine(DefaultPersistentPath, "Main.dat"));
+
+                // A history window never saved has no position (NegativeInfinity) and an empty size.
+                settings.HistoryFormPosition = Point.Parse(commonRegedit.GetValue(HistoryFormPositionKey, "-Infinity,-Infinity"));
+                settings.HistoryFormSize = Size.Parse(commonRegedit.GetValue(HistoryFormSizeKey, "Empty"));
+                settings.HistoryFormMaximazed = commonRegedit.GetValue(HistoryFormMaximazedKey, false);
+                settings._historyListLayout = commonRegedit.GetValue(HistoryListLayoutKey, -1);
 
                 System.Diagnostics.Trace.WriteLine("Loading folders");
                 string lastSavedFolders = commonRegedit.GetValue(LastSelectedFoldersKey, string.Empty);
-                InitializeSavedFolders(lastSavedFolders, settings);
+                settings.LastSelectedVideoFolders = InitializeSavedFolders(lastSavedFolders, settings);
+                settings.LastSelectedAudioFolders = InitializeSavedFolders(commonRegedit.GetValue(LastSelectedAudioFoldersKey, string.Empty), settings);
 
                 InitializeProxy(commonRegedit, settings);
 
@@ -318,7 +379,7 @@ namespace VideoDownloader.Models
         /// An empty stored string stands for first run: the standard user folders that exist on
         /// this machine are used instead.
         /// </summary>
-        private static void InitializeSavedFolders(string allSavedFoldesIntoString, UserSettings settings)
+        private static List<string> InitializeSavedFolders(string allSavedFoldesIntoString, UserSettings settings)
         {
             if (string.IsNullOrEmpty(allSavedFoldesIntoString))
             {
@@ -339,7 +400,7 @@ namespace VideoDownloader.Models
                     }
                 }
 
-                settings.LastSelectedFolders = existingFolders;
+                return existingFolders;
             }
             else
             {
@@ -362,7 +423,7 @@ namespace VideoDownloader.Models
                     saved.RemoveRange(settings.MaxSavedFolders, saved.Count - settings.MaxSavedFolders);
                 }
 
-                settings.LastSelectedFolders = saved;
+                return saved;
             }
         }
         #endregion
@@ -375,16 +436,54 @@ namespace VideoDownloader.Models
         public bool MakeAdultVideoHidden { get; set; }
         public bool ProxyEnabled { get; set; }
         public Proxy Proxy { get; set; }
-        public QualityID LastSelectedQuality { get; set; }
-        public DownloadAction LastSelectedAction { get; set; }
-        public ConversionOutput LastSelectedConversion { get; set; }
+        public int LastSelectedQuality { get; set; }
+        public TaskAction LastSelectedAction { get; set; }
+        public ConversionType LastSelectedConversion { get; set; }
         public DateTime LastUpdateCheck { get; set; }
-        public List<string> LastSelectedFolders { get; private set; }
+        public List<string> LastSelectedVideoFolders { get; private set; }
+        public List<string> LastSelectedAudioFolders { get; private set; }
         public int MaxSavedFolders { get; set; }
         public int LastSelectedOptionsTab { get; set; }
-        public List<Account> YoutubeAccounts { get; private set; }
-        public List<Account> FacebookAccounts { get; private set; }
-        public List<Account> NicovideoAccounts { get; private set; }
+        public List<Account> Accounts { get; } = new List<Account>();
+        public List<Account> YoutubeAccounts => Accounts.FindAll(account => account.Site == SiteID.Youtube);
+        public List<Account> FacebookAccounts => Accounts.FindAll(account => account.Site == SiteID.Facebook);
+        public List<Account> NicovideoAccounts => Accounts.FindAll(account => account.Site == SiteID.Niconico);
+
+        public PlaylistQuality LastSelectedPlaylistQuality { get; set; }
+        public List<MutableTuple<ConversionType, bool>> iTunesCheckBoxStates { get; set; }
+        public bool IsAutomationEnabled { get; set; }
+        public AutoQuality AutomationQuality { get; set; }
+        public AutoAction AutomationAction { get; set; }
+        public string AutomationOutputFolder { get; set; }
+        public bool IsSnifferEnabled { get; set; }
+        public int MaxDownloadsInPlaylist { get; set; }
+        public int MaxDetects { get; set; }
+        public SiteID LastSelectedAccountType { get; set; }
+        public bool IsAdultProtecionEnabled { get; set; }
+        public string MasterPassword { get; set; }
+        public int MaxDownloadSpeed { get; set; }
+        public int MaxDownloads { get; set; }
+        public string DownloaderPersistentListFilename { get; set; }
+        public string MainPersistentListFilename { get; set; }
+
+        /// <summary>
+        /// No advertisement reads these yet, so none is made.
+        /// </summary>
+        public IAdvertisingVersionProvider VersionProvider { get; }
+        public IAdvertisingVersionProvider FvdPremiumVersionProvider { get; }
+        public IAdvertisingVersionProvider FvdIncognitoVersionProvider { get; }
+        public IAdvertisingShowCounter MusicBoxAdvertisingShowCounter { get; }
+        public IAdvertisingShowCounter FvdPremiumAdvertisingShowCounter { get; }
+        public IAdvertisingShowCounter FvdIncognitoAdvertisingShowCounter { get; }
+
+        /// <summary>
+        /// The history window's place, size and state when it was last closed; the list layout is
+        /// kept as the number of HistoryView.ListLayout.
+        /// </summary>
+        public Point HistoryFormPosition { get; set; }
+        public Size HistoryFormSize { get; set; }
+        public bool HistoryFormMaximazed { get; set; }
+        private int _historyListLayout;
 
         #endregion
 
@@ -433,8 +532,30 @@ namespace VideoDownloader.Models
                 commonRegedit.SetValue(MaxSavedFoldersKey, MaxSavedFolders);
                 commonRegedit.SetValue(LastSelectedOptionsTabKey, LastSelectedOptionsTab);
 
-                string savedFolders = SavedFoldersIntoOneString();
+                commonRegedit.SetValue(LastSelectedPlaylistQualityKey, (int)LastSelectedPlaylistQuality);
+                commonRegedit.SetValue(LastSelectedAccountTypeKey, (int)LastSelectedAccountType);
+                commonRegedit.SetValue(AutomationQualityKey, (int)AutomationQuality);
+                commonRegedit.SetValue(AutomationActionKey, (int)AutomationAction);
+                commonRegedit.SetValue(ITunesCheckBoxStatesKey, string.Join(";", iTunesCheckBoxStates.Select(state => (int)state.Item1 + "=" + state.Item2)));
+                commonRegedit.SetValue(IsAutomationEnabledKey, IsAutomationEnabled);
+                commonRegedit.SetValue(AutomationOutputFolderKey, AutomationOutputFolder);
+                commonRegedit.SetValue(IsSnifferEnabledKey, IsSnifferEnabled);
+                commonRegedit.SetValue(MaxDownloadsKey, MaxDownloads);
+                commonRegedit.SetValue(MaxDownloadsInPlaylistKey, MaxDownloadsInPlaylist);
+                commonRegedit.SetValue(MaxDownloadSpeedKey, MaxDownloadSpeed);
+                commonRegedit.SetValue(MaxDetectsKey, MaxDetects);
+                commonRegedit.SetValue(IsAdultProtecionEnabledKey, IsAdultProtecionEnabled);
+                commonRegedit.SetValue(MasterPasswordKey, ProtectOrEmpty(MasterPassword));
+                commonRegedit.SetValue(DownloaderPersistentListFilenameKey, DownloaderPersistentListFilename);
+                commonRegedit.SetValue(MainPersistentListFilenameKey, MainPersistentListFilename);
+                commonRegedit.SetValue(HistoryFormPositionKey, HistoryFormPosition);
+                commonRegedit.SetValue(HistoryFormSizeKey, HistoryFormSize);
+                commonRegedit.SetValue(HistoryFormMaximazedKey, HistoryFormMaximazed);
+                commonRegedit.SetValue(HistoryListLayoutKey, _historyListLayout);
+
+                string savedFolders = SavedFoldersIntoOneString(LastSelectedVideoFolders);
                 commonRegedit.SetValue(LastSelectedFoldersKey, savedFolders);
+                commonRegedit.SetValue(LastSelectedAudioFoldersKey, SavedFoldersIntoOneString(LastSelectedAudioFolders));
 
                 SaveProxy(commonRegedit);
                 return true;
@@ -457,8 +578,14 @@ namespace VideoDownloader.Models
             regedit.SetValue(ProxyPortKey, Proxy.Port);
             regedit.SetValue(ProxyAuthorizationRequiredKey, Proxy.AuthorizationRequired);
             regedit.SetValue(ProxyLoginKey, Proxy.Login);
-            // The proxy password is always written encrypted, even when empty.
-            regedit.SetValue(ProxyPasswordKey, Proxy.Password.ProtectByDPAPI());
+            // The proxy password is written encrypted; an empty one as an empty blob, which loads
+            // back as no password.
+            regedit.SetValue(ProxyPasswordKey, ProtectOrEmpty(Proxy.Password));
+        }
+
+        private static byte[] ProtectOrEmpty(string password)
+        {
+            return string.IsNullOrEmpty(password) ? new byte[0] : password.ProtectByDPAPI();
         }
 
         private bool SaveAccountsSetings(string generalPathKey)
@@ -508,18 +635,18 @@ namespace VideoDownloader.Models
         }
 
         /// <summary>
-        /// Trims LastSelectedFolders itself to MaxSavedFolders before joining, so saving also
+        /// Trims the folder list itself to MaxSavedFolders before joining, so saving also
         /// shortens the in-memory list.
         /// </summary>
-        private string SavedFoldersIntoOneString()
+        private string SavedFoldersIntoOneString(List<string> folders)
         {
-            if (LastSelectedFolders.Count > MaxSavedFolders)
+            if (folders.Count > MaxSavedFolders)
             {
-                LastSelectedFolders.RemoveRange(MaxSavedFolders, LastSelectedFolders.Count - MaxSavedFolders);
+                folders.RemoveRange(MaxSavedFolders, folders.Count - MaxSavedFolders);
             }
 
             var builder = new StringBuilder();
-            foreach (string folderPath in LastSelectedFolders)
+            foreach (string folderPath in folders)
             {
                 builder.Append(folderPath);
                 builder.Append(SavedFoldersSeparator);

@@ -1,6 +1,6 @@
-using GlobalSettings;
+using FMDownloaderSDK;
 
-namespace VideoDownloader.Models
+namespace VideoDownloader.Model.Parsing
 {
     /// <summary>
     /// A site login pair; the parameterless form gives empty strings rather than nulls.
@@ -10,6 +10,11 @@ namespace VideoDownloader.Models
         public string Login { get; private set; }
 
         public string Password { get; private set; }
+
+        /// <summary>
+        /// The site the login belongs to.
+        /// </summary>
+        public SiteID Site { get; private set; }
 
         public Account()
         {
@@ -23,16 +28,10 @@ namespace VideoDownloader.Models
             Password = password;
         }
 
-        /// <summary>
-        /// Converts to the login structure the download library expects.
-        /// </summary>
-        public LoginInfo ToLoginInfo()
+        public Account(string login, string password, SiteID site)
+            : this(login, password)
         {
-            return new LoginInfo()
-            {
-                m_login = Login,
-                m_password = Password
-            };
+            Site = site;
         }
     }
 }
