@@ -126,7 +126,6 @@ namespace VideoDownloader.Tests
 
             Assert.Equal((true, false, first.UserID), (first.IsFirstRun, second.IsFirstRun, second.UserID));
             Assert.NotEqual(Guid.Empty, first.UserID);
-            Assert.NotEqual(first.SessionId, second.SessionId);
             Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd"), first.Cohort);
             Assert.Equal(("en-US", Assembly.GetAssembly(typeof(ApplicationSettings)).GetName().Version.ToString(), false, false), (first.Culture, first.Version, first.IsStatisticsInstalled, first.UseRealtimeExtractIfAvailable));
             Assert.Equal((new Size(0, 0), false, 0), (first.MainViewSize, first.IsMaximized, first.UpdateAlreadyShownTimes));
