@@ -39,6 +39,9 @@ namespace VideoDownloader.Tests
             options.WriteToRegistry();
 
             var read = new Options();
+            // A finalizer writes every value back through the shared accessor; none may run mid-test.
+            GC.SuppressFinalize(options);
+            GC.SuppressFinalize(read);
             Assert.Equal(("ABCD-1234", "SALE-5678", true, 3, 2), (read.LicenseKey, read.SuperSalePackLicenseKey, read.PremiumPackActivated, read.PremiumPackAlreadyShownTimes, read.SuperSalePackAlreadyShownTimes));
             Assert.Equal(("Staging", "de-DE", true), (read.EnvironmentName, read.CultureInfo.Name, read.DownloadsGiftObtained));
 
@@ -56,6 +59,7 @@ namespace VideoDownloader.Tests
         public void EmptyKey_GivesDefaults_AndKeepsTheNewGuid()
         {
             var options = new Options();
+            GC.SuppressFinalize(options);
 
             Assert.Equal(("", false, 0, "en-US"), (options.LicenseKey, options.PremiumPackActivated, options.PremiumPackAlreadyShownTimes, options.CultureInfo.Name));
             using (var key = Registry.CurrentUser.OpenSubKey(ConstantPaths.WorkDownloaderRegistryKey))
