@@ -49,5 +49,10 @@ namespace RalsaBex
         /// Sent before the premium pack licence is refreshed.
         /// </summary>
         RefreshPremiumPackLicence,
+
+        /// <summary>
+        /// An item of a playlist row was selected; the item goes with it.
+        /// </summary>
+        SelectedChildChanged,
     }
 }

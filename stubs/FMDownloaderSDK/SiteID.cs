@@ -3,12 +3,45 @@
 namespace FMDownloaderSDK
 {
     /// <summary>
-    /// The sites the SDK can read.
+    /// The sites the SDK names; Invalid is an address of no site it knows.
     /// </summary>
     public enum SiteID
     {
+        Invalid,
         Youtube,
         Facebook,
-        Niconico
+        Niconico,
+        Yandex,
+        Vkontakte,
+        Mail_ru,
+        Youporn,
+        Youjizz,
+        Xvideos,
+        Xhamster,
+        Tube8,
+        Redtube,
+        Pornotube,
+        Pornhub,
+        Mporn,
+        Xnxx,
+        Vimeo,
+        Vevo,
+        Veoh,
+        Tds,
+        Stupidvideos,
+        Sps,
+        Photobucket,
+        Novamov,
+        Mtvusa,
+        Mtvgermany,
+        Metacafe,
+        Megavideo,
+        Liveleak,
+        Jizzhut,
+        Hulu,
+        Google,
+        Dailymotion,
+        Cc,
+        Break
     }
 }

@@ -16,21 +16,6 @@ namespace VideoDownloader.Tests
 {
     public class FvdAnalyticsSenderTests
     {
-        /// <summary>
-        /// Keeps each posted form, decoded; nothing leaves the process.
-        /// </summary>
-        private class CatchingHandler : HttpMessageHandler
-        {
-            public readonly List<string> Forms = new List<string>();
-
-            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
-            {
-                var form = Uri.UnescapeDataString(request.Content.ReadAsStringAsync().Result.Replace('+', ' '));
-                lock (Forms) Forms.Add(request.RequestUri + "?" + form);
-                return Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK));
-            }
-        }
-
         private class Group : IExperimentGroup
         {
             public string GroupName => "Enabled";

@@ -44,7 +44,7 @@ namespace VideoDownloader.Enums
                     return Common.Properties.Resources.mtv;
                 case SiteID.Novamov:
                     return Common.Properties.Resources.myvideo;
-                case SiteID.Nicovideo:
+                case SiteID.Niconico:
                     return Common.Properties.Resources.nicovideo;
                 case SiteID.Photobucket:
                     return Common.Properties.Resources.photobucket;

@@ -11,5 +11,13 @@ namespace VideoDownloader.Enums
         CannotExtractAudio,
         [LocalizableDescription("TaskErrorConverterProblem")]
         ConversionFailed,
+        [LocalizableDescription("TaskErrorVideoNotFound")]
+        VideoNotFound,
+        [LocalizableDescription("TaskErrorDetectProblem")]
+        DetectProblem,
+        [LocalizableDescription("TaskErrorConnectionProblem")]
+        ConnectionProblem,
+        [LocalizableDescription("TaskErrorSaveFileProblem")]
+        SaveFileProblem,
     }
 }

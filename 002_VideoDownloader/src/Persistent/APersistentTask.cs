@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using VideoDownloader.Model;
 using VideoDownloader.Model.Enums;
+using VideoDownloader.Enums;
 using VideoDownloader.Model.Parsing;
 using VideoDownloader.Model.Subtasks;
 using VideoDownloader.Model.TaskParameter;

@@ -5,6 +5,7 @@ using Common;
 using Common.Interfaces;
 using Common.Statistics;
 using FMDownloaderSDK;
+using VideoDownloader.Enums;
 using VideoDownloader.Model;
 using VideoDownloader.Settings;
 

@@ -24,13 +24,12 @@ namespace VideoDownloader.Services
 
         public bool TempFolderIsOnSameSystemDisk(string path)
         {
-            // Compares only the text before the first colon, so for "C:\Temp" and "c:\Videos" the
-            // case differs and the result is false; UNC paths without a colon compare whole
-            // strings.
+            // Compares only the text before the first colon, in any case, so "C:\Temp" and
+            // "c:\Videos" are on one disk; UNC paths without a colon compare whole strings.
             var tempPath = Path.GetTempPath().Split(':');
             var downloadPath = path.Split(':');
 
-            return tempPath[0] == downloadPath[0];
+            return string.Equals(tempPath[0], downloadPath[0], StringComparison.OrdinalIgnoreCase);
         }
 
         public void CheckPath(string path)

@@ -218,12 +218,7 @@ namespace VideoDownloader.TaskManagers
 
 		public void RemoveAll()
 		{
-			// The background RemoveAll runs at the same time as the synchronous one below. Parsing
-			// tasks are only stopped, because they are not in _collection.
-			ThreadPool.QueueUserWorkItem(delegate
-			{
-			    _collection.RemoveAll();
-			});
+			// Parsing tasks are only stopped, because they are not in _collection.
 			foreach (ITaskViewModel t in Tasks)
 			{
 				if(t is ParsingViewModel)
@@ -327,9 +322,9 @@ namespace VideoDownloader.TaskManagers
 
 		public int GetQueuePosition(ITaskViewModel task)
 		{
-			// The position counts only active tasks, so finished or failed items above this task
-			// do not count. Returns -1 if the task is absent.
-			return GetActiveTasks().ToList().IndexOf(task);
+			// The position is the index in the whole list, as Add takes it. Returns -1 if the task
+			// is absent.
+			return Tasks.IndexOf(task);
 		}
 
 		public int IndexOf(ITaskViewModel task)
@@ -531,7 +526,7 @@ namespace VideoDownloader.TaskManagers
 			if (CurrentDispatcher == Dispatcher.FromThread(Thread.CurrentThread))
 				changeQueue(MaxWorkingTasks);
 			else
-				CurrentDispatcher.BeginInvoke(changeQueue, MaxWorkingTasks);
+				CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, changeQueue, MaxWorkingTasks);
 		}
 
 		private Dispatcher CurrentDispatcher { get; set; }

@@ -926,7 +926,7 @@ namespace VideoDownloader.ViewModels
                 SelectedAction,
                 NeedToExportToiTunes,
                 selectedQuality,
-                TaskParameter.PersistentParameters.NotPersistent);
+                Model.TaskParameter.PersistentParameters.NotPersistent);
 
             // Statistics are sent before settings are saved and before the view closes, while the
             // counts still reflect this screen.

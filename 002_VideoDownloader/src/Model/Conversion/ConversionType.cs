@@ -5,6 +5,9 @@ namespace VideoDownloader.Model.Conversion
     /// </summary>
     public enum ConversionType
     {
-        None
+        None,
+        MP3,
+        AVI,
+        MKV
     }
 }

@@ -1,0 +1,23 @@
+using System.Drawing;
+using System.Resources;
+
+namespace VideoDownloader.Properties
+{
+    /// <summary>
+    /// The program's pictures. The tree holds none of them, so each is a blank placeholder, and
+    /// the resource set that ResourceManager reads by name holds no pictures yet.
+    /// </summary>
+    internal static class Resources
+    {
+        internal static ResourceManager ResourceManager { get; } = new ResourceManager("VideoDownloader.Properties.Resources", typeof(Resources).Assembly);
+
+        internal static Bitmap video => Blank(16);
+        internal static Bitmap audio => Blank(16);
+        internal static Bitmap privateVideo => Blank(16);
+
+        private static Bitmap Blank(int size)
+        {
+            return new Bitmap(size, size);
+        }
+    }
+}
