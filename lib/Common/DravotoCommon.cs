@@ -9,5 +9,10 @@ namespace Common
         /// A frame size limit, as "up to 1280x720".
         /// </summary>
         public static string PresetSizeUpTo => "up to {0}";
+
+        public static string MsgTitleOpeningError => "Opening error";
+        public static string MsgTextOpeningError => "The file could not be opened.";
+        public static string MsgTitleNoFile => "No file";
+        public static string MsgTextNoFile => "The file is not there any more.";
     }
 }

@@ -10,7 +10,7 @@ namespace VideoDownloader.Tests
     /// <summary>
     /// Keeps each posted form, decoded; nothing leaves the process.
     /// </summary>
-    internal class CatchingHandler : HttpMessageHandler
+    public class CatchingHandler : HttpMessageHandler
     {
         public readonly List<string> Forms = new List<string>();
 

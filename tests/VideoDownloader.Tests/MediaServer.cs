@@ -12,7 +12,7 @@ namespace VideoDownloader.Tests
     /// Serves pages and media from this machine (127.0.0.1), with byte ranges as a resumed
     /// download asks for them.
     /// </summary>
-    internal sealed class MediaServer : IDisposable
+    public sealed class MediaServer : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
         private readonly Dictionary<string, (string Type, byte[] Body)> _routes = new Dictionary<string, (string, byte[])>();

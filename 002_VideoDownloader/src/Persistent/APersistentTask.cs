@@ -51,13 +51,14 @@ namespace VideoDownloader.Persistent
 		private readonly int _queuePosition;
 		private readonly ISubtaskInfo _info;
 		private readonly AbstractSelectionResult _selectionResult;
-		private readonly IBusinessFeature _brandingFeature;
-		private readonly IUserSettings _userSettings;
-		private readonly RalsaBex.IOptions _options;
-		private readonly DownloadManager _downloadManager;
-		private readonly WatermarkService _watermarkService;
-		private readonly ApplicationSettings _applicationSettings;
-		private readonly IAnalytics _analytics;
+		// The services are not saved; Restore takes them from the main view model.
+		[NonSerialized] private IBusinessFeature _brandingFeature;
+		[NonSerialized] private IUserSettings _userSettings;
+		[NonSerialized] private RalsaBex.IOptions _options;
+		[NonSerialized] private DownloadManager _downloadManager;
+		[NonSerialized] private WatermarkService _watermarkService;
+		[NonSerialized] private ApplicationSettings _applicationSettings;
+		[NonSerialized] private IAnalytics _analytics;
 
 		public PlaylistPersistentTask(PlaylistTask task, string thumbnailPath, int queuePosition, ISubtaskInfo info, AbstractSelectionResult selectionResult, IBusinessFeature brandingFeature, IUserSettings userSettings, RalsaBex.IOptions options, DownloadManager downloadManager, WatermarkService watermarkService, ApplicationSettings applicationSettings, IAnalytics analytics)
 		{
@@ -78,16 +79,24 @@ namespace VideoDownloader.Persistent
 			task.ForEach(
 				(ISubtask subtask) =>
 				{
-					(selectionResult as PlaylistSelectionResult).SubtasksPersistentParameters.Add(new PersistentParameters(subtask.CurrentAction, subtask.TempPathes, subtask.State.IsFinished(), subtask.Info));
+					(selectionResult as PlaylistSelectionResult).SubtasksPersistentParameters.Add(new PersistentParameters(subtask.CurrentAction, subtask.TempPathes, subtask.State.IsFinished(), subtask.Info) { IsPaused = subtask.State == State.Paused });
 				}
 			);
 			// The playlist as a whole is recorded as an unfinished download with the temp files it
 			// has so far.
-			_selectionResult.PersistentParameters = new PersistentParameters(TaskAction.Download, TempFileNames, false, null);
+			_selectionResult.PersistentParameters = new PersistentParameters(TaskAction.Download, TempFileNames, false, null) { IsPaused = task.State == State.Paused };
 		}
 
 		public override PersistentDownloadInfoViewModel Restore(MainViewModel mainViewModel)
 		{
+			_brandingFeature = mainViewModel.BrandingFeature;
+			_userSettings = mainViewModel.UserSettings;
+			_options = mainViewModel.Options;
+			_downloadManager = mainViewModel.DownloadManager;
+			_watermarkService = mainViewModel.WatermarkService;
+			_applicationSettings = mainViewModel.ApplicationSettings;
+			_analytics = mainViewModel.Analytics;
+
 			// The view model is created lazily, and only when the restored entry invokes the
 			// creator.
 			Func<ITaskViewModel> creator = () => new PlaylistViewModel(ThumbnailTools.LoadThumbnailFromDisk(_thumbnailPath),

@@ -55,7 +55,7 @@ namespace VideoDownloader.Persistent
 
             FilenameTools.EnsureFolder(UserSettings.DefaultFVDPath);
             FilenameTools.EnsureFolder(UserSettings.DefaultPersistentPath);
-            FilenameTools.EnsureFolder(_persistentListFilename);
+            FilenameTools.EnsureFolder(Path.GetDirectoryName(_persistentListFilename));
 
             try
             {

@@ -28,16 +28,18 @@ namespace VideoDownloader.Persistent
     {
         private readonly Dictionary<SingleVideoInfo, QualityInfo> _videoQualityInfos;
         private readonly ISubtaskInfo _info;
-        private readonly IBusinessFeature _brandingFeature;
         private readonly int _queuePosition;
-        private readonly IUserSettings _userSettings;
-        private readonly DownloadManager _downloadManager;
-        private readonly IOptions _options;
-        private readonly WatermarkService _watermarkService;
-        private readonly ApplicationSettings _applicationSettings;
         private readonly string _thumbnailPath;
         private readonly TaskAction _currentAction;
-        private readonly IAnalytics _analytics;
+        private readonly bool _isPaused;
+        // The services are not saved; Restore takes them from the main view model.
+        [NonSerialized] private IBusinessFeature _brandingFeature;
+        [NonSerialized] private IUserSettings _userSettings;
+        [NonSerialized] private DownloadManager _downloadManager;
+        [NonSerialized] private IOptions _options;
+        [NonSerialized] private WatermarkService _watermarkService;
+        [NonSerialized] private ApplicationSettings _applicationSettings;
+        [NonSerialized] private IAnalytics _analytics;
 
         public PersistentTask(ITask videoTask, IBusinessFeature brandingFeature, string thumbnailPath, int queuePosition,
             IUserSettings userSettings, DownloadManager downloadManager, IOptions options,
@@ -56,6 +58,7 @@ namespace VideoDownloader.Persistent
             _videoQualityInfos = new SerializableDictionary<SingleVideoInfo, QualityInfo>(videoTask.VideoQualityInfoMap);
             _info = videoTask.Info;
             _currentAction = videoTask.CurrentAction;
+            _isPaused = videoTask.State == DownloaderCommon.State.Paused;
             TempFileNames = videoTask.TempPathes;
             _thumbnailPath = thumbnailPath;
         }
@@ -66,6 +69,14 @@ namespace VideoDownloader.Persistent
         /// </summary>
         public override PersistentDownloadInfoViewModel Restore(MainViewModel mainViewModel)
         {
+            _brandingFeature = mainViewModel.BrandingFeature;
+            _userSettings = mainViewModel.UserSettings;
+            _downloadManager = mainViewModel.DownloadManager;
+            _options = mainViewModel.Options;
+            _watermarkService = mainViewModel.WatermarkService;
+            _applicationSettings = mainViewModel.ApplicationSettings;
+            _analytics = mainViewModel.Analytics;
+
             QualityInfo qualityInfo;
             // Keys.First() throws on an empty map; restore relies on each snapshot having at least
             // one video entry.
@@ -81,7 +92,7 @@ namespace VideoDownloader.Persistent
                 _info.SelectedAction,
                 _info.OutputType,
                 _info.Duration,
-                new PersistentParameters(_currentAction, TempFileNames, false, null),
+                new PersistentParameters(_currentAction, TempFileNames, false, null) { IsPaused = _isPaused },
                 _info.NeedToExportToiTunes,
                 mainViewModel.AutomationViewModel.IsAutomationEnabled);
 

@@ -95,12 +95,13 @@ namespace VideoDownloader.Settings
         #endregion
 
         /// <summary>
-        /// The program's folder under the user's local application data, and the folders in it
-        /// for unfinished task lists and for the playlists' output folders.
+        /// The program's folder under the user's local application data, the folders in it for
+        /// unfinished task lists and for the playlists' output folders, and the download history.
         /// </summary>
         public static readonly string DefaultFVDPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "DorteTra");
         public static readonly string DefaultPersistentPath = Path.Combine(DefaultFVDPath, "Persistent");
         public static readonly string DefaultPlaylistsHistoryPath = Path.Combine(DefaultFVDPath, "PlaylistsHistory");
+        public static readonly string DefaultHistoryFilename = Path.Combine(DefaultFVDPath, "History.dat");
 
         /// <summary>
         /// The nested class delays the registry read until Instance is first used, because the CLR

@@ -9,6 +9,7 @@ using Common.Commands;
 using Common.DravotoDialogs;
 using Common.ViewModels;
 using FMDownloaderSDK;
+using VideoDownloader.Enums;
 using VideoDownloader.Model;
 using VideoDownloader.Model.History;
 using VideoDownloader.Properties;

@@ -23,6 +23,7 @@ using VideoDownloader.Model;
 using VideoDownloader.Model.CustomEventArgs;
 using VideoDownloader.Model.Enums;
 using VideoDownloader.Model.Exceptions;
+using VideoDownloader.Model.History;
 using VideoDownloader.Model.Services;
 using VideoDownloader.Model.Subtasks;
 using VideoDownloader.Model.Tasks;
@@ -620,6 +621,7 @@ namespace VideoDownloader.ViewModels
         /// </summary>
         private void ItemCompleted(object sender, CompletedEventArgs e)
         {
+            History.Instance.Add(new HistoryItem(((ISubtask)sender).Info, OriginalSizeCover, URL));
             TracksCompletedNum = _task.GetCompletedTasksCount();
         }
 

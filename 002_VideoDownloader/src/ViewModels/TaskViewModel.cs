@@ -9,6 +9,7 @@ using DownloaderCommon.CustomEventArgs;
 using RalsaBex;
 using VideoDownloader.Model;
 using VideoDownloader.Model.Enums;
+using VideoDownloader.Model.History;
 using VideoDownloader.Model.Services;
 using VideoDownloader.Model.TaskParameter;
 using VideoDownloader.Model.Tasks;
@@ -239,10 +240,12 @@ namespace VideoDownloader.ViewModels
         }
 
         /// <summary>
-        /// An adult video's file is hidden once done, when the user asks for that.
+        /// The finished download goes into the history; an adult video's file is hidden, when the
+        /// user asks for that.
         /// </summary>
         private void TaskCompleted(object sender, CompletedEventArgs e)
         {
+            History.Instance.Add(new HistoryItem(_task.Info, OriginalSizeCover));
             if (IsAdult && _userSettings.MakeAdultVideoHidden)
             {
                 _task.MakeFilesHidden();

@@ -5,8 +5,8 @@ using VideoDownloader.Model.Enums;
 namespace VideoDownloader.Model.TaskParameter
 {
     /// <summary>
-    /// Where a saved task stopped: its action, its temporary files and whether it had finished.
-    /// NotPersistent is a task that starts afresh.
+    /// Where a saved task stopped: its action, its temporary files, whether it had finished or
+    /// was paused. NotPersistent is a task that starts afresh.
     /// </summary>
     [Serializable]
     public class PersistentParameters
@@ -24,6 +24,7 @@ namespace VideoDownloader.Model.TaskParameter
         public TaskAction Action { get; }
         public List<string> TempPathes { get; }
         public bool IsFinished { get; }
+        public bool IsPaused { get; set; }
         public ISubtaskInfo Info { get; }
     }
 }

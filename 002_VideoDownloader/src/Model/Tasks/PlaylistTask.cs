@@ -64,6 +64,10 @@ namespace VideoDownloader.Model.Tasks
             : base(info, selectionResult)
         {
             _parentQueue = parentQueue;
+            if (selectionResult.PersistentParameters != null && selectionResult.PersistentParameters.IsPaused)
+            {
+                State = State.Paused;
+            }
         }
 
         public int MaxDownloads { get; set; }

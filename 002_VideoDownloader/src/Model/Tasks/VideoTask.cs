@@ -47,9 +47,10 @@ namespace VideoDownloader.Model.Tasks
             {
                 TempPathes.Add(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".part"));
             }
-            if (selectionResult.PersistentParameters != null && selectionResult.PersistentParameters.IsFinished)
+            var persistent = selectionResult.PersistentParameters;
+            if (persistent != null && (persistent.IsFinished || persistent.IsPaused))
             {
-                State = State.Finished;
+                State = persistent.IsFinished ? State.Finished : State.Paused;
             }
         }
 
@@ -79,7 +80,8 @@ namespace VideoDownloader.Model.Tasks
         }
 
         /// <summary>
-        /// Only a download pauses; a conversion runs to its end.
+        /// Only a download pauses; a conversion runs to its end. The task is paused once its
+        /// transfer has stopped.
         /// </summary>
         public override void Pause()
         {
@@ -87,6 +89,10 @@ namespace VideoDownloader.Model.Tasks
             {
                 if (State != State.Working || CurrentAction != TaskAction.Download) return;
                 _cancellation.Cancel();
+            }
+            _worker?.Join();
+            lock (SyncRoot)
+            {
                 Speed = 0;
                 State = State.Paused;
             }

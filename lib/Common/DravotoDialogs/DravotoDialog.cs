@@ -1,0 +1,27 @@
+using System.Diagnostics;
+using System.Windows;
+
+namespace Common.DravotoDialogs
+{
+    /// <summary>
+    /// The library's message box: a title, a text and its buttons.
+    /// </summary>
+    public static class DravotoDialog
+    {
+        public static void Show(string title, string text)
+        {
+            MessageBox.Show(text, title);
+        }
+    }
+
+    /// <summary>
+    /// The shell's "Open with" dialog, for a file no program opens.
+    /// </summary>
+    public static class OpenAsDialog
+    {
+        public static void ShowDialog(string path)
+        {
+            Process.Start("rundll32.exe", "shell32.dll,OpenAs_RunDLL " + path);
+        }
+    }
+}

@@ -1,0 +1,124 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Windows.Threading;
+using Analytics;
+using Analytics.Google;
+using Common;
+using Common.Features;
+using DownloaderCommon;
+using FmHtmlParser;
+using FMDownloaderSDK;
+using RalsaBex.Models;
+using VideoDownloader.Model;
+using VideoDownloader.Model.Conversion;
+using VideoDownloader.Model.Enums;
+using VideoDownloader.Model.Parsing;
+using VideoDownloader.Model.Services;
+using VideoDownloader.Model.TaskParameter;
+using VideoDownloader.Model.Tasks;
+using VideoDownloader.Services;
+using VideoDownloader.Settings;
+using VideoDownloader.TaskManagers;
+using VideoDownloader.ViewModels;
+using Xunit;
+
+namespace VideoDownloader.Tests
+{
+    /// <summary>
+    /// The download engine as the program joins it: pages and media are served from 127.0.0.1,
+    /// and the queue runs its changes on a dispatcher thread of its own, as on the UI thread.
+    /// </summary>
+    public abstract class EngineTests : IDisposable
+    {
+        protected class Feature : IBusinessFeature
+        {
+            public bool IsApplicable() => false;
+        }
+
+        protected class Disk : IFolderInfoService
+        {
+            private readonly double _freeBytes;
+            public Disk(double freeBytes) { _freeBytes = freeBytes; }
+            public double AvailableFreeSpace(string path) => _freeBytes;
+            public bool TempFolderIsOnSameSystemDisk(string path) => true;
+            public void CheckPath(string path) { }
+            public DateTime GetCreationTime(string path) => DateTime.Now;
+        }
+
+        protected readonly MediaServer _server = new MediaServer();
+        protected readonly string _folder = Path.Combine(Path.GetTempPath(), "vd-tests-" + Guid.NewGuid().ToString("N"));
+        protected readonly IUserSettings _settings = UserSettings.Instance;
+        protected readonly Options _options = new Options();
+        protected readonly ApplicationSettings _applicationSettings = new ApplicationSettings(ApplicationSettings.ApplicationType.Release);
+        protected readonly CatchingHandler _analyticsHandler = new CatchingHandler();
+        protected readonly IAnalytics _analytics;
+        protected readonly DownloadManager _manager;
+
+        protected EngineTests()
+        {
+            GC.SuppressFinalize(_options);
+            LocalizableDescriptionAttribute.ResourceManager = DorteTra.ResourceManager;
+            Directory.CreateDirectory(_folder);
+            _analytics = new global::Analytics.Analytics(false, new IAnalyticsSender[] { new FvdGoogleAnalyticsSender(new HttpClient(_analyticsHandler), "client-1") });
+            _manager = OnUi(() => new DownloadManager(_settings, _options) { MaxDownloads = 0, MaxSpeed = 0 });
+            _manager.InitializeDispatcher(UiThread.Dispatcher);
+        }
+
+        public void Dispose()
+        {
+            OnUi(() => _manager.RemoveAll());
+            _server.Dispose();
+            Directory.Delete(_folder, true);
+        }
+
+        protected static T OnUi<T>(Func<T> action) => UiThread.Run(action);
+
+        protected static void OnUi(Action action) => UiThread.Run(action);
+
+        protected static void WaitFor(Func<bool> condition)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(30), "timed out");
+                Thread.Sleep(20);
+            }
+        }
+
+        protected static byte[] Bytes(int count)
+        {
+            var bytes = new byte[count];
+            new Random(count).NextBytes(bytes);
+            return bytes;
+        }
+
+        protected ParsingViewModel Parsing(string url)
+        {
+            var feature = new Feature();
+            return new ParsingViewModel(url, _manager, null, _settings, _options, feature, feature, null, null, null, null,
+                WatermarkService.Disabled, _applicationSettings, _analytics);
+        }
+
+        /// <summary>
+        /// The row of a served file, as a picker's result makes it.
+        /// </summary>
+        protected TaskViewModel Video(string name, byte[] body, TaskAction action = TaskAction.OnlyDownload, OutputType outputType = null)
+        {
+            if (body != null) _server.Add(name, "application/octet-stream", body);
+            var quality = new QualityInfo { m_url = _server.Url(name), m_qualityID = 1 };
+            var info = new SingleVideoInfo { m_url = _server.Url(name + ".html"), m_title = name, m_duration = 1 };
+            info.VideoLink.Add(quality);
+            var link = new Link(quality, TimeSpan.FromSeconds(1));
+            var type = outputType ?? OutputType.FromLink(link);
+            var result = new VideoSelectionResult(info, link, Path.Combine(_folder, Path.GetFileNameWithoutExtension(name) + type.GetFileExtension()),
+                action, type, TimeSpan.FromSeconds(1), PersistentParameters.NotPersistent, false, false);
+            return new TaskViewModel(null, result, new TaskInfo(result, false, false), new Feature(), _settings, _manager, _options,
+                WatermarkService.Disabled, _applicationSettings, _analytics);
+        }
+    }
+}
