@@ -136,8 +136,7 @@ namespace VideoDownloader
 
         private IReactivateKeyService _reactivateKeyService;
 
-        public Lazy<IWebPaymentAnalyticsSender> WebPaymentAnalyticsSender => new Lazy<IWebPaymentAnalyticsSender>(() =>
-            new WebPaymentAnalyticsSender(new CustomHttpClient(_httpClientHandler), _paymentParametersBuilder, _environmentProvider));
+        public Lazy<IWebPaymentAnalyticsSender> WebPaymentAnalyticsSender { get; }
 
         private IPremiumPackSellingWizardFactory _premiumPackSellingWizardFactory;
         private IPremiumPackSellingWizardFactory _removeBrandingPackSellingWizardFactory;
@@ -171,6 +170,9 @@ namespace VideoDownloader
             _notifyDialogShowerFactory = notifyDialogShowerFactory;
             _navigatorFactory = navigatorFactory;
             _ravenClient = ravenClient;
+            // One sender for the program's life; it reads the payment parameters when first used.
+            WebPaymentAnalyticsSender = new Lazy<IWebPaymentAnalyticsSender>(() =>
+                new WebPaymentAnalyticsSender(new CustomHttpClient(_httpClientHandler), _paymentParametersBuilder, _environmentProvider));
             ProgramIdentificatorHandler.SetUserAgentValue(_applicationSettings.CurrentApplication.ToString(), _applicationSettings.TargetedVersion);
         }
 
@@ -443,7 +445,8 @@ namespace VideoDownloader
                 }
 
                 var premiumSpeedChecker = new PremiumSpeedChecker();
-                if (premiumSpeedChecker.IsPremiumSpeed(userSettings.MaxDownloadSpeed))
+                // A stored -1 is the unlimited speed, which the checker knows as 0.
+                if (premiumSpeedChecker.IsPremiumSpeed(userSettings.MaxDownloadSpeed == -1 ? 0 : userSettings.MaxDownloadSpeed))
                 {
                     userSettings.MaxDownloadSpeed = DownloadManager.DefaultSpeed;
                 }

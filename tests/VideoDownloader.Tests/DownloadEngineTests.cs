@@ -194,15 +194,21 @@ namespace VideoDownloader.Tests
             Assert.False(File.Exists(Path.Combine(_folder, "c.mp4")));
         }
 
-        [Fact]
-        public void Convert_ToMp3_FfmpegWritesAnMp3File()
+        private string Generated(string name, string source)
         {
-            var wav = Path.Combine(_folder, "tone.wav");
-            using (var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", $"-y -f lavfi -i sine=frequency=440:duration=1 \"{wav}\"") { UseShellExecute = false, RedirectStandardError = true }))
+            var path = Path.Combine(_folder, name);
+            using (var ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", $"-y -f lavfi -i {source} \"{path}\"") { UseShellExecute = false, RedirectStandardError = true }))
             {
                 ffmpeg.StandardError.ReadToEnd();
                 ffmpeg.WaitForExit();
             }
+            return path;
+        }
+
+        [Fact]
+        public void Convert_ToMp3_FfmpegWritesAnMp3File()
+        {
+            var wav = Generated("tone.wav", "sine=frequency=440:duration=1");
             var row = Video("tone.wav", File.ReadAllBytes(wav), TaskAction.Convert, OutputType.FromConversionType(ConversionType.MP3));
             var actions = new System.Collections.Generic.List<TaskAction>();
             row.Task.ActionChanged += (sender, e) => actions.Add(e.Action);
@@ -213,6 +219,27 @@ namespace VideoDownloader.Tests
             Assert.Equal(State.Finished, row.State);
             Assert.Equal(TaskAction.Convert, Assert.Single(actions));
             Assert.Equal("ID3", Encoding.ASCII.GetString(File.ReadAllBytes(Path.Combine(_folder, "tone.mp3")), 0, 3));
+        }
+
+        [Fact]
+        public void Convert_Branded_TheMarkGoesOnTheVideo_WithoutAValidLicence()
+        {
+            var clip = Generated("clip.mp4", "testsrc=duration=1:size=320x240:rate=10");
+            var watermark = WatermarkService.Enabled.WithWatermarkFactory(new DefaultWatermarkFactory()).Please();
+            var plain = Video("clip.mp4", File.ReadAllBytes(clip), TaskAction.Convert, OutputType.FromConversionType(ConversionType.AVI));
+            _server.Add("branded.mp4", "video/mp4", File.ReadAllBytes(clip));
+            var branded = Video("branded.mp4", File.ReadAllBytes(clip), TaskAction.Convert, OutputType.FromConversionType(ConversionType.AVI),
+                new Feature(true), watermark);
+
+            OnUi(() =>
+            {
+                _manager.Add(plain);
+                _manager.Add(branded);
+            });
+            WaitFor(() => (plain.IsFinished || plain.IsFailed) && (branded.IsFinished || branded.IsFailed));
+
+            Assert.Equal((State.Finished, State.Finished), (plain.State, branded.State));
+            Assert.NotEqual(File.ReadAllBytes(Path.Combine(_folder, "clip.avi")), File.ReadAllBytes(Path.Combine(_folder, "branded.avi")));
         }
 
         [Fact]

@@ -37,7 +37,9 @@ namespace VideoDownloader.Tests
     {
         protected class Feature : IBusinessFeature
         {
-            public bool IsApplicable() => false;
+            private readonly bool _applicable;
+            public Feature(bool applicable = false) { _applicable = applicable; }
+            public bool IsApplicable() => _applicable;
         }
 
         protected class Disk : IFolderInfoService
@@ -107,7 +109,8 @@ namespace VideoDownloader.Tests
         /// <summary>
         /// The row of a served file, as a picker's result makes it.
         /// </summary>
-        protected TaskViewModel Video(string name, byte[] body, TaskAction action = TaskAction.OnlyDownload, OutputType outputType = null)
+        protected TaskViewModel Video(string name, byte[] body, TaskAction action = TaskAction.OnlyDownload, OutputType outputType = null,
+            IBusinessFeature brandingFeature = null, WatermarkService watermarkService = null)
         {
             if (body != null) _server.Add(name, "application/octet-stream", body);
             var quality = new QualityInfo { m_url = _server.Url(name), m_qualityID = 1 };
@@ -117,8 +120,8 @@ namespace VideoDownloader.Tests
             var type = outputType ?? OutputType.FromLink(link);
             var result = new VideoSelectionResult(info, link, Path.Combine(_folder, Path.GetFileNameWithoutExtension(name) + type.GetFileExtension()),
                 action, type, TimeSpan.FromSeconds(1), PersistentParameters.NotPersistent, false, false);
-            return new TaskViewModel(null, result, new TaskInfo(result, false, false), new Feature(), _settings, _manager, _options,
-                WatermarkService.Disabled, _applicationSettings, _analytics);
+            return new TaskViewModel(null, result, new TaskInfo(result, false, false), brandingFeature ?? new Feature(), _settings, _manager, _options,
+                watermarkService ?? WatermarkService.Disabled, _applicationSettings, _analytics);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using Common;
 using Common.Features;
+using Common.Tools;
 using RalsaBex;
 using System.Globalization;
 

@@ -1,5 +1,6 @@
 using Common;
 using Common.Features;
+using Common.Tools;
 using RalsaBex;
 using System;
 

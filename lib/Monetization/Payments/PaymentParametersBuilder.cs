@@ -34,11 +34,35 @@ namespace Monetization.Payments
             _parameters = parameters;
             _installationDate = installationDate;
         }
+
+        public Dictionary<string, string> Build()
+        {
+            return new Dictionary<string, string>
+            {
+                ["uid"] = _parameters.UserId,
+                ["session"] = _parameters.SessionId,
+                ["cohort"] = _parameters.CohortDay,
+                ["cohort_week"] = _parameters.CohortWeek,
+                ["lang"] = _parameters.Language,
+                ["country"] = _parameters.Country,
+                ["region"] = _parameters.Region,
+                ["city"] = _parameters.City,
+                ["version"] = _parameters.AppVersion,
+                ["os"] = _parameters.OsVersion,
+                ["app"] = _parameters.ShortAppName,
+                ["installed"] = _installationDate.ToString("yyyy-MM-dd")
+            };
+        }
     }
 
     public interface IExtendablePaymentParametersBuilder
     {
         void AppendExperimentInfo(PaymentExperimentInfo experimentInfo);
+
+        /// <summary>
+        /// The parameters by name, each split test's group under its parameter name.
+        /// </summary>
+        Dictionary<string, string> Build();
     }
 
     /// <summary>
@@ -57,6 +81,16 @@ namespace Monetization.Payments
         public void AppendExperimentInfo(PaymentExperimentInfo experimentInfo)
         {
             _experiments.Add(experimentInfo);
+        }
+
+        public Dictionary<string, string> Build()
+        {
+            var parameters = _builder.Build();
+            foreach (var experiment in _experiments)
+            {
+                parameters[experiment.ParameterName] = experiment.GroupName;
+            }
+            return parameters;
         }
     }
 

@@ -31,6 +31,8 @@ namespace VideoDownloader.Model.Tasks
         private static readonly Regex FfmpegTime = new Regex(@"time=(\d+):(\d+):(\d+(\.\d+)?)");
 
         private readonly QualityInfo _link;
+        private readonly bool _addBranding;
+        private readonly WatermarkService _watermarkService;
         private CancellationTokenSource _cancellation = new CancellationTokenSource();
         private Thread _worker;
 
@@ -42,6 +44,8 @@ namespace VideoDownloader.Model.Tasks
             _link = taskInfo != null && taskInfo.UseRealtimeExtractIfAvailable && taskInfo.SelectedAction == TaskAction.ExtractAudio && taskInfo.AudioLink != null
                 ? taskInfo.AudioLink
                 : selectionResult.QualityInfo;
+            _addBranding = addBranding;
+            _watermarkService = watermarkService;
             Size = _link.m_size / 1024.0;
             if (TempPathes.Count == 0)
             {
@@ -306,15 +310,19 @@ namespace VideoDownloader.Model.Tasks
 
         /// <summary>
         /// ffmpeg writes the output in the format its extension names; audio alone for MP3 and
-        /// for an extraction. Progress follows the time ffmpeg reports.
+        /// for an extraction. A branded video gets the program's mark in its corner. Progress
+        /// follows the time ffmpeg reports.
         /// </summary>
         private void Convert(CancellationToken token)
         {
             Progress = 0;
             Directory.CreateDirectory(Path.GetDirectoryName(Info.OutputName));
             var audioOnly = CurrentAction == TaskAction.Extract || Info.OutputType.ToConversionType() == ConversionType.MP3;
+            var mark = !audioOnly && _addBranding && _watermarkService.IsEnabled
+                ? $" -i \"{_watermarkService.GetWatermarkFile()}\" -filter_complex overlay=W-w-10:H-h-10"
+                : string.Empty;
             var startInfo = new ProcessStartInfo("ffmpeg",
-                $"-y -i \"{TempPathes[0]}\"{(audioOnly ? " -vn" : string.Empty)} \"{Info.OutputName}\"")
+                $"-y -i \"{TempPathes[0]}\"{mark}{(audioOnly ? " -vn" : string.Empty)} \"{Info.OutputName}\"")
             {
                 UseShellExecute = false,
                 CreateNoWindow = true,

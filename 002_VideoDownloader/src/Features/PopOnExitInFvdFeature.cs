@@ -2,20 +2,24 @@ using System;
 using System.Globalization;
 using Common;
 using Common.Features;
-using RalsaBex.Models;
+using Common.Tools;
+using RalsaBex;
 
 namespace VideoDownloader.Features
 {
-    public class PopOnExitInFvd : TimeBasedBusinessFeatureBase
+    public class PopOnExitInFvdFeature : TimeBasedBusinessFeatureBase
     {
         /// <summary>
         /// Parsed with the invariant culture so the date reads as October 18 on any system locale.
         /// </summary>
         private static readonly DateTime featureActivationDate = DateTime.Parse("10/18/2016", CultureInfo.InvariantCulture);
 
-        public PopOnExitInFvd(IRegedit regedit)
+        private readonly IOptions _options;
+
+        public PopOnExitInFvdFeature(IRegedit regedit, IOptions options)
             : base(regedit, featureActivationDate)
         {
+            _options = options;
         }
 
         /// <summary>
@@ -23,7 +27,7 @@ namespace VideoDownloader.Features
         /// </summary>
         protected override bool IsApplicableInternal()
         {
-            return !Options.Instance.PremiumPackActivated;
+            return !_options.PremiumPackActivated;
         }
     }
 }
