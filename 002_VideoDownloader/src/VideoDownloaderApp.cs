@@ -140,6 +140,7 @@ namespace VideoDownloader
 
         private IPremiumPackSellingWizardFactory _premiumPackSellingWizardFactory;
         private IPremiumPackSellingWizardFactory _removeBrandingPackSellingWizardFactory;
+        private IPremiumPackSellingWizardFactory _premiumConversionPackSellingWizardFactory;
         private IPackThroughExitOfferSellingWizardFactory _premiumPackThroughKingLevelSellingWizardFactory;
         private IAlreadyHaveKeyWizardFactory _alreadyHaveKeyWizardFactory;
         private string _geoIpCountry;
@@ -489,7 +490,7 @@ namespace VideoDownloader
             RunInUiThreadSync(() =>
             {
                 MainModel = new MainModel(_analytics, _options, _premiumPackSellingWizardFactory, _removeBrandingPackSellingWizardFactory, 
-                    _premiumPackSellingWizardFactory, _premiumPackThroughKingLevelSellingWizardFactory, _alreadyHaveKeyWizardFactory);
+                    _premiumConversionPackSellingWizardFactory, _premiumPackThroughKingLevelSellingWizardFactory, _alreadyHaveKeyWizardFactory);
                 MainViewModel = new MainViewModel(
                     MainModel,
                     navigator,
@@ -720,6 +721,13 @@ namespace VideoDownloader
                 fvdOffersFactory,
                 fvdPackSubscriptionPricesProvider,
                 fvdPackSubscriptionPricesProvider);
+
+            // The premium pack sold from a premium conversion format, under its own form texts.
+            _premiumConversionPackSellingWizardFactory = new PremiumPackSellingWizardFactory(premiumPack, navigator, currencyProvider,
+                keyValidationTextProvider, premiumPackLicenseChecker, _notifyDialogShowerFactory.CreateNotifyDialogShower(packInstalledTextProvider),
+                executor, keyActivationStatisticSender, payPalSystem, fastSpringSystem, new PremiumConversionPackFormsTextProvider(),
+                packFeaturesTextProvider, _reactivateKeyService, giraffeForPremiumPackDisplayCondition, unlimitedDownloadsGift, _analytics,
+                _paymentParametersBuilder, fvdOffersFactory, fvdPackSubscriptionPricesProvider, fvdPackSubscriptionPricesProvider);
 
             #region KingLevel
 
@@ -994,7 +1002,7 @@ namespace VideoDownloader
             var mapping = new NavigatorMapping();
             mapping.MapWindow(typeof(IAlreadyHaveKeyViewModel), typeof(global::Monetization.Views.AlreadyHaveKeyView));
             mapping.MapWindow(typeof(IExitOfferStateViewModel), typeof(global::Monetization.Views.InstallKingLevelMainView));
-            mapping.MapWindow(typeof(IPackStateViewModel), typeof(global::Monetization.Views.InstallPackMainView));
+            mapping.MapWindow(typeof(IPackStateViewModel), typeof(Views.Packs.Install.InstallPackMainView));
             mapping.MapWindow(typeof(VideoDurationConstraintPopupViewModel), typeof(global::Monetization.Views.VideoDurationConstraintPopupView));
             mapping.MapWindow(typeof(IPaidFunctionalityAttentionPopupViewModel), typeof(global::Monetization.Views.RemoveBrandingAttentionPopup));
             mapping.MapPopup(typeof(IGiftViewModel), typeof(UnlimitedDownloadsGiftPopupView));

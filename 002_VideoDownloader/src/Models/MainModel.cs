@@ -3,7 +3,6 @@ using Analytics;
 using Analytics.Events.FVD;
 using Common.Extensions;
 using RalsaBex;
-using Grabbers.SignatureParser;
 using Monetization.Wizards;
 using Monetization.Wizards.Downloader;
 using Monetization.Wizards.ExitOffer;

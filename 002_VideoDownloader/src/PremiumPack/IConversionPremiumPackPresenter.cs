@@ -1,6 +1,6 @@
 using System;
 
-namespace VideoDownloader.PremiumPack
+namespace VideoDownloader.PremiumPackPresenters
 {
 	/// <summary>
 	/// Shows the premium pack offer for a premium format, with a callback that restores the

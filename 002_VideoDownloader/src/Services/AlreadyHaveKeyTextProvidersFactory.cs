@@ -23,12 +23,12 @@ namespace VideoDownloader.Services
                     DorteTra.ActivateKeyWindowTitle,
                     DorteTra.ActivateKeyWindowEmptyKeyMessage,
                     DorteTra.ActivateKeyWindowThankYouMessage,
-                    Monetization.Resources.Monetization.IllegalKeyMessage,
-                    Monetization.Resources.Monetization.AlreadyActivatedKeyMessage,
+                    global::Monetization.Resources.Monetization.IllegalKeyMessage,
+                    global::Monetization.Resources.Monetization.AlreadyActivatedKeyMessage,
                     DorteTra.ActivateKeyWindowKeyAlreadyActivatedOnThisPcMessage,
                     DorteTra.ActivateKeyWindowWrongKeyInstructionsMessage,
-                    Monetization.Resources.Monetization.EnterKeyOrEmailMessage,
-                    Monetization.Resources.Monetization.KeyHasExpiredText);
+                    global::Monetization.Resources.Monetization.EnterKeyOrEmailMessage,
+                    global::Monetization.Resources.Monetization.KeyHasExpiredText);
             }
             throw new ArgumentOutOfRangeException("type", type, null);
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Common.Services;
-using VideoDownloader.Services.Interfaces;
 
 namespace VideoDownloader.Services
 {
@@ -11,6 +10,11 @@ namespace VideoDownloader.Services
     /// Opens one dialog window per view-model type, using a map from view-model type to window
     /// type, and closes it again later.
     /// </summary>
+    public class NavigatorFactory : INavigatorFactory
+    {
+        public INavigator GetNavigator(NavigatorMapping mapping) => new Navigator(mapping.Mapping);
+    }
+
     public class Navigator : INavigator
     {
         #region Fields
@@ -69,6 +73,16 @@ namespace VideoDownloader.Services
         {
             var typeModelToClose = typeof(T);
             Close(typeModelToClose);
+        }
+
+        /// <summary>
+        /// May be called from any thread: the window closes on its own, and the list is not locked,
+        /// since the thread that shows a dialog holds the lock until it closes.
+        /// </summary>
+        public void CloseByInstance(object viewModel)
+        {
+            var window = _shownWindows.ToList().FirstOrDefault(shown => shown.DataContext == viewModel);
+            window?.Dispatcher.BeginInvoke(new Action(window.Close));
         }
 
         public void Close(Type viewModelType)

@@ -14,7 +14,6 @@ using GAnalytics.GAnalytics;
 using Ninject.Infrastructure.Language;
 using VideoDownloader.CustomControls;
 using VideoDownloader.Enums;
-using VideoDownloader.PremiumPack;
 using VideoDownloader.Settings;
 using VideoDownloader.TaskManagers;
 using VideoDownloader.Views;

@@ -1,6 +1,6 @@
 using System;
 
-namespace VideoDownloader.Services.Interfaces
+namespace Common.Services
 {
     /// <summary>
     /// Opens and closes views by view-model type rather than by instance.
@@ -15,5 +15,10 @@ namespace VideoDownloader.Services.Interfaces
         /// Closes the window mapped to this view-model type.
         /// </summary>
         void Close(Type viewModel);
+
+        /// <summary>
+        /// Closes the window that shows this view model.
+        /// </summary>
+        void CloseByInstance(object viewModel);
     }
 }

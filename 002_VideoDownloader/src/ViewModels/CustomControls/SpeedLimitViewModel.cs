@@ -7,7 +7,6 @@ using GAnalytics.GAnalytics;
 using RalsaBex;
 using Ninject.Infrastructure.Language;
 using VideoDownloader.CustomControls;
-using VideoDownloader.PremiumPack;
 using VideoDownloader.Services;
 using VideoDownloader.TaskManagers;
 

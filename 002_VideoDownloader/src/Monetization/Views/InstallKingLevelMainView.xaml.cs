@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace Monetization.Views
+{
+    public partial class InstallKingLevelMainView : Window
+    {
+        public InstallKingLevelMainView()
+        {
+            InitializeComponent();
+        }
+    }
+}

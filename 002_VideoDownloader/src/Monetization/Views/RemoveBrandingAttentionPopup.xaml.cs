@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace Monetization.Views
+{
+    public partial class RemoveBrandingAttentionPopup : Window
+    {
+        public RemoveBrandingAttentionPopup()
+        {
+            InitializeComponent();
+        }
+    }
+}

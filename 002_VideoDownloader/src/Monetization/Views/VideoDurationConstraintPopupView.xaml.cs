@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace Monetization.Views
+{
+    public partial class VideoDurationConstraintPopupView : Window
+    {
+        public VideoDurationConstraintPopupView()
+        {
+            InitializeComponent();
+        }
+    }
+}
