@@ -54,5 +54,24 @@ namespace RalsaBex
         /// An item of a playlist row was selected; the item goes with it.
         /// </summary>
         SelectedChildChanged,
+
+        /// <summary>
+        /// A site login: the account to log in with (LoginIntoAccountOnLogin), its LoginResult
+        /// (KeyboardLoginResult), its cancellation, and the caps-lock state while the password is
+        /// typed.
+        /// </summary>
+        LoginIntoAccountOnLogin,
+        KeyboardLoginResult,
+        CancelLoggingInOnLogin,
+        ShowCapsLockOnWarningInLogin,
+
+        CloseDropOutRequested,
+        OpenTargetFolder,
+        DeselectTasks,
+
+        /// <summary>
+        /// An address to download; the address goes with it.
+        /// </summary>
+        DownloadUrl,
     }
 }

@@ -32,6 +32,10 @@ using VideoDownloader.Models;
 using VideoDownloader.Monetization;
 using VideoDownloader.Services;
 using VideoDownloader.Services.LicenseKeySetters;
+using VideoDownloader.Settings;
+using VideoDownloader.TaskManagers;
+using VideoDownloader.ViewModels.CustomControls;
+using VideoDownloader.CustomControls;
 using Xunit;
 
 namespace VideoDownloader.Tests
@@ -52,6 +56,7 @@ namespace VideoDownloader.Tests
         private readonly Navigator _navigator = new Navigator();
         private readonly Options _options = new Options { LicenseKey = "", SuperSalePackLicenseKey = "", PremiumPackActivated = false };
         private readonly PremiumPack _premiumPack;
+        private readonly IPremiumPackSellingWizardFactory _premiumWizardFactory;
         private readonly MainModel _mainModel;
 
         private class Opener : IUrlOpener
@@ -110,7 +115,8 @@ namespace VideoDownloader.Tests
             var exitOffer = new FvdPackThroughExitOfferSellingWizardFactory(_premiumPack, Products.Unlimited, analytics, _navigator, new ExitOfferPriceProvider(),
                 currency, texts, checker, notify.CreateNotifyDialogShower(null), new SyncExecutor(), statistics, payPal, card, reactivate,
                 new ExitOfferEventsFactory(global::Analytics.Events.KingLevel.App.Facebook));
-            _mainModel = new MainModel(analytics, _options, Selling(new PremiumPackFormsTextProvider()), Selling(new FvdRemoveBrandingPackFormsTextProvider()),
+            _premiumWizardFactory = Selling(new PremiumPackFormsTextProvider());
+            _mainModel = new MainModel(analytics, _options, _premiumWizardFactory, Selling(new FvdRemoveBrandingPackFormsTextProvider()),
                 Selling(new PremiumConversionPackFormsTextProvider()), exitOffer, alreadyHaveKey);
         }
 
@@ -199,6 +205,23 @@ namespace VideoDownloader.Tests
             Assert.Equal(new[] { DorteTra.ActivateKeyWindowEmptyKeyMessage, global::Monetization.Resources.Monetization.IllegalKeyMessage,
                 DorteTra.ActivateKeyWindowWrongKeyInstructionsMessage }, messages);
             Assert.Equal(("", false), (_options.LicenseKey, _options.PremiumPackActivated));
+        }
+
+        [Fact]
+        public void SpeedLimit_AFreeSpeedIsApplied_APremiumSpeedOpensTheOfferAndKeepsTheFreeSpeed()
+        {
+            var manager = UiThread.Run(() => new DownloadManager(UserSettings.Instance, _options));
+            manager.InitializeDispatcher(UiThread.Dispatcher);
+            var limits = new SpeedLimitViewModel(manager, _options, new SpeedLimitPremiumPackPresenter(_premiumWizardFactory, _options), null, true);
+
+            limits.SelectedSpeed = limits.SpeedLimitItemSource.Single(speed => speed.Name == "200");
+            Assert.Empty(_navigator.Shown);
+            Assert.Equal("200", manager.MaxSpeedString);
+
+            limits.SelectedSpeed = limits.SpeedLimitItemSource.Single(speed => speed.Name == "8192");
+
+            Assert.IsType<PackStateViewModel>(Assert.Single(_navigator.Shown));
+            Assert.Equal("200", manager.MaxSpeedString);
         }
     }
 }

@@ -14,6 +14,12 @@ namespace VideoDownloader.Properties
         internal static Bitmap video => Blank(16);
         internal static Bitmap audio => Blank(16);
         internal static Bitmap privateVideo => Blank(16);
+        internal static Bitmap fvd_24 => Blank(24);
+        internal static Bitmap TaskPopupIconOK => Blank(16);
+        internal static Bitmap TaskPopupIconError => Blank(16);
+        internal static Bitmap youtubeBig => Blank(32);
+        internal static Bitmap facebookBig => Blank(32);
+        internal static Bitmap NicovideoBig => Blank(32);
 
         private static Bitmap Blank(int size)
         {

@@ -19,8 +19,7 @@ namespace VideoDownloader.Services
         #region Properties
 
         /// <summary>
-        /// Passed to every new notice as its closing delay in milliseconds. It keeps its default of
-        /// 0 until set.
+        /// Passed to every new notice as its closing delay in milliseconds; 5 seconds until set.
         /// </summary>
         public static int ClosingTime { get; set; }
         public static int MaxMessagesCount { get; set; }
@@ -45,6 +44,7 @@ namespace VideoDownloader.Services
             ViewModelToViewDictionary = new Dictionary<PopupMessageViewModel, PopupMessageView>();
             Logger = LogManager.GetCurrentClassLogger();
 
+            ClosingTime = 5000;
             MaxMessagesCount = 4;
             BottomLeftIndent = new Size(3, 2);
         }
@@ -85,8 +85,8 @@ namespace VideoDownloader.Services
                 }
             }
 
-            // With no closed slot, the queue grows while its count is at most MaxMessagesCount.
-            if (MessageQueue.Count <= MaxMessagesCount)
+            // With no closed slot, the queue grows while its count is below MaxMessagesCount.
+            if (MessageQueue.Count < MaxMessagesCount)
             {
                 MessageQueue.Add(messageViewModel);
                 SetPosition(messageView, MessageQueue.Count - 1);

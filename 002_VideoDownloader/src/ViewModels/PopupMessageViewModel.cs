@@ -11,6 +11,7 @@ using System.Drawing;
 using System.Windows.Input;
 using Common.Mediator;
 using RalsaBex;
+using ViewModelMessage = RalsaBex.ViewModelMessage;
 using System.Diagnostics;
 using System.IO;
 using NLog;

@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.Windows;
+using Common.Enums;
 
 namespace Common.DravotoDialogs
 {
@@ -11,6 +12,13 @@ namespace Common.DravotoDialogs
         public static void Show(string title, string text)
         {
             MessageBox.Show(text, title);
+        }
+
+        public static DravotoDialogResult Show(string title, string text, DravotoDialogButton button, DravotoDialogIcon icon)
+        {
+            var result = MessageBox.Show(text, title, button == DravotoDialogButton.YesNo ? MessageBoxButton.YesNo : MessageBoxButton.OK,
+                icon == DravotoDialogIcon.Warning ? MessageBoxImage.Warning : MessageBoxImage.Information);
+            return result == MessageBoxResult.Yes ? DravotoDialogResult.Yes : result == MessageBoxResult.No ? DravotoDialogResult.No : DravotoDialogResult.Ok;
         }
     }
 

@@ -3,8 +3,8 @@ using System.Drawing;
 namespace Common.Properties
 {
     /// <summary>
-    /// The library's site icons. The tree holds none of them, so each is a blank 16x16
-    /// placeholder.
+    /// The library's site icons. The tree holds none of them, so each is a blank placeholder:
+    /// 16x16, and 32x32 for the big ones.
     /// </summary>
     public static class Resources
     {
@@ -39,6 +39,10 @@ namespace Common.Properties
         public static Bitmap youjizz => Blank();
         public static Bitmap youporn => Blank();
         public static Bitmap youtube => Blank();
+
+        public static Bitmap vkontakteBig => new Bitmap(32, 32);
+        public static Bitmap mailBig => new Bitmap(32, 32);
+        public static Bitmap yandexBig => new Bitmap(32, 32);
 
         private static Bitmap Blank()
         {

@@ -47,6 +47,18 @@ namespace VideoDownloader.Model.History
             }
         }
 
+        /// <summary>
+        /// The items whose title holds the text, in any case; none for an empty text.
+        /// </summary>
+        public IEnumerable<HistoryItem> Find(string text)
+        {
+            if (string.IsNullOrWhiteSpace(text)) return Enumerable.Empty<HistoryItem>();
+            lock (Items)
+            {
+                return Items.Where(item => item.Title != null && item.Title.IndexOf(text.Trim(), StringComparison.CurrentCultureIgnoreCase) >= 0).ToList();
+            }
+        }
+
         private List<HistoryItem> Read()
         {
             try

@@ -1,0 +1,69 @@
+using Common.ViewModels;
+using RalsaBex;
+using VideoDownloader.Models.PremiumSpeed;
+
+namespace VideoDownloader.CustomControls
+{
+    /// <summary>
+    /// A speed of the speed pickers, by its name in the list ("Unlimited", "4096", ...); a premium
+    /// speed is marked for a new user without the premium pack.
+    /// </summary>
+    public class SpeedViewModel : ViewModelBase
+    {
+        private bool _isPremium;
+
+        public SpeedViewModel(IOptions options, string name, bool isNewUser)
+        {
+            Name = name;
+            ValidateIsPremiumSpeed(options, isNewUser);
+        }
+
+        public string Name { get; }
+
+        public bool IsPremium
+        {
+            get { return _isPremium; }
+            private set
+            {
+                if (value == _isPremium) return;
+                _isPremium = value;
+                OnPropertyChanged("IsPremium");
+            }
+        }
+
+        public void ValidateIsPremiumSpeed(IOptions options, bool isNewUser)
+        {
+            IsPremium = isNewUser && !options.PremiumPackActivated && new PremiumSpeedChecker().IsPremiumSpeed(Name);
+        }
+
+        public override string ToString() => Name;
+    }
+
+    /// <summary>
+    /// A premium speed chosen without the premium pack opens the premium offer; when the offer
+    /// ends unpaid, the speed chosen before comes back.
+    /// </summary>
+    public class SpeedLimitPremiumPackPresenter
+    {
+        private readonly global::Monetization.Wizards.Downloader.IPremiumPackSellingWizardFactory _premiumPackSellingWizardFactory;
+        private readonly IOptions _options;
+
+        public SpeedLimitPremiumPackPresenter(global::Monetization.Wizards.Downloader.IPremiumPackSellingWizardFactory premiumPackSellingWizardFactory, IOptions options)
+        {
+            _premiumPackSellingWizardFactory = premiumPackSellingWizardFactory;
+            _options = options;
+        }
+
+        public void HandleNeedToShowPremiumPackAdvertisement(SpeedViewModel speed, System.Action restoreFreeSpeed)
+        {
+            if (_options.PremiumPackActivated || !new PremiumSpeedChecker().IsPremiumSpeed(speed.Name)) return;
+
+            var wizard = _premiumPackSellingWizardFactory.CreateInstance(global::Monetization.Wizards.Downloader.FvdPremiumPackPurchaseFormSource.Popup);
+            wizard.Completed += () =>
+            {
+                if (!_options.PremiumPackActivated) restoreFreeSpeed();
+            };
+            wizard.Start();
+        }
+    }
+}
