@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net.Http;
 using Analytics;
 using Analytics.Google;
+using Common.Advertising.Pages.ViewModel;
 using Common.Services;
 using Common.Statistics;
 using Common.Tools;
@@ -34,6 +35,7 @@ using VideoDownloader.Services;
 using VideoDownloader.Services.LicenseKeySetters;
 using VideoDownloader.Settings;
 using VideoDownloader.TaskManagers;
+using VideoDownloader.ViewModels;
 using VideoDownloader.ViewModels.CustomControls;
 using VideoDownloader.CustomControls;
 using Xunit;
@@ -222,6 +224,19 @@ namespace VideoDownloader.Tests
 
             Assert.IsType<PackStateViewModel>(Assert.Single(_navigator.Shown));
             Assert.Equal("200", manager.MaxSpeedString);
+        }
+
+        [Fact]
+        public void PremiumBanner_ShownHidesTheLearnMoreLinks_AClickOpensThePremiumOffer()
+        {
+            var premiumPage = new PremiumPackPageViewModel();
+            var crossPage = new CrossAdvertisingPageViewModel();
+            var banner = new PremiumPackBannerViewModel(premiumPage, crossPage, "pt-BR", _premiumWizardFactory) { IsVisible = true };
+            Assert.False(premiumPage.IsLearnMoreVisible || crossPage.IsLearnMoreVisible);
+
+            banner.ClickCommand.Execute(null);
+
+            Assert.IsType<PackStateViewModel>(Assert.Single(_navigator.Shown));
         }
     }
 }

@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Threading;
-using FMDownloader.HtmlParser.Modules;
+using Common;
+using GAnalytics;
 using VideoDownloader.Model;
 
 namespace VideoDownloader.ViewModels
@@ -8,6 +9,8 @@ namespace VideoDownloader.ViewModels
     public class AlwaysUpdate : UpdatePageViewModel
     {
         bool _isUpdated;
+
+        public AlwaysUpdate(ApplicationSettings applicationSettings, AnalyticsCollectorBase collector) : base(applicationSettings, collector) { }
 
         /// <summary>
         /// Stays false until the first check completes, about six seconds after StartUpdateCheck.

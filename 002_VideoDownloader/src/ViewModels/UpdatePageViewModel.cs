@@ -8,6 +8,7 @@ using Common.Advertising.Pages.ViewModel;
 using Common.Tools;
 using FmUpdater;
 using GAnalytics;
+using RalsaBex.Models;
 
 namespace VideoDownloader.ViewModels
 {
@@ -39,17 +40,19 @@ namespace VideoDownloader.ViewModels
 
         private void SetCounters()
         {
-            // All six values are set to 0 in one session. The using block closes it even if a
-            // write throws.
+            // The five machine counters are set to 0 in one session. The using block closes it even
+            // if a write throws.
             using (var session = _regedit.OpenSession())
             {
                 session.SetValue("DravotoAudioConverter_alreadyShowNum", 0);
                 session.SetValue("DravotoMusicBox_alreadyShowNum", 0);
                 session.SetValue("DravotoVideoConverter_alreadyShowNum", 0);
                 session.SetValue("DravotoYouTubeToMP3Boom_alreadyShowNum", 0);
-                session.SetValue("PremiumPackAlreadyShownTimes", 0);
                 session.SetValue("currentRun", 0);
             }
+            // The premium pack's counter is kept by Options, under the current user.
+            Options.Instance.PremiumPackAlreadyShownTimes = 0;
+            Options.Instance.WriteToRegistry();
         }
 
         public override void Show()

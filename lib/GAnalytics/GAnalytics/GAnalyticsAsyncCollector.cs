@@ -23,6 +23,8 @@ namespace GAnalytics.GAnalytics
         private readonly string _trackingId;
         private readonly string _clientId;
         private readonly Func<bool> _isEnabled;
+        private ICollection<string> _sentHits;
+        private Func<IParameter> _visitPageParamsFunc;
 
         protected GAnalyticsAsyncCollector(string trackingId, string clientId, Func<bool> isEnabled,
             IDictionary<ApplicationEvents, Func<IParameter>> mapping, IDictionary<ApplicationEvents, ParamsFunc> mappingWithParams)
@@ -39,6 +41,20 @@ namespace GAnalytics.GAnalytics
         }
 
         /// <summary>
+        /// A collector that also keeps each hit it posts in observableCollection, and posts the page visit that
+        /// visitPageParamsFunc gives before its first hit; either may be null.
+        /// </summary>
+        public static GAnalyticsAsyncCollector Create(string trackingId, string clientId, Func<bool> isEnabled,
+            ICollection<string> observableCollection, Func<IParameter> visitPageParamsFunc)
+        {
+            return new GAnalyticsAsyncCollector(trackingId, clientId, isEnabled, null, null)
+            {
+                _sentHits = observableCollection,
+                _visitPageParamsFunc = visitPageParamsFunc
+            };
+        }
+
+        /// <summary>
         /// A failed post is dropped.
         /// </summary>
         public override void Send(IParameter parameter)
@@ -46,13 +62,22 @@ namespace GAnalytics.GAnalytics
             if (!_isEnabled())
                 return;
 
+            if (_visitPageParamsFunc != null)
+            {
+                var visitPage = _visitPageParamsFunc;
+                _visitPageParamsFunc = null;
+                Send(visitPage());
+            }
+
             var fields = new[]
             {
                 new KeyValuePair<string, string>("v", "1"),
                 new KeyValuePair<string, string>("tid", _trackingId),
                 new KeyValuePair<string, string>("cid", _clientId)
             }.Concat(GetSessionFields()).Concat(parameter.GetFields()).ToList();
-            HttpClient.PostAsync(CollectUrl, new FormUrlEncodedContent(fields)).ContinueWith(task => task.Exception);
+            var content = new FormUrlEncodedContent(fields);
+            _sentHits?.Add(content.ReadAsStringAsync().Result);
+            HttpClient.PostAsync(CollectUrl, content).ContinueWith(task => task.Exception);
         }
 
         protected virtual IEnumerable<KeyValuePair<string, string>> GetSessionFields()

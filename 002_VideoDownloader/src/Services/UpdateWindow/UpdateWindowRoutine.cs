@@ -16,7 +16,7 @@ using WebSettings=Common.Models.WebSettings;
 
 namespace VideoDownloader.Services.UpdateWindow
 {
-    class UpdateWindowRoutine : IUpdateWindowRoutine
+    public class UpdateWindowRoutine : IUpdateWindowRoutine
     {
         private readonly Window _mainWindow;
         private readonly ApplicationSettings _applicationSettings;

@@ -1,0 +1,10 @@
+namespace Common.DravotoUpdateWindow
+{
+    public partial class UpdateWindowView
+    {
+        public UpdateWindowView()
+        {
+            InitializeComponent();
+        }
+    }
+}
