@@ -4,12 +4,24 @@ using MiddleChain;
 using NLog;
 using System.Linq;
 using System.Windows;
+using System.ServiceModel;
 
 namespace VideoDownloader
 {
     public class UrlSender : IUrlSender
     {
         public static Logger Logger = LogManager.GetCurrentClassLogger();
+
+        /// <summary>
+        /// Opens the address that the browser plug-in sends to.
+        /// </summary>
+        public static ServiceHost Host()
+        {
+            var host = new ServiceHost(typeof(UrlSender));
+            host.AddServiceEndpoint(typeof(IUrlSender), UrlSenderEndpoint.Binding, UrlSenderEndpoint.Address);
+            host.Open();
+            return host;
+        }
 
         public void Send(UrlInfo info)
         {

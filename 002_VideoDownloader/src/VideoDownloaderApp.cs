@@ -21,7 +21,6 @@ using Common.Mediator;
 using Common.Models;
 using Common.Models.Packs;
 using Common.Services;
-using Common.Services.UserId;
 using Common.Statistics;
 using Common.Tools;
 using Common.Tools.AutonomousRemoteSettings;
@@ -30,7 +29,6 @@ using Common.Tools.License;
 using ILicenseChecker = Common.Tools.License.ILicenseChecker;
 using Common.Tools.LicenseValidation;
 using Common.Tools.LicenseValidation.LocalBannedKeyStorage;
-using Common.Tools.Monetization;
 using Common.Tools.SplashScreen;
 using Common.Tools.Web;
 using DownloaderCommon;
@@ -44,7 +42,6 @@ using GAnalytics.GAnalytics;
 using GAnalytics.Parameters;
 using Monetization.Model;
 using Monetization.Packs;
-using Monetization.Packs.Downloader;
 using Monetization.Payments;
 using Monetization.Payments.DefaultPaymentUriProviders;
 using Monetization.Payments.PriceProvidersInterfaces;
@@ -81,6 +78,7 @@ using VideoDownloader.TaskManagers;
 using VideoDownloader.Tools;
 using VideoDownloader.ViewModels;
 using VideoDownloader.Views;
+using Options = RalsaBex.Models.Options;
 using VideoDownloader.Views.Gift;
 using VideoDownloader.Views.Packs;
 
@@ -91,6 +89,7 @@ namespace VideoDownloader
     {
         private static readonly NLog.Logger Logger = LogManager.GetCurrentClassLogger();
         private static ServiceHost _serviceHost;
+        private static Mutex _workingMutex;
 
         private static CultureInfo _culture;
         private DateTime _installationDate;
@@ -544,7 +543,7 @@ namespace VideoDownloader
             HtmlParserHelper.OnYoutubeParsingSucceeded = () => { _analytics.HandleEvent(new YoutubeParsingSucceedEvent()); };
 
             HtmlParserHelper.OnYoutubeFailed = (errorUrl, errorMessage) =>
-                _analytics.HandleEvent(new YoutubeParsingFailedEvent(errorUrl, errorMessage));
+                _analytics.HandleEvent(new Analytics.Events.FVC.YoutubeParsingFailedEvent(errorUrl, errorMessage));
 
             // The group is read once here; the handlers below report this same group for every
             // parser event in the session.
@@ -607,9 +606,13 @@ namespace VideoDownloader
             // Tasks load only after the view model is registered with its view on a normal launch.
             MainViewModel.LoadPersistentTasks();
 
-            // A mutex that already exists is only logged; startup goes on either way. The local m
-            // is not kept after this method returns.
-            Mutex m = new Mutex(true, @"Global\DownloaderWorkingMutex", out var createdNew);
+            // The browser plug-in's addresses come through UrlSender until the program closes.
+            _serviceHost = UrlSender.Host();
+            Mediator<ViewModelMessage>.Instance.Register(CloseHostConnection, ViewModelMessage.ApplicationClosing);
+
+            // A mutex that already exists is only logged; startup goes on either way. The mutex is
+            // kept for the program's life.
+            _workingMutex = new Mutex(true, @"Global\DownloaderWorkingMutex", out var createdNew);
             if (!createdNew)
             {
                 Logger.Warn("Couldn't create mutex.");

@@ -23,5 +23,8 @@ namespace Common
         public static string MsgTextOpeningError => "The file could not be opened.";
         public static string MsgTitleNoFile => "No file";
         public static string MsgTextNoFile => "The file is not there any more.";
+        public static string MsgTitleNoFreeSpace => "Not enough free space";
+        public static string MsgTextNoFreeSpaceOnOutputPath => "There is not enough free space on the disk of the output folder.";
+        public static string MsgTextNoFreeSpaceOnTempPath => "There is not enough free space on the disk of the temporary folder.";
     }
 }

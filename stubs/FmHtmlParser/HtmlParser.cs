@@ -2,7 +2,8 @@
 // replacement with no rules for any one site. It reads what a page itself shows: its title,
 // thumbnail, duration and description from the page's meta data, each media link (<video>,
 // <source>, <audio>, og:video, links to media files) as a quality, and a page with no media of its
-// own that links to video pages of its site as the list of them.
+// own that links to video pages of its site as the list of them. It has no site logins: each login
+// ends as if the site's login server were not found.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,6 +14,8 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using FMDownloaderSDK;
 using VideoDownloader.Model;
+using VideoDownloader.Model.Enums;
+using VideoDownloader.Model.Parsing;
 
 namespace FmHtmlParser
 {
@@ -25,6 +28,8 @@ namespace FmHtmlParser
         private static readonly Regex AttributePattern = new Regex(@"([\w:-]+)\s*=\s*(?:""([^""]*)""|'([^']*)'|([^\s>]+))", RegexOptions.Compiled);
         private static readonly Regex TitleTag = new Regex(@"<title[^>]*>(.*?)</title>", RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.IgnoreCase);
         private static readonly Regex Height = new Regex(@"(\d{3,4})p\b", RegexOptions.Compiled);
+
+        public LoginResult LogIn(Account account) => LoginResult.ServerNotFoundError;
 
         /// <summary>
         /// A page with media of its own is a SingleVideoInfo; one without that links to pages with

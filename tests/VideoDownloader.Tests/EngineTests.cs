@@ -52,6 +52,19 @@ namespace VideoDownloader.Tests
             public DateTime GetCreationTime(string path) => DateTime.Now;
         }
 
+        protected class Licence : Common.Tools.License.ILicenseManager
+        {
+            public string Key => null;
+            public void UpdateLicense() { }
+            public bool EnsureLicenseIsValid() => false;
+        }
+
+        protected class NoUpdate : VideoDownloader.Services.UpdateWindow.IUpdateWindowRoutine
+        {
+            public bool IsUpdateButtonClicked => false;
+            public void ShowIfNeededAsync() { }
+        }
+
         protected readonly MediaServer _server = new MediaServer();
         protected readonly string _folder = Path.Combine(Path.GetTempPath(), "vd-tests-" + Guid.NewGuid().ToString("N"));
         protected readonly IUserSettings _settings = UserSettings.Instance;
@@ -97,6 +110,16 @@ namespace VideoDownloader.Tests
             var bytes = new byte[count];
             new Random(count).NextBytes(bytes);
             return bytes;
+        }
+
+        /// <summary>
+        /// The main view model as Compose makes it, on the UI thread, without the offers.
+        /// </summary>
+        protected MainViewModel Main(DownloadManager manager, IBusinessFeature popOnExitFeature = null, VideoDownloader.Models.IMainModel mainModel = null)
+        {
+            return OnUi(() => new MainViewModel(mainModel, null, null, null, _analytics, null, null, null, new Feature(), popOnExitFeature ?? new Feature(),
+                new Feature(), null, _settings, _options, manager, null, new Licence(), new Licence(), _options, null, null, null,
+                new NewUserChecker(_applicationSettings.RegistryPath), null, null, new NoUpdate(), WatermarkService.Disabled, _applicationSettings, null, null, null));
         }
 
         protected ParsingViewModel Parsing(string url)

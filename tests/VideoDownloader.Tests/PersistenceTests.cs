@@ -15,19 +15,15 @@ namespace VideoDownloader.Tests
     /// </summary>
     public class PersistenceTests : EngineTests
     {
-        private MainViewModel Main(DownloadManager manager)
-        {
-            return new MainViewModel(new Feature(), _settings, _options, manager, WatermarkService.Disabled, _applicationSettings, _analytics);
-        }
-
         /// <summary>
         /// The program closing: the unfinished downloads are saved, then stopped.
         /// </summary>
         private void Close()
         {
+            var main = Main(_manager);
             OnUi(() =>
             {
-                Main(_manager).SavePersistentTasks();
+                main.Close(() => { });
                 _manager.RemoveActiveTasksAndFiles();
             });
         }
@@ -36,7 +32,8 @@ namespace VideoDownloader.Tests
         {
             var manager = OnUi(() => new DownloadManager(_settings, _options) { MaxSpeed = 0 });
             manager.InitializeDispatcher(UiThread.Dispatcher);
-            OnUi(() => Main(manager).LoadPersistentTasks());
+            var main = Main(manager);
+            OnUi(() => main.LoadPersistentTasks());
             return manager;
         }
 

@@ -1,7 +1,6 @@
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using VideoDownloader.ResourceManagement;
 using VideoDownloader.ViewModels;
 
 namespace VideoDownloader.CustomControls

@@ -1,25 +1,101 @@
+using System;
+using System.Collections.Specialized;
+using System.Diagnostics;
 using System.Linq;
+using System.Windows.Input;
+using System.Windows.Threading;
 using Analytics;
 using Common;
+using Common.Commands;
 using Common.Features;
+using Common.Mediator;
+using Common.Models.Packs;
+using Common.Services;
+using Common.Tools;
+using Common.Tools.License;
 using Common.ViewModels;
+using FmHtmlParser;
+using GAnalytics;
+using GAnalytics.GAnalytics;
+using Monetization.Payments;
+using Monetization.Wizards;
+using Monetization.Wizards.Downloader;
+using NLog;
 using RalsaBex;
+using VideoDownloader.CustomControls;
+using VideoDownloader.Enums;
+using ViewModelMessage = RalsaBex.ViewModelMessage;
+using VideoDownloader.Features;
+using VideoDownloader.Model.Enums;
+using VideoDownloader.Model.History;
+using VideoDownloader.Model.Parsing;
 using VideoDownloader.Model.Services;
+using VideoDownloader.Models;
+using VideoDownloader.Monetization;
+using VideoDownloader.Monetization.Packs;
 using VideoDownloader.Persistent;
+using VideoDownloader.Services;
+using VideoDownloader.Services.UpdateWindow;
 using VideoDownloader.Settings;
 using VideoDownloader.TaskManagers;
+using VideoDownloader.ViewModels.CustomControls;
+using Common.Advertising.Pages.ViewModel;
 
 namespace VideoDownloader.ViewModels
 {
     /// <summary>
-    /// The main window's view model: the download list and what keeps it across a restart.
+    /// The main window's view model: an address (typed, copied or sent by the browser plug-in)
+    /// becomes a row that reads the page, the quality chosen in it a download in the queue; the
+    /// windows and offers open from here, and closing keeps the unfinished downloads.
     /// </summary>
-    public class MainViewModel : ViewModelBase
+    public class MainViewModel : ViewModelBase, ISubscriber
     {
-        public MainViewModel(IBusinessFeature brandingFeature, IUserSettings userSettings, IOptions options,
-            DownloadManager downloadManager, WatermarkService watermarkService, ApplicationSettings applicationSettings,
-            IAnalytics analytics)
+        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+        private readonly IMainModel _mainModel;
+        private readonly AnalyticsCollectorBase _removeBrandingAnalyticsCollector;
+        private readonly UsageStatisticsSitesSender _usageStatisticsSitesSender;
+        private readonly IGAnalyticsCategorizedCollector _speedOptionsCollector;
+        private readonly IBusinessFeature _popOnExitInFvdFeature;
+        private readonly IBusinessFeature _premiumConversionFeature;
+        private readonly IWebPayment _donationPayment;
+        private readonly IPack _superSalePack;
+        private readonly ILicenseManager _premiumPackLicenseManager;
+        private readonly IUrlOpener _urlOpener;
+        private readonly INewUserChecker _newUserChecker;
+        private readonly IUpdateWindowRoutine _updateWindowRoutine;
+        private readonly IPremiumPackSellingWizardFactory _premiumPackSellingWizardFactory;
+        private readonly IVideoDurationConstraint _videoDurationConstraint;
+        private readonly Dispatcher _dispatcher;
+        private string _url;
+        private string _lastClipboardText;
+        private bool _isPremiumPackActivated;
+
+        public MainViewModel(IMainModel mainModel, INavigator navigator, AnalyticsCollectorBase removeBrandingAnalyticsCollector,
+            UsageStatisticsSitesSender usageStatisticsSitesSender, IAnalytics analytics, IGAnalyticsCategorizedCollector useStatisticsCollector,
+            IGAnalyticsCategorizedCollector premiumPackCollector, IGAnalyticsCategorizedCollector speedOptionsCollector,
+            IBusinessFeature brandingFeature, IBusinessFeature popOnExitInFvdFeature, IBusinessFeature premiumConversionFeature,
+            IWebPayment donationPayment, IUserSettings userSettings, IOptions options, DownloadManager downloadManager, IPack superSalePack,
+            ILicenseManager premiumPackLicenseManager, ILicenseManager superSalePackLicenseManager, IOptions optionsInstance,
+            IFvdSuperSalePackStateMachine superSalePackStateMachine, IRemoveBrandingEmergenceDeterminator removeBrandingEmergenceDeterminator,
+            IUrlOpener urlOpener, INewUserChecker newUserChecker, IWebPaymentAnalyticsSender webPaymentAnalyticsSender,
+            IEnvironmentProvider environmentProvider, IUpdateWindowRoutine updateWindowRoutine, WatermarkService watermarkService,
+            ApplicationSettings applicationSettings, IPremiumPackSellingWizardFactory premiumPackSellingWizardFactory,
+            IPremiumPackSellingWizardFactory removeBrandingPackSellingWizardFactory, IVideoDurationConstraint videoDurationConstraint)
         {
+            _mainModel = mainModel;
+            _removeBrandingAnalyticsCollector = removeBrandingAnalyticsCollector;
+            _usageStatisticsSitesSender = usageStatisticsSitesSender;
+            _speedOptionsCollector = speedOptionsCollector;
+            _popOnExitInFvdFeature = popOnExitInFvdFeature;
+            _premiumConversionFeature = premiumConversionFeature;
+            _donationPayment = donationPayment;
+            _superSalePack = superSalePack;
+            _premiumPackLicenseManager = premiumPackLicenseManager;
+            _urlOpener = urlOpener;
+            _newUserChecker = newUserChecker;
+            _updateWindowRoutine = updateWindowRoutine;
+            _premiumPackSellingWizardFactory = premiumPackSellingWizardFactory;
+            _videoDurationConstraint = videoDurationConstraint;
             BrandingFeature = brandingFeature;
             UserSettings = userSettings;
             Options = options;
@@ -28,6 +104,26 @@ namespace VideoDownloader.ViewModels
             ApplicationSettings = applicationSettings;
             Analytics = analytics;
             AutomationViewModel = new AutomationViewModel(userSettings);
+
+            // The queue runs its changes on the thread the main view model is made on, the UI thread.
+            _dispatcher = Dispatcher.CurrentDispatcher;
+            downloadManager.InitializeDispatcher(_dispatcher);
+            downloadManager.Tasks.CollectionChanged += OnTasksChanged;
+
+            SpeedLimitPresenter = new SpeedLimitPremiumPackPresenter(premiumPackSellingWizardFactory, options);
+            SpeedLimitViewModel = new SpeedLimitViewModel(downloadManager, options, SpeedLimitPresenter, speedOptionsCollector, newUserChecker.IsNewUser());
+            PremiumPackBannerViewModel = new PremiumPackBannerViewModel(new PremiumPackPageViewModel(), new CrossAdvertisingPageViewModel(),
+                applicationSettings.Culture, premiumPackSellingWizardFactory);
+            RefreshPremiumPackLicence(null);
+
+            Mediator<ViewModelMessage>.Instance.Register(info => RunOnUi(() => AddUrl(((UrlInfo)info).url)), ViewModelMessage.DownloadUrl);
+            Mediator<ViewModelMessage>.Instance.Register(LogIn, ViewModelMessage.LoginIntoAccountOnLogin);
+            Mediator<ViewModelMessage>.Instance.Register(args => OpenTargetFolder(), ViewModelMessage.OpenTargetFolder);
+            Mediator<ViewModelMessage>.Instance.Register(RefreshPremiumPackLicence, ViewModelMessage.RefreshPremiumPackLicence);
+            Mediator<ViewModelMessage>.Instance.Register(child => SelectedChild = child, ViewModelMessage.SelectedChildChanged);
+
+            // Waits until the main window is up and the UI thread idle.
+            updateWindowRoutine.ShowIfNeededAsync();
         }
 
         public AutomationViewModel AutomationViewModel { get; }
@@ -38,6 +134,177 @@ namespace VideoDownloader.ViewModels
         public WatermarkService WatermarkService { get; }
         public ApplicationSettings ApplicationSettings { get; }
         public IAnalytics Analytics { get; }
+        public SpeedLimitPremiumPackPresenter SpeedLimitPresenter { get; }
+        public SpeedLimitViewModel SpeedLimitViewModel { get; }
+        public PremiumPackBannerViewModel PremiumPackBannerViewModel { get; }
+
+        /// <summary>
+        /// The item of a playlist row selected last.
+        /// </summary>
+        public object SelectedChild { get; private set; }
+
+        /// <summary>
+        /// A finished or failed download, for its toast: its title, the toast's kind, its file and
+        /// whether it was the last of the queue. The main window shows it where toasts are wanted.
+        /// </summary>
+        public event Action<string, PopupMessageType, string, bool> DownloadEnded;
+
+        public bool IsPremiumPackActivated
+        {
+            get { return _isPremiumPackActivated; }
+            private set
+            {
+                _isPremiumPackActivated = value;
+                OnPropertyChanged("IsPremiumPackActivated");
+            }
+        }
+
+        public string Url
+        {
+            get { return _url; }
+            set
+            {
+                _url = value;
+                OnPropertyChanged("Url");
+            }
+        }
+
+        public ICommand AddUrlCommand => new DelegateCommand(() =>
+        {
+            AddUrl(Url);
+            Url = string.Empty;
+        }, () => !string.IsNullOrWhiteSpace(Url));
+
+        public ICommand PremiumOfferCommand => new DelegateCommand(_mainModel.ShowPremiumOffer);
+        public ICommand RemoveBrandingOfferCommand => new DelegateCommand(_mainModel.ShowRemoveBrandingOffer);
+        public ICommand AlreadyHaveKeyCommand => new DelegateCommand(_mainModel.ShowAlreadyHaveKeyView);
+        public ICommand SuperSaleCommand => new DelegateCommand(() => _superSalePack.Install("main_window"));
+        public ICommand DonateCommand => new DelegateCommand(() => _urlOpener.Open(new Uri(_donationPayment.GenerateLink())));
+        public ICommand OpenTargetFolderCommand => new DelegateCommand(OpenTargetFolder);
+
+        /// <summary>
+        /// The options' view model; closeOptions closes its window.
+        /// </summary>
+        public OptionsViewModel CreateOptionsViewModel(Action closeOptions)
+        {
+            return new OptionsViewModel(UserSettings, Options, DownloadManager, SpeedLimitPresenter, _speedOptionsCollector, closeOptions,
+                ApplicationSettings, _newUserChecker.IsNewUser());
+        }
+
+        internal HistoryViewModel CreateHistoryViewModel()
+        {
+            return new HistoryViewModel(History.Instance, UserSettings);
+        }
+
+        /// <summary>
+        /// An address becomes a row of the list that reads its page.
+        /// </summary>
+        public void AddUrl(string url)
+        {
+            if (string.IsNullOrWhiteSpace(url)) return;
+            Logger.Info("Address added: " + url);
+            _usageStatisticsSitesSender?.Send(url);
+            DownloadManager.Add(new ParsingViewModel(url.Trim(), DownloadManager, _mainModel, UserSettings, Options, BrandingFeature,
+                _premiumConversionFeature, _removeBrandingAnalyticsCollector, _videoDurationConstraint, _premiumPackSellingWizardFactory,
+                new PlaylistXmlReader(), WatermarkService, ApplicationSettings, Analytics));
+        }
+
+        /// <summary>
+        /// While the options allow it, an address copied to the clipboard is added as if typed.
+        /// </summary>
+        public void InitClipboardMonitor()
+        {
+            var timer = new DispatcherTimer(DispatcherPriority.Background, _dispatcher) { Interval = TimeSpan.FromSeconds(1) };
+            timer.Tick += (sender, args) => OnClipboardText(System.Windows.Clipboard.ContainsText() ? System.Windows.Clipboard.GetText() : null);
+            _lastClipboardText = System.Windows.Clipboard.ContainsText() ? System.Windows.Clipboard.GetText() : null;
+            timer.Start();
+        }
+
+        private void OnClipboardText(string text)
+        {
+            if (text == _lastClipboardText) return;
+            _lastClipboardText = text;
+            Uri uri;
+            if (UserSettings.IsSnifferEnabled && Uri.TryCreate(text?.Trim(), UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
+            {
+                AddUrl(text);
+            }
+        }
+
+        /// <summary>
+        /// Keeps the unfinished downloads for the next start; where the exit offer applies it is
+        /// made first (not when an update was asked for), and the program ends when it is over.
+        /// </summary>
+        public void Close(Action exit)
+        {
+            SavePersistentTasks();
+            Action end = () =>
+            {
+                Mediator<ViewModelMessage>.Instance.NotifyColleagues(ViewModelMessage.ApplicationClosing);
+                exit();
+            };
+            if (!_updateWindowRoutine.IsUpdateButtonClicked && !IsPremiumPackActivated && _popOnExitInFvdFeature.IsApplicable())
+            {
+                _mainModel.ShowKingLevelOffer(end);
+            }
+            else
+            {
+                end();
+            }
+        }
+
+        public void SubscribeToParsingViewModel(ParsingViewModel parsingViewModel)
+        {
+            // A page read from the browser or the clipboard brings the window forward for its choice.
+            parsingViewModel.QualitySelectionRequested += (sender, args) =>
+                Mediator<ViewModelMessage>.Instance.NotifyColleagues(ViewModelMessage.MainWindowActivateRequested);
+        }
+
+        public void SubscribeToTaskViewModels(ITaskViewModel viewModel)
+        {
+            viewModel.QueueItemCompleted += (sender, args) =>
+            {
+                var type = viewModel.IsFailed ? PopupMessageType.DownloadError : PopupMessageType.TaskCompleted;
+                var isLast = DownloadManager.GetActiveTasks().All(task => task == viewModel);
+                if (UserSettings.ShowPopups) DownloadEnded?.Invoke(viewModel.Title, type, viewModel.Task.Info?.OutputName, isLast);
+            };
+        }
+
+        private void OnTasksChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            foreach (var task in e.NewItems?.OfType<ITaskViewModel>() ?? Enumerable.Empty<ITaskViewModel>())
+            {
+                task.Subscribe(this);
+            }
+        }
+
+        private void RunOnUi(Action action)
+        {
+            if (_dispatcher.CheckAccess()) action();
+            else _dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
+        }
+
+        /// <summary>
+        /// Logging in to a site is the page parser's; its replacement says how it ended.
+        /// </summary>
+        private void LogIn(object account)
+        {
+            var result = new HtmlParser().LogIn((Account)account);
+            Mediator<ViewModelMessage>.Instance.NotifyColleagues(ViewModelMessage.KeyboardLoginResult, result);
+        }
+
+        private void OpenTargetFolder()
+        {
+            var folder = UserSettings.LastSelectedVideoFolders.FirstOrDefault();
+            if (string.IsNullOrEmpty(folder)) return;
+            Process.Start("explorer.exe", "\"" + folder + "\"");
+        }
+
+        private void RefreshPremiumPackLicence(object args)
+        {
+            IsPremiumPackActivated = _premiumPackLicenseManager.EnsureLicenseIsValid();
+            PremiumPackBannerViewModel.IsVisible = !IsPremiumPackActivated;
+        }
 
         /// <summary>
         /// Puts the downloads saved unfinished back into the queue, in their order, each at the
@@ -51,10 +318,13 @@ namespace VideoDownloader.ViewModels
                 .Where(info => info != null)
                 .OrderBy(info => info.QueuePosition)
                 .ToList();
-            foreach (var info in restored)
+            RunOnUi(() =>
             {
-                DownloadManager.Add(info.CreateTaskViewModel(), info.QueuePosition);
-            }
+                foreach (var info in restored)
+                {
+                    DownloadManager.Add(info.CreateTaskViewModel(), info.QueuePosition);
+                }
+            });
         }
 
         /// <summary>

@@ -1,5 +1,11 @@
+using System;
+using System.ComponentModel;
 using System.Windows;
 using Common;
+using Common.Mediator;
+using VideoDownloader.Services;
+using VideoDownloader.ViewModels;
+using ViewModelMessage = RalsaBex.ViewModelMessage;
 
 namespace VideoDownloader.Views
 {
@@ -9,11 +15,46 @@ namespace VideoDownloader.Views
     public partial class MainView : Window
     {
         public static MainView _MainView;
+        private HistoryView _history;
+        private bool _isClosing;
 
         public MainView(ApplicationSettings applicationSettings)
         {
             InitializeComponent();
             _MainView = this;
+            DataContextChanged += (sender, args) =>
+                Main.DownloadEnded += (title, type, file, isLast) => Dispatcher.BeginInvoke(new Action(() => PopupMessageQueueService.AddMessage(title, type, file, isLast)));
+            Mediator<ViewModelMessage>.Instance.Register(args => Dispatcher.BeginInvoke(new Action(() => Activate())), ViewModelMessage.MainWindowActivateRequested);
+        }
+
+        private MainViewModel Main => (MainViewModel)DataContext;
+
+        private void Options_Click(object sender, RoutedEventArgs e)
+        {
+            var options = new Options { Owner = this };
+            options.DataContext = Main.CreateOptionsViewModel(options.Close);
+            options.ShowDialog();
+        }
+
+        private void History_Click(object sender, RoutedEventArgs e)
+        {
+            if (_history == null)
+            {
+                _history = new HistoryView { Owner = this, DataContext = Main.CreateHistoryViewModel() };
+            }
+            _history.Show();
+        }
+
+        /// <summary>
+        /// The program ends once the main view model has kept the downloads and made its exit offer.
+        /// </summary>
+        private void MainView_Closing(object sender, CancelEventArgs e)
+        {
+            if (_isClosing) return;
+            _isClosing = true;
+            e.Cancel = true;
+            PopupMessageQueueService.QuickCloseAll();
+            Main.Close(() => Application.Current.Shutdown());
         }
     }
 }

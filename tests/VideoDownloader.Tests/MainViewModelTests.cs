@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using System.Threading;
+using MiddleChain;
+using Monetization.Wizards;
+using Monetization.Wizards.Downloader;
+using Monetization.Wizards.ExitOffer;
+using VideoDownloader.Models;
+using VideoDownloader.ViewModels;
+using Xunit;
+
+namespace VideoDownloader.Tests
+{
+    /// <summary>
+    /// The main view model: addresses from the browser plug-in, and closing.
+    /// </summary>
+    public class MainViewModelTests : EngineTests
+    {
+        private class Offers : IMainModel
+        {
+            public int ExitOffers;
+            public IPremiumPackSellingWizard PremiumPackSellingWizard => null;
+            public IPremiumPackSellingWizard RemoveBrandingPackSellingWizard => null;
+            public IPremiumPackSellingWizard PremiumConversionPackSellingWizard => null;
+            public IPackThroughExitOfferSellingWizard PremiumPackThroughKingLevelSellingWizard => null;
+            public IAlreadyHaveKeyWizard AlreadyHaveKeyWizard => null;
+            public void ShowPremiumOffer() { }
+            public void ShowRemoveBrandingOffer() { }
+            public void ShowPremiumConversionOffer(string premiumFormat, Action restoreUnpremiumValue) { }
+            public void ShowKingLevelOffer(Action completed)
+            {
+                ExitOffers++;
+                completed();
+            }
+            public void ShowAlreadyHaveKeyView() { }
+        }
+
+        [Fact]
+        public void AnAddressSentByTheBrowserPlugIn_IsParsed_AndTheChosenQualityDownloaded()
+        {
+            var body = Bytes(64 * 1024);
+            _server.Page("sent.html", "<html><head><title>Sent</title></head><body><video src=\"sent_360p.mp4\"></video></body></html>");
+            _server.Add("sent_360p.mp4", "video/mp4", body);
+            Main(_manager);
+
+            using (var host = UrlSender.Host())
+            {
+                var factory = new ChannelFactory<IUrlSender>(UrlSenderEndpoint.Binding, new EndpointAddress(UrlSenderEndpoint.Address));
+                factory.CreateChannel().Send(new MiddleChain.UrlInfo { url = _server.Url("sent.html") });
+                factory.Close();
+            }
+
+            WaitFor(() => OnUi(() => _manager.Tasks.OfType<ParsingViewModel>().FirstOrDefault()?.SelectViewModel) != null);
+            var picker = Assert.IsType<QualitySelectViewModel>(_manager.Tasks.OfType<ParsingViewModel>().Single().SelectViewModel);
+            picker.OnlyDownloadOption = true;
+            picker.OutputFile.Directory = _folder;
+            OnUi(() => picker.DownloadCommand.Execute(null));
+            var row = Assert.IsType<TaskViewModel>(Assert.Single(_manager.Tasks));
+            WaitFor(() => row.IsFinished);
+            Assert.Equal(body, File.ReadAllBytes(Path.Combine(_folder, "Sent.mp4")));
+        }
+
+        [Fact]
+        public void Closing_TheExitOfferIsMadeWhereItApplies_ThenTheProgramEnds()
+        {
+            var offers = new Offers();
+            var exits = 0;
+
+            Main(_manager, mainModel: offers).Close(() => exits++);
+            Assert.Equal((0, 1), (offers.ExitOffers, exits));
+
+            Main(_manager, new Feature(true), offers).Close(() => exits++);
+            Assert.Equal((1, 2), (offers.ExitOffers, exits));
+        }
+    }
+}
