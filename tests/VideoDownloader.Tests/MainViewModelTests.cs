@@ -74,5 +74,24 @@ namespace VideoDownloader.Tests
             Main(_manager, new Feature(true), offers).Close(() => exits++);
             Assert.Equal((1, 2), (offers.ExitOffers, exits));
         }
+
+        [Fact]
+        public void AFinishedAndAFailedDownload_EachAskForTheirToast()
+        {
+            _settings.ShowPopups = true;
+            var main = Main(_manager);
+            var toasts = new System.Collections.Concurrent.ConcurrentQueue<(string, Enums.PopupMessageType)>();
+            main.DownloadEnded += (title, type, file, isLast) => toasts.Enqueue((title, type));
+
+            OnUi(() =>
+            {
+                _manager.Add(Video("done.mp4", Bytes(1024)));
+                _manager.Add(Video("gone.mp4", null));
+            });
+
+            WaitFor(() => toasts.Count == 2);
+            Assert.Equal(new[] { ("done.mp4", Enums.PopupMessageType.TaskCompleted), ("gone.mp4", Enums.PopupMessageType.DownloadError) },
+                toasts.OrderBy(toast => toast.Item1));
+        }
     }
 }

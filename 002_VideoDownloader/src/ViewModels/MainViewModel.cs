@@ -264,6 +264,8 @@ namespace VideoDownloader.ViewModels
         {
             viewModel.QueueItemCompleted += (sender, args) =>
             {
+                // The row gives its place back after each step too; only its end has a toast.
+                if (!viewModel.IsFinished && !viewModel.IsFailed) return;
                 var type = viewModel.IsFailed ? PopupMessageType.DownloadError : PopupMessageType.TaskCompleted;
                 var isLast = DownloadManager.GetActiveTasks().All(task => task == viewModel);
                 if (UserSettings.ShowPopups) DownloadEnded?.Invoke(viewModel.Title, type, viewModel.Task.Info?.OutputName, isLast);
@@ -272,6 +274,8 @@ namespace VideoDownloader.ViewModels
 
         private void OnTasksChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            // A row moved in the queue is already subscribed.
+            if (e.Action == NotifyCollectionChangedAction.Move) return;
             foreach (var task in e.NewItems?.OfType<ITaskViewModel>() ?? Enumerable.Empty<ITaskViewModel>())
             {
                 task.Subscribe(this);
