@@ -14,6 +14,7 @@ namespace Common
         private const string ActivatedValue = "StatisticsServiceActivated";
         private static readonly Logger Logger = LogManager.GetLogger("Statistics");
         private static readonly Regedit Regedit = new Regedit(Hive.CurrentUser, ConstantPaths.WorkDownloaderRegistryKey);
+        private static readonly Dictionary<Guid, (string Name, DateTime Start)> Tasks = new Dictionary<Guid, (string, DateTime)>();
         private static bool? _isActivated;
 
         private static bool IsActivated
@@ -33,7 +34,6 @@ namespace Common
             using (var session = Regedit.OpenSession()) session.SetValue(ActivatedValue, true);
             _isActivated = true;
         }
-        private static readonly Dictionary<Guid, (string Name, DateTime Start)> Tasks = new Dictionary<Guid, (string, DateTime)>();
 
         public static Guid LogTaskStart(string name)
         {

@@ -1,4 +1,5 @@
 using Common.ViewModels;
+using Monetization.Wizards.Downloader;
 using RalsaBex;
 using VideoDownloader.Models.PremiumSpeed;
 
@@ -45,10 +46,10 @@ namespace VideoDownloader.CustomControls
     /// </summary>
     public class SpeedLimitPremiumPackPresenter
     {
-        private readonly global::Monetization.Wizards.Downloader.IPremiumPackSellingWizardFactory _premiumPackSellingWizardFactory;
+        private readonly IPremiumPackSellingWizardFactory _premiumPackSellingWizardFactory;
         private readonly IOptions _options;
 
-        public SpeedLimitPremiumPackPresenter(global::Monetization.Wizards.Downloader.IPremiumPackSellingWizardFactory premiumPackSellingWizardFactory, IOptions options)
+        public SpeedLimitPremiumPackPresenter(IPremiumPackSellingWizardFactory premiumPackSellingWizardFactory, IOptions options)
         {
             _premiumPackSellingWizardFactory = premiumPackSellingWizardFactory;
             _options = options;
@@ -58,7 +59,7 @@ namespace VideoDownloader.CustomControls
         {
             if (_options.PremiumPackActivated || !new PremiumSpeedChecker().IsPremiumSpeed(speed.Name)) return;
 
-            var wizard = _premiumPackSellingWizardFactory.CreateInstance(global::Monetization.Wizards.Downloader.FvdPremiumPackPurchaseFormSource.Popup);
+            var wizard = _premiumPackSellingWizardFactory.CreateInstance(FvdPremiumPackPurchaseFormSource.Popup);
             wizard.Completed += () =>
             {
                 if (!_options.PremiumPackActivated) restoreFreeSpeed();
