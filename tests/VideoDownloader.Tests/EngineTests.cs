@@ -122,11 +122,14 @@ namespace VideoDownloader.Tests
                 new NewUserChecker(_applicationSettings.RegistryPath), null, null, new NoUpdate(), WatermarkService.Disabled, _applicationSettings, null, null, null));
         }
 
+        /// <summary>
+        /// The row of an address, made on the UI thread as the main view model makes it.
+        /// </summary>
         protected ParsingViewModel Parsing(string url)
         {
             var feature = new Feature();
-            return new ParsingViewModel(url, _manager, null, _settings, _options, feature, feature, null, null, null, null,
-                WatermarkService.Disabled, _applicationSettings, _analytics);
+            return OnUi(() => new ParsingViewModel(url, _manager, null, _settings, _options, feature, feature, null, null, null, null,
+                WatermarkService.Disabled, _applicationSettings, _analytics));
         }
 
         /// <summary>

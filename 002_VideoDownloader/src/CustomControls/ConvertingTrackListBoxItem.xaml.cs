@@ -31,12 +31,12 @@ namespace VideoDownloader.CustomControls
             if (this.PlayButton.Visibility == System.Windows.Visibility.Visible)
             {
                 // Assumes the visible button has a Command bound; a null Command would throw here.
-                this.PlayButton.Command?.Execute(null);
+                this.PlayButton.Command.Execute(null);
             }
             else
                 if (this.PauseButton.Visibility == System.Windows.Visibility.Visible)
                 {
-                    this.PauseButton.Command?.Execute(null);
+                    this.PauseButton.Command.Execute(null);
                 }
         }
     }

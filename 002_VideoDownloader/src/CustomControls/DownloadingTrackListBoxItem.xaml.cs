@@ -30,11 +30,11 @@ namespace VideoDownloader.CustomControls
         {
             if (PlayButton.Visibility == Visibility.Visible)
             {
-                PlayButton.Command?.Execute(null);
+                PlayButton.Command.Execute(null);
             }
             else if (PauseButton.Visibility == Visibility.Visible)
             {
-                PauseButton.Command?.Execute(null);
+                PauseButton.Command.Execute(null);
             }
         }
     }

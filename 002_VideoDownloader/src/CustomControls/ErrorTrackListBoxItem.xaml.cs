@@ -14,7 +14,7 @@ namespace VideoDownloader.CustomControls
         {
             // Only a left-button double-click retries, by running the retry button's command.
             if (e.ChangedButton != MouseButton.Left) return;
-            RetryBtn.Command?.Execute(null);
+            RetryBtn.Command.Execute(null);
         }
     }
 }

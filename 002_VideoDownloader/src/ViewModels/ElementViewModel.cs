@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Windows.Input;
+using Common.Commands;
 using Common.ViewModels;
 using DownloaderCommon;
 using FMDownloaderSDK;
@@ -54,6 +55,7 @@ namespace VideoDownloader.ViewModels
         public ICommand RemoveCommand { get; set; }
         public ICommand RemoveSelectedCommand { get; set; }
         public ICommand RemoveAllCommand { get; set; }
+        public ICommand StopCommand => new DelegateCommand(Stop);
 
         public bool IsSiteIconShowed
         {

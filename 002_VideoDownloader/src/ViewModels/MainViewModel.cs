@@ -66,6 +66,7 @@ namespace VideoDownloader.ViewModels
         private readonly IPremiumPackSellingWizardFactory _premiumPackSellingWizardFactory;
         private readonly IVideoDurationConstraint _videoDurationConstraint;
         private readonly Dispatcher _dispatcher;
+        private readonly ICommand _removeTaskCommand;
         private string _url;
         private string _lastClipboardText;
         private bool _isPremiumPackActivated;
@@ -109,6 +110,7 @@ namespace VideoDownloader.ViewModels
             _dispatcher = Dispatcher.CurrentDispatcher;
             downloadManager.InitializeDispatcher(_dispatcher);
             downloadManager.Tasks.CollectionChanged += OnTasksChanged;
+            _removeTaskCommand = new DelegateCommand<ITaskViewModel>(task => DownloadManager.Remove(task));
 
             SpeedLimitPresenter = new SpeedLimitPremiumPackPresenter(premiumPackSellingWizardFactory, options);
             SpeedLimitViewModel = new SpeedLimitViewModel(downloadManager, options, SpeedLimitPresenter, speedOptionsCollector, newUserChecker.IsNewUser());
@@ -274,10 +276,12 @@ namespace VideoDownloader.ViewModels
 
         private void OnTasksChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            // A row moved in the queue is already subscribed.
+            // A row moved in the queue is already subscribed. A new row's close button takes it out of
+            // the queue.
             if (e.Action == NotifyCollectionChangedAction.Move) return;
             foreach (var task in e.NewItems?.OfType<ITaskViewModel>() ?? Enumerable.Empty<ITaskViewModel>())
             {
+                task.RemoveCommand = _removeTaskCommand;
                 task.Subscribe(this);
             }
         }

@@ -660,11 +660,17 @@ namespace VideoDownloader.ViewModels
                     Error = Task.Error;
                 }
 
-                UpdateCommands();
+                // Without a parent there is no view to ask (nor, where WPF doesn't run, its types).
+                if (Parent != null) UpdateCommands();
 
                 // Every flag derived from State is refreshed here, since none of them has its own
                 // setter.
                 OnPropertyChanged("Status");
+                OnPropertyChanged("State");
+                OnPropertyChanged("IsFailed");
+                OnPropertyChanged("IsFinished");
+                OnPropertyChanged("IsWorking");
+                OnPropertyChanged("IsPaused");
                 OnPropertyChanged("IsWaiting");
                 OnPropertyChanged("IsInitialized");
                 OnPropertyChanged("IsDownloading");

@@ -1,8 +1,10 @@
 using System;
 using System.Drawing;
 using System.Threading;
+using System.Windows.Input;
 using Analytics;
 using Common;
+using Common.Commands;
 using Common.Features;
 using DownloaderCommon;
 using DownloaderCommon.CustomEventArgs;
@@ -98,6 +100,10 @@ namespace VideoDownloader.ViewModels
                 _state = value;
                 if (_state == State.Error) Error = _task.Error;
                 OnPropertyChanged("State");
+                OnPropertyChanged("IsFailed");
+                OnPropertyChanged("IsFinished");
+                OnPropertyChanged("IsWorking");
+                OnPropertyChanged("IsPaused");
             }
         }
 
@@ -124,6 +130,12 @@ namespace VideoDownloader.ViewModels
         public override bool IsPaused => State == State.Paused;
         public override bool IsDownloading => CurrentAction == TaskAction.Download;
         public override int WorkingTasksCount => _task.WorkingTasksCount;
+
+        public ICommand PauseCommand => new DelegateCommand(Pause);
+        public ICommand ResumeCommand => new DelegateCommand(Resume);
+        public ICommand RetryCommand => new DelegateCommand(Restart);
+        public ICommand PlayFileCommand => TaskFileCommands.Play(_task);
+        public ICommand OpenFolderCommand => TaskFileCommands.ShowInFolder(_task);
 
         public int Progress
         {

@@ -6,9 +6,6 @@ using System.Windows.Controls.Primitives;
 using Common.Mediator;
 using RalsaBex;
 using VideoDownloader.Model;
-using VideoDownloader.ViewModel;
-using VideoDownloader.ViewModel.MultiTask;
-using VideoDownloader.ViewModel.Task;
 
 namespace VideoDownloader.CustomControls.MultiTaskItemTemplates
 {

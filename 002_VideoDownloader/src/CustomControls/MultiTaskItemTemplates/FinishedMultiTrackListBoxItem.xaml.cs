@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Common.Mediator;
 using RalsaBex;
-using VideoDownloader.ViewModel;
-using VideoDownloader.ViewModel.MultiTask;
 
 namespace VideoDownloader.CustomControls.MultiTaskItemTemplates
 {

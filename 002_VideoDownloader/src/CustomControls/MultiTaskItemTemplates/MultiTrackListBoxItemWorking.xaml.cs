@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Media.Effects;
 using System.Windows.Controls;
 using Common.Mediator;
-using VideoDownloader.ViewModel.MultiTask;
 using RalsaBex;
 
 namespace VideoDownloader.CustomControls.MultiTaskItemTemplates
