@@ -51,6 +51,7 @@ namespace VideoDownloader.Tests
             picker.QualityLinks.SelectedLink = picker.QualityLinks.Links[0];
             picker.OnlyDownloadOption = true;
             picker.OutputFile.Directory = _folder;
+            picker.FolderInfoService = new Disk(1e12);
             var progress = 0;
             OnUi(() =>
             {

@@ -119,14 +119,22 @@ namespace VideoDownloader.Tests
         {
             return OnUi(() => new MainViewModel(mainModel, null, null, null, _analytics, null, null, null, new Feature(), popOnExitFeature ?? new Feature(),
                 new Feature(), null, _settings, _options, manager, null, new Licence(), new Licence(), _options, null, null, null,
-                new NewUserChecker(_applicationSettings.RegistryPath), null, null, new NoUpdate(), WatermarkService.Disabled, _applicationSettings, null, null, null));
+                new NewUserChecker(_applicationSettings.RegistryPath), null, null, new NoUpdate(), WatermarkService.Disabled, _applicationSettings, null, null, DurationConstraint()));
         }
 
-        protected ParsingViewModel Parsing(string url)
+        protected ParsingViewModel Parsing(string url, VideoDownloader.Models.IMainModel mainModel = null, IBusinessFeature premiumConversionFeature = null)
         {
             var feature = new Feature();
-            return new ParsingViewModel(url, _manager, null, _settings, _options, feature, feature, null, null, null, null,
+            return new ParsingViewModel(url, _manager, mainModel, _settings, _options, feature, premiumConversionFeature ?? feature, null, DurationConstraint(), null, null,
                 WatermarkService.Disabled, _applicationSettings, _analytics);
+        }
+
+        /// <summary>
+        /// The video-duration constraint as Compose makes it, the one-click mode off.
+        /// </summary>
+        protected VideoDownloader.Monetization.IVideoDurationConstraint DurationConstraint()
+        {
+            return new VideoDownloader.Monetization.VideoDurationConstraint(_options, new VideoDownloader.Models.UnlimitedDownloadsGift(_options), () => false);
         }
 
         /// <summary>

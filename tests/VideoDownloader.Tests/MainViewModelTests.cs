@@ -18,9 +18,10 @@ namespace VideoDownloader.Tests
     /// </summary>
     public class MainViewModelTests : EngineTests
     {
-        private class Offers : IMainModel
+        internal class Offers : IMainModel
         {
             public int ExitOffers;
+            public int ConversionOffers;
             public IPremiumPackSellingWizard PremiumPackSellingWizard => null;
             public IPremiumPackSellingWizard RemoveBrandingPackSellingWizard => null;
             public IPremiumPackSellingWizard PremiumConversionPackSellingWizard => null;
@@ -28,7 +29,11 @@ namespace VideoDownloader.Tests
             public IAlreadyHaveKeyWizard AlreadyHaveKeyWizard => null;
             public void ShowPremiumOffer() { }
             public void ShowRemoveBrandingOffer() { }
-            public void ShowPremiumConversionOffer(string premiumFormat, Action restoreUnpremiumValue) { }
+            public void ShowPremiumConversionOffer(string premiumFormat, Action restoreUnpremiumValue)
+            {
+                ConversionOffers++;
+                restoreUnpremiumValue();
+            }
             public void ShowKingLevelOffer(Action completed)
             {
                 ExitOffers++;
@@ -56,6 +61,7 @@ namespace VideoDownloader.Tests
             var picker = Assert.IsType<QualitySelectViewModel>(_manager.Tasks.OfType<ParsingViewModel>().Single().SelectViewModel);
             picker.OnlyDownloadOption = true;
             picker.OutputFile.Directory = _folder;
+            picker.FolderInfoService = new Disk(1e12);
             OnUi(() => picker.DownloadCommand.Execute(null));
             var row = Assert.IsType<TaskViewModel>(Assert.Single(_manager.Tasks));
             WaitFor(() => row.IsFinished);

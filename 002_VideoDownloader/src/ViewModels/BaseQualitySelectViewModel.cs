@@ -20,9 +20,21 @@ namespace VideoDownloader.ViewModels
     /// <summary>
     /// Where a download goes: a folder and a name.
     /// </summary>
-    public class OutputFile
+    public class OutputFile : ViewModelBase
     {
-        public string Directory { get; set; }
+        private string _directory;
+
+        public string Directory
+        {
+            get { return _directory; }
+            set
+            {
+                if (value == _directory) return;
+                _directory = value;
+                OnPropertyChanged("Directory");
+            }
+        }
+
         public string FileName { get; set; }
     }
 
@@ -31,7 +43,7 @@ namespace VideoDownloader.ViewModels
     /// audio, convert, extract the audio) with its conversion, the output folder and name, the
     /// size estimate, and closing with the result. The option flags are the action as radio
     /// buttons show it. A premium conversion format asks the premium conversion offer, and goes
-    /// back when the offer ends unpaid.
+    /// back when the offer ends unpaid (to the plain download when no format was chosen before).
     /// </summary>
     public abstract class BaseQualitySelectViewModel : ViewModelBase
     {
@@ -127,7 +139,13 @@ namespace VideoDownloader.ViewModels
                 _conversionFormatAnalyticsCollector?.Send(new EventHit("Conversion format", value.ToString()));
                 if (value != ConversionType.None && _premiumConvertionFeature.IsApplicable())
                 {
-                    _mainModel.ShowPremiumConversionOffer(value.ToString(), () => SelectedConversionType = previous);
+                    _mainModel.ShowPremiumConversionOffer(value.ToString(), () =>
+                    {
+                        SelectedConversionType = previous;
+                        // A conversion to no format ends in "Converter problem": the plain
+                        // download is the choice that works then.
+                        if (previous == ConversionType.None && ConvertOption) SelectedAction = TaskAction.OnlyDownload;
+                    });
                 }
                 UpdateCollection();
                 UpdateEstimatedVideoSize();
