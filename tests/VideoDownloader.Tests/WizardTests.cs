@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net.Http;
 using Analytics;
 using Analytics.Google;
+using Common;
 using Common.Advertising.Pages.ViewModel;
 using Common.Services;
 using Common.Statistics;
@@ -224,6 +225,24 @@ namespace VideoDownloader.Tests
 
             Assert.IsType<PackStateViewModel>(Assert.Single(_navigator.Shown));
             Assert.Equal("200", manager.MaxSpeedString);
+        }
+
+        [Fact]
+        public void SpeedLimit_TheSeparatorIsRefused_InThePanelAndTheOptions_TheSpeedStaysAndNoOfferOpens()
+        {
+            var manager = UiThread.Run(() => new DownloadManager(UserSettings.Instance, _options));
+            manager.InitializeDispatcher(UiThread.Dispatcher);
+            var presenter = new SpeedLimitPremiumPackPresenter(_premiumWizardFactory, _options);
+            var limits = new SpeedLimitViewModel(manager, _options, presenter, null, true);
+            limits.SelectedSpeed = limits.SpeedLimitItemSource.Single(speed => speed.Name == "200");
+            var options = new OptionsViewModel(UserSettings.Instance, _options, manager, presenter, null, () => { },
+                new ApplicationSettings(ApplicationSettings.ApplicationType.Release), true);
+
+            limits.SelectedSpeed = limits.SpeedLimitItemSource.Single(speed => speed.Name == "");
+            options.SelectedSpeed = options.LimitSpeeds.Single(speed => speed.Name == "");
+
+            Assert.Equal(("200", "200"), (manager.MaxSpeedString, options.SelectedSpeed.Name));
+            Assert.Empty(_navigator.Shown);
         }
 
         [Fact]

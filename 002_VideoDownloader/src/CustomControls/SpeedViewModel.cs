@@ -32,12 +32,23 @@ namespace VideoDownloader.CustomControls
             }
         }
 
+        /// <summary>
+        /// The speed lists' empty entry, between "Unlimited" and the numbers: it is no speed, so
+        /// it is shown as a separator (SpeedSeparatorItemStyle) and the pickers refuse it.
+        /// </summary>
+        public bool IsSeparator => Name == string.Empty;
+
         public void ValidateIsPremiumSpeed(IOptions options, bool isNewUser)
         {
             IsPremium = isNewUser && !options.PremiumPackActivated && new PremiumSpeedChecker().IsPremiumSpeed(Name);
         }
 
         public override string ToString() => Name;
+
+        // The pickers' lists are rebuilt at each choice: a speed is found in them by its name.
+        public override bool Equals(object obj) => (obj as SpeedViewModel)?.Name == Name;
+
+        public override int GetHashCode() => Name?.GetHashCode() ?? 0;
     }
 
     /// <summary>

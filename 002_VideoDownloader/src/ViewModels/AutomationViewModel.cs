@@ -16,6 +16,19 @@ namespace VideoDownloader.ViewModels
             _userSettings = userSettings;
         }
 
-        public bool IsAutomationEnabled => _userSettings.IsAutomationEnabled;
+        /// <summary>
+        /// The main window's switch; the choice is kept in the registry at once.
+        /// </summary>
+        public bool IsAutomationEnabled
+        {
+            get { return _userSettings.IsAutomationEnabled; }
+            set
+            {
+                if (value == _userSettings.IsAutomationEnabled) return;
+                _userSettings.IsAutomationEnabled = value;
+                _userSettings.SaveToRegistry();
+                OnPropertyChanged("IsAutomationEnabled");
+            }
+        }
     }
 }

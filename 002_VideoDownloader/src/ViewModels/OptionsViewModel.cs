@@ -546,8 +546,9 @@ namespace VideoDownloader.ViewModels
             set
             {
                 // A null from the binding is ignored, because the speed list is rebuilt on every
-                // selection and the selected speed must stay set for SaveExecute.
-                if (value == null || this._currentSpeed == value)
+                // selection and the selected speed must stay set for SaveExecute; so is the
+                // separator, which is no speed.
+                if (value == null || value.IsSeparator || this._currentSpeed == value)
                 {
                     return;
                 }

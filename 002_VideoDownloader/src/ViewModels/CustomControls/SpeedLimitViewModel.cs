@@ -91,12 +91,13 @@ namespace VideoDownloader.ViewModels.CustomControls
 
         public SpeedViewModel SelectedSpeed
         {
-            // A fresh instance on every read, so bindings compare by value through ToString rather
-            // than by reference.
+            // A fresh instance on every read; the list's item is found by its name
+            // (SpeedViewModel.Equals).
             get { return new SpeedViewModel(_options, _downloadManager.MaxSpeedString, _isNewUser); }
             set
             {
-                if (value == null)
+                // The separator is no speed: the current one stays.
+                if (value == null || value.IsSeparator)
                     return;
 
                 // Comparison is on the string form, so choosing the current speed again does
