@@ -13,13 +13,22 @@ namespace VideoDownloader
         public static Logger Logger = LogManager.GetCurrentClassLogger();
 
         /// <summary>
-        /// Opens the address that the browser plug-in sends to.
+        /// Opens the address that the browser plug-in sends to. A second start finds it held by the
+        /// first: that is only logged, and the host comes back closed.
         /// </summary>
         public static ServiceHost Host()
         {
             var host = new ServiceHost(typeof(UrlSender));
             host.AddServiceEndpoint(typeof(IUrlSender), UrlSenderEndpoint.Binding, UrlSenderEndpoint.Address);
-            host.Open();
+            try
+            {
+                host.Open();
+            }
+            catch (System.Exception ex)
+            {
+                host.Abort();
+                Logger.Warn("Couldn't host the url sender: " + ex.Message);
+            }
             return host;
         }
 

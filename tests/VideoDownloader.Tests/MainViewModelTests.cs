@@ -63,6 +63,14 @@ namespace VideoDownloader.Tests
         }
 
         [Fact]
+        public void ASecondStart_FindsTheAddressTaken_AndGoesOnWithoutIt()
+        {
+            using (UrlSender.Host())
+            using (var second = UrlSender.Host())
+                Assert.Equal(CommunicationState.Closed, second.State);
+        }
+
+        [Fact]
         public void Closing_TheExitOfferIsMadeWhereItApplies_ThenTheProgramEnds()
         {
             var offers = new Offers();
