@@ -26,7 +26,7 @@ namespace VideoDownloader.Tests
     public class WindowsTests : EngineTests
     {
         [Fact]
-        public void Options_Saved_ANewUserSettingsReadsTheProxy_TheQueueHasTheLimits()
+        public void Options_Saved_ANewUserSettingsReadsTheProxyAndTheLimits_TheQueueHasThem()
         {
             var closed = 0;
             var options = new OptionsViewModel(_settings, _options, _manager, null, null, () => closed++, _applicationSettings, false)
@@ -43,6 +43,7 @@ namespace VideoDownloader.Tests
             Assert.True(read.ProxyEnabled);
             Assert.Equal(("proxy.test", 8080, "user", "secret", true), (read.Proxy.Address, read.Proxy.Port, read.Proxy.Login, read.Proxy.Password, read.Proxy.AuthorizationRequired));
             Assert.Equal(("2048", 2048, 3), (_manager.MaxSpeedString, _manager.MaxSpeed, _manager.MaxDownloads));
+            Assert.Equal((2048, 3), (read.MaxDownloadSpeed, read.MaxDownloads));
             Assert.Equal(1, closed);
         }
 

@@ -787,6 +787,11 @@ namespace VideoDownloader.ViewModels
                 // the restart prompt below, even if an earlier one was answered.
                 this.RestartWasConfirmed = new bool?();
             }
+            // Speed and download limits are applied to the download manager only on save, and
+            // before the settings are written, since the manager stores them in the settings.
+            // Cancelling through RequestCloseCommand leaves them as they were.
+            this._downloadManager.MaxSpeedString = this._currentSpeed.Name;
+            this._downloadManager.MaxDownloadsString = this._currentDownloadCount;
             // Settings are persisted before the restart prompt, so they are kept whatever the user
             // answers.
             this._userSettings.SaveToRegistry();
@@ -803,10 +808,6 @@ namespace VideoDownloader.ViewModels
                     this.RestartWasConfirmed = false;
                 }
             }
-            // Speed and download limits are applied to the download manager only on save.
-            // Cancelling through RequestCloseCommand leaves them as they were.
-            this._downloadManager.MaxSpeedString = this._currentSpeed.Name;
-            this._downloadManager.MaxDownloadsString = this._currentDownloadCount;
             // The dialog closes regardless of the restart answer. Acting on it is left to whoever
             // reads RestartWasConfirmed.
             RequestCloseCommand.Execute(null);
