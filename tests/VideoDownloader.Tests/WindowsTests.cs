@@ -48,6 +48,30 @@ namespace VideoDownloader.Tests
         }
 
         [Fact]
+        public void Options_AnAccountAdded_IsKeptForItsSite_SaveAndCancelCloseTheDropOut()
+        {
+            var closing = "";
+            Mediator<ViewModelMessage>.Instance.Register(args => closing += "confirmed ", ViewModelMessage.AddAccountConfirmed);
+            Mediator<ViewModelMessage>.Instance.Register(args => closing += "cancelled", ViewModelMessage.AddAccountCancelled);
+            _settings.Accounts.Clear();
+            var credentials = new OptionsViewModel(_settings, _options, _manager, null, null, null, _applicationSettings, false).Credentials;
+            var edit = credentials.EditAccount;
+
+            edit.Site = SiteID.Facebook;
+            edit.Login = "user";
+            edit.Password = "secret";
+            edit.SaveCommand.Execute(null);
+            edit.Login = "other";
+            edit.CancelCommand.Execute(null);
+
+            var account = Assert.Single(_settings.Accounts);
+            Assert.Equal(("user", "secret", SiteID.Facebook), (account.Login, account.Password, account.Site));
+            Assert.Equal(new[] { account }, credentials.Accounts);
+            Assert.Equal(("confirmed cancelled", "", SiteID.Facebook), (closing, edit.Login, _settings.LastSelectedAccountType));
+            _settings.Accounts.Clear();
+        }
+
+        [Fact]
         public void Login_EmptyIsRefused_CancelIsSent_ALoginOkKeepsTheAccountWithItsPassword()
         {
             object sent = null, cancelled = null;

@@ -38,6 +38,11 @@ namespace VideoDownloader.CustomControls
         }
 
         public override string ToString() => Name;
+
+        // The speed lists are rebuilt with new instances, so a picker finds the chosen speed in
+        // them by its name.
+        public override bool Equals(object obj) => (obj as SpeedViewModel)?.Name == Name;
+        public override int GetHashCode() => Name?.GetHashCode() ?? 0;
     }
 
     /// <summary>

@@ -220,8 +220,9 @@ namespace VideoDownloader.ViewModels
                 }
                 this._proxyEnabled = value;
                 OnPropertyChanged("ProxyEnabled");
-                // ProxyAuthorizationEnabled is derived from this flag, so its binding must be told
-                // as well.
+                // ProxyDisabled and ProxyAuthorizationEnabled are derived from this flag, so their
+                // bindings must be told as well.
+                OnPropertyChanged("ProxyDisabled");
                 OnPropertyChanged("ProxyAuthorizationEnabled");
             }
         }
@@ -598,14 +599,15 @@ namespace VideoDownloader.ViewModels
             }
             set
             {
-                // The property raises no change notification for itself. The list refresh below
-                // only reaches the view if GetDownloadsCountList returns a different instance than
-                // the one held, because the DownloadLimits setter ignores the same reference.
+                // The list refresh below only reaches the view if GetDownloadsCountList returns a
+                // different instance than the one held, because the DownloadLimits setter ignores
+                // the same reference.
                 if (value == this._currentDownloadCount || value == null)
                 {
                     return;
                 }
                 this._currentDownloadCount = value;
+                OnPropertyChanged("SelectedDownloadCount");
                 DownloadLimits = _downloadManager.GetDownloadsCountList(); //Done to trigger a downloadLimit list refresh.
             }
         }

@@ -3,10 +3,12 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Input;
 using Common.Commands;
+using Common.Mediator;
 using Common.ViewModels;
 using VideoDownloader.Enums;
 using VideoDownloader.Model.Parsing;
 using VideoDownloader.Settings;
+using ViewModelMessage = RalsaBex.ViewModelMessage;
 
 namespace VideoDownloader.ViewModels
 {
@@ -43,7 +45,7 @@ namespace VideoDownloader.ViewModels
         {
             _userSettings = userSettings;
             Accounts = new ObservableCollection<Account>(userSettings.Accounts);
-            EditAccount = new EditAccountViewModel(this);
+            EditAccount = new EditAccountViewModel(this) { Site = userSettings.LastSelectedAccountType };
         }
 
         public ObservableCollection<Account> Accounts { get; }
@@ -52,15 +54,18 @@ namespace VideoDownloader.ViewModels
         public void Add(Account account)
         {
             _userSettings.Accounts.Add(account);
+            _userSettings.LastSelectedAccountType = account.Site;
             Accounts.Add(account);
         }
     }
 
     /// <summary>
-    /// The login and password of an account being added.
+    /// The site, login and password of an account being added; saving or cancelling tells the
+    /// options window to close its drop-out.
     /// </summary>
     public class EditAccountViewModel : ViewModelBase
     {
+        private FMDownloaderSDK.SiteID _site;
         private string _login;
         private string _password;
 
@@ -70,10 +75,24 @@ namespace VideoDownloader.ViewModels
             {
                 credentials.Add(new Account(Login, Password, Site));
                 ResetLoginPassword();
+                Mediator<ViewModelMessage>.Instance.NotifyColleagues(ViewModelMessage.AddAccountConfirmed);
             }, () => !string.IsNullOrWhiteSpace(Login) && !string.IsNullOrWhiteSpace(Password));
+            CancelCommand = new DelegateCommand(() =>
+            {
+                ResetLoginPassword();
+                Mediator<ViewModelMessage>.Instance.NotifyColleagues(ViewModelMessage.AddAccountCancelled);
+            });
         }
 
-        public FMDownloaderSDK.SiteID Site { get; set; }
+        public FMDownloaderSDK.SiteID Site
+        {
+            get { return _site; }
+            set
+            {
+                _site = value;
+                OnPropertyChanged("Site");
+            }
+        }
 
         public string Login
         {
@@ -96,6 +115,7 @@ namespace VideoDownloader.ViewModels
         }
 
         public ICommand SaveCommand { get; }
+        public ICommand CancelCommand { get; }
 
         public void ResetLoginPassword()
         {

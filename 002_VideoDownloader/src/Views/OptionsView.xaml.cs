@@ -75,12 +75,35 @@ namespace VideoDownloader.Views {
             Point buttonPosition = this.btnAddAccount.TranslatePoint(new Point(), this);
             Point point = new Point(buttonPosition.X + this.btnAddAccount.ActualWidth / 2, buttonPosition.Y + this.btnAddAccount.ActualHeight / 2);
             this.addAccountDropOut.PlacementPoint = point;
+            // The password box can't be bound, so it takes the password the drop-out keeps.
+            this.passwordBox.Password = EditAccount.Password ?? string.Empty;
 
             // Broadcast first so any open popup closes, then reopen this one at the new point;
             // reversing these steps would hide the popup just shown.
             Mediator<ViewModelMessage>.Instance.NotifyColleagues(ViewModelMessage.CloseDropOutRequested, this);
 
             this.addAccountDropOut.IsShown = true;
+        }
+
+        private EditAccountViewModel EditAccount => (EditAccountViewModel)this.addAccountDropOut.DataContext;
+
+        private void PasswordBoxPasswordChanged(object sender, RoutedEventArgs e) {
+            EditAccount.Password = this.passwordBox.Password;
+        }
+
+        private void PasswordLinkClick(object sender, RoutedEventArgs e) {
+            // The show link swaps the password box for a text box bound to the same password; the
+            // hide link swaps them back.
+            bool show = sender == this.showPasswordLink;
+            this.passwordBox.Password = EditAccount.Password ?? string.Empty;
+            this.passwordBox.Visibility = show ? Visibility.Collapsed : Visibility.Visible;
+            this.passwordTextBox.Visibility = show ? Visibility.Visible : Visibility.Collapsed;
+            ((TextBlock)this.showPasswordLink.Parent).Visibility = this.passwordBox.Visibility;
+            ((TextBlock)this.hidePasswordLink.Parent).Visibility = this.passwordTextBox.Visibility;
+        }
+
+        private void SpeedLimitComboBoxDropDownOpened(object sender, EventArgs e) {
+            ((OptionsViewModel)DataContext).SpeedListOpened.Execute(null);
         }
     }
 }
