@@ -26,7 +26,7 @@ namespace VideoDownloader.Tests
     public class WindowsTests : EngineTests
     {
         [Fact]
-        public void Options_Saved_ANewUserSettingsReadsTheProxy_TheQueueHasTheLimits()
+        public void Options_Saved_ANewUserSettingsReadsTheProxyAndTheLimits_TheQueueHasThem()
         {
             var closed = 0;
             var options = new OptionsViewModel(_settings, _options, _manager, null, null, () => closed++, _applicationSettings, false)
@@ -43,7 +43,32 @@ namespace VideoDownloader.Tests
             Assert.True(read.ProxyEnabled);
             Assert.Equal(("proxy.test", 8080, "user", "secret", true), (read.Proxy.Address, read.Proxy.Port, read.Proxy.Login, read.Proxy.Password, read.Proxy.AuthorizationRequired));
             Assert.Equal(("2048", 2048, 3), (_manager.MaxSpeedString, _manager.MaxSpeed, _manager.MaxDownloads));
+            Assert.Equal((2048, 3), (read.MaxDownloadSpeed, read.MaxDownloads));
             Assert.Equal(1, closed);
+        }
+
+        [Fact]
+        public void Options_AnAccountAdded_IsKeptForItsSite_SaveAndCancelCloseTheDropOut()
+        {
+            var closing = "";
+            Mediator<ViewModelMessage>.Instance.Register(args => closing += "confirmed ", ViewModelMessage.AddAccountConfirmed);
+            Mediator<ViewModelMessage>.Instance.Register(args => closing += "cancelled", ViewModelMessage.AddAccountCancelled);
+            _settings.Accounts.Clear();
+            var credentials = new OptionsViewModel(_settings, _options, _manager, null, null, null, _applicationSettings, false).Credentials;
+            var edit = credentials.EditAccount;
+
+            edit.Site = SiteID.Facebook;
+            edit.Login = "user";
+            edit.Password = "secret";
+            edit.SaveCommand.Execute(null);
+            edit.Login = "other";
+            edit.CancelCommand.Execute(null);
+
+            var account = Assert.Single(_settings.Accounts);
+            Assert.Equal(("user", "secret", SiteID.Facebook), (account.Login, account.Password, account.Site));
+            Assert.Equal(new[] { account }, credentials.Accounts);
+            Assert.Equal(("confirmed cancelled", "", SiteID.Facebook), (closing, edit.Login, _settings.LastSelectedAccountType));
+            _settings.Accounts.Clear();
         }
 
         [Fact]

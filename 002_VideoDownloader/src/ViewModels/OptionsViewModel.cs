@@ -220,8 +220,9 @@ namespace VideoDownloader.ViewModels
                 }
                 this._proxyEnabled = value;
                 OnPropertyChanged("ProxyEnabled");
-                // ProxyAuthorizationEnabled is derived from this flag, so its binding must be told
-                // as well.
+                // ProxyDisabled and ProxyAuthorizationEnabled are derived from this flag, so their
+                // bindings must be told as well.
+                OnPropertyChanged("ProxyDisabled");
                 OnPropertyChanged("ProxyAuthorizationEnabled");
             }
         }
@@ -599,14 +600,15 @@ namespace VideoDownloader.ViewModels
             }
             set
             {
-                // The property raises no change notification for itself. The list refresh below
-                // only reaches the view if GetDownloadsCountList returns a different instance than
-                // the one held, because the DownloadLimits setter ignores the same reference.
+                // The list refresh below only reaches the view if GetDownloadsCountList returns a
+                // different instance than the one held, because the DownloadLimits setter ignores
+                // the same reference.
                 if (value == this._currentDownloadCount || value == null)
                 {
                     return;
                 }
                 this._currentDownloadCount = value;
+                OnPropertyChanged("SelectedDownloadCount");
                 DownloadLimits = _downloadManager.GetDownloadsCountList(); //Done to trigger a downloadLimit list refresh.
             }
         }
@@ -788,6 +790,11 @@ namespace VideoDownloader.ViewModels
                 // the restart prompt below, even if an earlier one was answered.
                 this.RestartWasConfirmed = new bool?();
             }
+            // Speed and download limits are applied to the download manager only on save, and
+            // before the settings are written, since the manager stores them in the settings.
+            // Cancelling through RequestCloseCommand leaves them as they were.
+            this._downloadManager.MaxSpeedString = this._currentSpeed.Name;
+            this._downloadManager.MaxDownloadsString = this._currentDownloadCount;
             // Settings are persisted before the restart prompt, so they are kept whatever the user
             // answers.
             this._userSettings.SaveToRegistry();
@@ -804,10 +811,6 @@ namespace VideoDownloader.ViewModels
                     this.RestartWasConfirmed = false;
                 }
             }
-            // Speed and download limits are applied to the download manager only on save.
-            // Cancelling through RequestCloseCommand leaves them as they were.
-            this._downloadManager.MaxSpeedString = this._currentSpeed.Name;
-            this._downloadManager.MaxDownloadsString = this._currentDownloadCount;
             // The dialog closes regardless of the restart answer. Acting on it is left to whoever
             // reads RestartWasConfirmed.
             RequestCloseCommand.Execute(null);
