@@ -13,6 +13,7 @@ using Common.Features;
 using DownloaderCommon;
 using FmHtmlParser;
 using FMDownloaderSDK;
+using Monetization.Wizards.Downloader;
 using RalsaBex.Models;
 using VideoDownloader.Model;
 using VideoDownloader.Model.Conversion;
@@ -21,6 +22,8 @@ using VideoDownloader.Model.Parsing;
 using VideoDownloader.Model.Services;
 using VideoDownloader.Model.TaskParameter;
 using VideoDownloader.Model.Tasks;
+using VideoDownloader.Features;
+using VideoDownloader.Monetization.Packs;
 using VideoDownloader.Services;
 using VideoDownloader.Settings;
 using VideoDownloader.TaskManagers;
@@ -113,13 +116,20 @@ namespace VideoDownloader.Tests
         }
 
         /// <summary>
-        /// The main view model as Compose makes it, on the UI thread, without the offers.
+        /// The main view model as Compose makes it, on the UI thread, with the offers given (none by default).
         /// </summary>
-        protected MainViewModel Main(DownloadManager manager, IBusinessFeature popOnExitFeature = null, VideoDownloader.Models.IMainModel mainModel = null)
+        protected MainViewModel Main(DownloadManager manager, IBusinessFeature popOnExitFeature = null, VideoDownloader.Models.IMainModel mainModel = null,
+            Common.Services.INavigator navigator = null, IBusinessFeature brandingFeature = null, IPremiumPackSellingWizardFactory removeBrandingWizards = null,
+            Common.Models.Packs.IPack superSalePack = null, IFvdSuperSalePackStateMachine superSaleMachine = null)
         {
-            return OnUi(() => new MainViewModel(mainModel, null, null, null, _analytics, null, null, null, new Feature(), popOnExitFeature ?? new Feature(),
-                new Feature(), null, _settings, _options, manager, null, new Licence(), new Licence(), _options, null, null, null,
-                new NewUserChecker(_applicationSettings.RegistryPath), null, null, new NoUpdate(), WatermarkService.Disabled, _applicationSettings, null, null, null));
+            var branding = brandingFeature ?? new Feature();
+            var premiumConversion = new Feature();
+            var licence = new Licence();
+            var watermark = WatermarkService.Enabled.WithWatermarkFactory(new DefaultWatermarkFactory()).WithLicenseManager(licence).Please();
+            return OnUi(() => new MainViewModel(mainModel, navigator, null, null, _analytics, null, null, null, branding, popOnExitFeature ?? new Feature(),
+                premiumConversion, null, _settings, _options, manager, superSalePack, licence, licence, _options, superSaleMachine,
+                new RemoveBrandingEmergenceDeterminator(_settings, premiumConversion, branding), null, new NewUserChecker(_applicationSettings.RegistryPath),
+                null, null, new NoUpdate(), watermark, _applicationSettings, null, removeBrandingWizards, null));
         }
 
         protected ParsingViewModel Parsing(string url)

@@ -71,7 +71,7 @@ namespace VideoDownloader.Tests
         /// <summary>
         /// Shows nothing: it hands each view model to the user's part, and records it.
         /// </summary>
-        private class Navigator : INavigator
+        internal class Navigator : INavigator
         {
             public readonly List<object> Shown = new List<object>();
             public Action<object> User = viewModel => { };

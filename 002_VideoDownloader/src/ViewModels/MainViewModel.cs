@@ -26,6 +26,8 @@ using VideoDownloader.CustomControls;
 using VideoDownloader.Enums;
 using ViewModelMessage = RalsaBex.ViewModelMessage;
 using VideoDownloader.Features;
+using VideoDownloader.Model;
+using VideoDownloader.Model.Conversion;
 using VideoDownloader.Model.Enums;
 using VideoDownloader.Model.History;
 using VideoDownloader.Model.Parsing;
@@ -60,6 +62,10 @@ namespace VideoDownloader.ViewModels
         private readonly IWebPayment _donationPayment;
         private readonly IPack _superSalePack;
         private readonly ILicenseManager _premiumPackLicenseManager;
+        private readonly ILicenseManager _superSalePackLicenseManager;
+        private readonly IFvdSuperSalePackStateMachine _superSalePackStateMachine;
+        private readonly IRemoveBrandingEmergenceDeterminator _removeBrandingEmergenceDeterminator;
+        private readonly PaidFunctionalityAttentionPopupPresenter _removeBrandingAttentionPopupPresenter;
         private readonly IUrlOpener _urlOpener;
         private readonly INewUserChecker _newUserChecker;
         private readonly IUpdateWindowRoutine _updateWindowRoutine;
@@ -69,6 +75,7 @@ namespace VideoDownloader.ViewModels
         private string _url;
         private string _lastClipboardText;
         private bool _isPremiumPackActivated;
+        private bool _isSuperSaleBannerVisible;
 
         public MainViewModel(IMainModel mainModel, INavigator navigator, AnalyticsCollectorBase removeBrandingAnalyticsCollector,
             UsageStatisticsSitesSender usageStatisticsSitesSender, IAnalytics analytics, IGAnalyticsCategorizedCollector useStatisticsCollector,
@@ -91,6 +98,9 @@ namespace VideoDownloader.ViewModels
             _donationPayment = donationPayment;
             _superSalePack = superSalePack;
             _premiumPackLicenseManager = premiumPackLicenseManager;
+            _superSalePackLicenseManager = superSalePackLicenseManager;
+            _superSalePackStateMachine = superSalePackStateMachine;
+            _removeBrandingEmergenceDeterminator = removeBrandingEmergenceDeterminator;
             _urlOpener = urlOpener;
             _newUserChecker = newUserChecker;
             _updateWindowRoutine = updateWindowRoutine;
@@ -115,6 +125,12 @@ namespace VideoDownloader.ViewModels
             PremiumPackBannerViewModel = new PremiumPackBannerViewModel(new PremiumPackPageViewModel(), new CrossAdvertisingPageViewModel(),
                 applicationSettings.Culture, premiumPackSellingWizardFactory);
             RefreshPremiumPackLicence(null);
+            // The notice's install action opens the remove-branding offer.
+            _removeBrandingAttentionPopupPresenter = new PaidFunctionalityAttentionPopupPresenter(navigator, analytics,
+                () => removeBrandingPackSellingWizardFactory.CreateInstance(FvdPremiumPackPurchaseFormSource.Popup).Start());
+            // The super-sale banner shows with the main window while the pack is offered and not activated.
+            RefreshSuperSaleBanner();
+            if (IsSuperSaleBannerVisible) superSalePackStateMachine.Fire(SuperSalePackStateMachineTrigger.SuperSaleBannerOnMainWindowShown);
 
             Mediator<ViewModelMessage>.Instance.Register(info => RunOnUi(() => AddUrl(((UrlInfo)info).url)), ViewModelMessage.DownloadUrl);
             Mediator<ViewModelMessage>.Instance.Register(LogIn, ViewModelMessage.LoginIntoAccountOnLogin);
@@ -159,6 +175,16 @@ namespace VideoDownloader.ViewModels
             }
         }
 
+        public bool IsSuperSaleBannerVisible
+        {
+            get { return _isSuperSaleBannerVisible; }
+            private set
+            {
+                _isSuperSaleBannerVisible = value;
+                OnPropertyChanged("IsSuperSaleBannerVisible");
+            }
+        }
+
         public string Url
         {
             get { return _url; }
@@ -178,7 +204,17 @@ namespace VideoDownloader.ViewModels
         public ICommand PremiumOfferCommand => new DelegateCommand(_mainModel.ShowPremiumOffer);
         public ICommand RemoveBrandingOfferCommand => new DelegateCommand(_mainModel.ShowRemoveBrandingOffer);
         public ICommand AlreadyHaveKeyCommand => new DelegateCommand(_mainModel.ShowAlreadyHaveKeyView);
-        public ICommand SuperSaleCommand => new DelegateCommand(() => _superSalePack.Install("main_window"));
+        /// <summary>
+        /// The banner's click leads the sale funnel to the pack's sale window; once the window
+        /// has closed the funnel is back at the banner, which goes if the pack is now activated.
+        /// </summary>
+        public ICommand SuperSaleCommand => new DelegateCommand(() =>
+        {
+            _superSalePackStateMachine.Fire(SuperSalePackStateMachineTrigger.UserClickedBannerOnMainPage);
+            _superSalePack.Install("main_window");
+            _superSalePackStateMachine.Fire(SuperSalePackStateMachineTrigger.UserClickedCloseOnTwoPricesWindow);
+            RefreshSuperSaleBanner();
+        });
         public ICommand DonateCommand => new DelegateCommand(() => _urlOpener.Open(new Uri(_donationPayment.GenerateLink())));
         public ICommand OpenTargetFolderCommand => new DelegateCommand(OpenTargetFolder);
 
@@ -258,6 +294,22 @@ namespace VideoDownloader.ViewModels
             // A page read from the browser or the clipboard brings the window forward for its choice.
             parsingViewModel.QualitySelectionRequested += (sender, args) =>
                 Mediator<ViewModelMessage>.Instance.NotifyColleagues(ViewModelMessage.MainWindowActivateRequested);
+            // The picker's result has become the download's row by then.
+            parsingViewModel.QualitySelectionRequested += (sender, args) => parsingViewModel.SelectViewModel.Closed += ShowRemoveBrandingNoticeIfNeeded;
+        }
+
+        /// <summary>
+        /// A download converted to a video by the free build carries the logo (see VideoTask.Convert);
+        /// where the remove-branding offer applies, the notice tells it as the download starts.
+        /// </summary>
+        private void ShowRemoveBrandingNoticeIfNeeded(AbstractSelectionResult result)
+        {
+            var carriesLogo = result != null && result.SelectedAction.ToLastTaskAction() == TaskAction.Convert
+                && result.OutputType.ToConversionType() != ConversionType.MP3 && WatermarkService.IsEnabled;
+            if (carriesLogo && _removeBrandingEmergenceDeterminator.CheckIsVisibleFor(result.AbstractVideoInfo))
+            {
+                _removeBrandingAttentionPopupPresenter.ShowIfNeeded();
+            }
         }
 
         public void SubscribeToTaskViewModels(ITaskViewModel viewModel)
@@ -308,6 +360,11 @@ namespace VideoDownloader.ViewModels
         {
             IsPremiumPackActivated = _premiumPackLicenseManager.EnsureLicenseIsValid();
             PremiumPackBannerViewModel.IsVisible = !IsPremiumPackActivated;
+        }
+
+        private void RefreshSuperSaleBanner()
+        {
+            IsSuperSaleBannerVisible = _superSalePack != null && !_superSalePackLicenseManager.EnsureLicenseIsValid();
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace VideoDownloader.Monetization.Packs.Abstract
         /// The owner falls back to the main window when none is given or it is not a WPF Window.
         /// ShowDialog blocks until the window closes, either by the user or by ActivationCompleted.
         /// </summary>
-        private void ShowInstallDialog(Func<Action<ViewModelBase>, IPackInstallViewModelsFactory> createInstallViewModelsFactory, object owner)
+        protected virtual void ShowInstallDialog(Func<Action<ViewModelBase>, IPackInstallViewModelsFactory> createInstallViewModelsFactory, object owner)
         {
             var mainViewModel = new InstallPackMainViewModel(createInstallViewModelsFactory);
             var mainView = new InstallPackMainView
