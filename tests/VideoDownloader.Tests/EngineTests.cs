@@ -13,7 +13,9 @@ using Common.Features;
 using DownloaderCommon;
 using FmHtmlParser;
 using FMDownloaderSDK;
+using FmUpdater;
 using RalsaBex.Models;
+using Stubs.UpdateServer;
 using VideoDownloader.Model;
 using VideoDownloader.Model.Conversion;
 using VideoDownloader.Model.Enums;
@@ -73,6 +75,7 @@ namespace VideoDownloader.Tests
         protected readonly CatchingHandler _analyticsHandler = new CatchingHandler();
         protected readonly IAnalytics _analytics;
         protected readonly DownloadManager _manager;
+        protected readonly UpdateServerStandIn _updateServer = new UpdateServerStandIn();
 
         protected EngineTests()
         {
@@ -82,6 +85,8 @@ namespace VideoDownloader.Tests
             _analytics = new global::Analytics.Analytics(false, new IAnalyticsSender[] { new FvdGoogleAnalyticsSender(new HttpClient(_analyticsHandler), "client-1") });
             _manager = OnUi(() => new DownloadManager(_settings, _options) { MaxDownloads = 0, MaxSpeed = 0 });
             _manager.InitializeDispatcher(UiThread.Dispatcher);
+            // The main view model starts the update page's check.
+            AppUpdater.HttpClient = new HttpClient(_updateServer);
         }
 
         public void Dispose()

@@ -1,6 +1,7 @@
 using System;
 using System.Net.Http;
 using System.Threading;
+using System.Threading.Tasks;
 using Common;
 using Common.DravotoUpdateWindow;
 using Common.Interfaces;
@@ -112,6 +113,52 @@ namespace VideoDownloader.Tests
             Assert.Equal((1, 1), (clicked, shutdown.Calls));
             clock.Now = clock.Now.AddDays(30);
             Assert.False(window.NeedToShow);
+        }
+    }
+
+    /// <summary>
+    /// The update page as the main view model makes it and starts it at start.
+    /// </summary>
+    public class UpdatePageInMainWindowTests : EngineTests
+    {
+        /// <summary>
+        /// Holds the check until the test listens to the main view model.
+        /// </summary>
+        private class Held : DelegatingHandler
+        {
+            public readonly ManualResetEventSlim Gate = new ManualResetEventSlim();
+            public Held(HttpMessageHandler inner) : base(inner) { }
+
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                Gate.Wait();
+                return base.SendAsync(request, cancellationToken);
+            }
+        }
+
+        private MainViewModel Start()
+        {
+            var held = new Held(_updateServer);
+            AppUpdater.HttpClient = new HttpClient(held);
+            var main = Main(_manager);
+            var notices = 0;
+            main.PropertyChanged += (sender, args) => notices += args.PropertyName == "IsUpdatePageVisible" ? 1 : 0;
+            held.Gate.Set();
+            WaitFor(() => notices == 1);
+            return main;
+        }
+
+        [Fact]
+        public void MainWindow_ShowsTheUpdatePageForANewerVersionOnly_CountingTheShowing()
+        {
+            var shown = _applicationSettings.UpdateAlreadyShownTimes;
+            Assert.False(Start().IsUpdatePageVisible);
+            Assert.Equal(shown, _applicationSettings.UpdateAlreadyShownTimes);
+
+            _updateServer.Serve(new Version(99, 0), new Uri("https://update.vendor.example/latest"));
+
+            Assert.True(Start().IsUpdatePageVisible);
+            Assert.Equal(shown + 1, _applicationSettings.UpdateAlreadyShownTimes);
         }
     }
 }

@@ -70,6 +70,7 @@ namespace VideoDownloader.ViewModels
         private string _url;
         private string _lastClipboardText;
         private bool _isPremiumPackActivated;
+        private bool _isUpdatePageVisible;
 
         public MainViewModel(IMainModel mainModel, INavigator navigator, AnalyticsCollectorBase removeBrandingAnalyticsCollector,
             UsageStatisticsSitesSender usageStatisticsSitesSender, IAnalytics analytics, IGAnalyticsCategorizedCollector useStatisticsCollector,
@@ -124,6 +125,11 @@ namespace VideoDownloader.ViewModels
             Mediator<ViewModelMessage>.Instance.Register(RefreshPremiumPackLicence, ViewModelMessage.RefreshPremiumPackLicence);
             Mediator<ViewModelMessage>.Instance.Register(child => SelectedChild = child, ViewModelMessage.SelectedChildChanged);
 
+            // No collector is given for the update page, so it sends no events.
+            UpdatePageViewModel = new UpdatePageViewModel(applicationSettings, null);
+            UpdatePageViewModel.CheckForUpdateComplete += (sender, args) => RunOnUi(ShowUpdatePageIfNeeded);
+            UpdatePageViewModel.StartUpdateCheck();
+
             // Waits until the main window is up and the UI thread idle.
             updateWindowRoutine.ShowIfNeededAsync();
         }
@@ -139,6 +145,7 @@ namespace VideoDownloader.ViewModels
         public SpeedLimitPremiumPackPresenter SpeedLimitPresenter { get; }
         public SpeedLimitViewModel SpeedLimitViewModel { get; }
         public PremiumPackBannerViewModel PremiumPackBannerViewModel { get; }
+        public UpdatePageViewModel UpdatePageViewModel { get; }
 
         /// <summary>
         /// The item of a playlist row selected last.
@@ -158,6 +165,19 @@ namespace VideoDownloader.ViewModels
             {
                 _isPremiumPackActivated = value;
                 OnPropertyChanged("IsPremiumPackActivated");
+            }
+        }
+
+        /// <summary>
+        /// The main window shows the update page while a newer version is offered.
+        /// </summary>
+        public bool IsUpdatePageVisible
+        {
+            get { return _isUpdatePageVisible; }
+            private set
+            {
+                _isUpdatePageVisible = value;
+                OnPropertyChanged("IsUpdatePageVisible");
             }
         }
 
@@ -306,6 +326,12 @@ namespace VideoDownloader.ViewModels
             var folder = UserSettings.LastSelectedVideoFolders.FirstOrDefault();
             if (string.IsNullOrEmpty(folder)) return;
             Process.Start("explorer.exe", "\"" + folder + "\"");
+        }
+
+        private void ShowUpdatePageIfNeeded()
+        {
+            IsUpdatePageVisible = UpdatePageViewModel.NeedToShow();
+            if (IsUpdatePageVisible) UpdatePageViewModel.Show();
         }
 
         private void RefreshPremiumPackLicence(object args)
