@@ -14,7 +14,9 @@ using DownloaderCommon;
 using FmHtmlParser;
 using FMDownloaderSDK;
 using Monetization.Wizards.Downloader;
+using FmUpdater;
 using RalsaBex.Models;
+using Stubs.UpdateServer;
 using VideoDownloader.Model;
 using VideoDownloader.Model.Conversion;
 using VideoDownloader.Model.Enums;
@@ -76,6 +78,7 @@ namespace VideoDownloader.Tests
         protected readonly CatchingHandler _analyticsHandler = new CatchingHandler();
         protected readonly IAnalytics _analytics;
         protected readonly DownloadManager _manager;
+        protected readonly UpdateServerStandIn _updateServer = new UpdateServerStandIn();
 
         protected EngineTests()
         {
@@ -85,6 +88,8 @@ namespace VideoDownloader.Tests
             _analytics = new global::Analytics.Analytics(false, new IAnalyticsSender[] { new FvdGoogleAnalyticsSender(new HttpClient(_analyticsHandler), "client-1") });
             _manager = OnUi(() => new DownloadManager(_settings, _options) { MaxDownloads = 0, MaxSpeed = 0 });
             _manager.InitializeDispatcher(UiThread.Dispatcher);
+            // The main view model starts the update page's check.
+            AppUpdater.HttpClient = new HttpClient(_updateServer);
         }
 
         public void Dispose()
