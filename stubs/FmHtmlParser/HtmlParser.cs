@@ -2,8 +2,9 @@
 // replacement with no rules for any one site. It reads what a page itself shows: its title,
 // thumbnail, duration and description from the page's meta data, each media link (<video>,
 // <source>, <audio>, og:video, links to media files) as a quality, and a page with no media of its
-// own that links to video pages of its site as the list of them. It has no site logins: each login
-// ends as if the site's login server were not found.
+// own that links to video pages of its site as the list of them. A page that answers 401 or 403 is a
+// private video of its site, which asks for a login. It has no site logins: each login ends as if
+// the site's login server were not found.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,6 +31,15 @@ namespace FmHtmlParser
         private static readonly Regex Height = new Regex(@"(\d{3,4})p\b", RegexOptions.Compiled);
 
         public LoginResult LogIn(Account account) => LoginResult.ServerNotFoundError;
+
+        /// <summary>
+        /// Whether Parse failed on a private video: the page answered 401 or 403.
+        /// </summary>
+        public static bool IsPrivateVideo(WebException error)
+        {
+            var status = (error.Response as HttpWebResponse)?.StatusCode;
+            return status == HttpStatusCode.Unauthorized || status == HttpStatusCode.Forbidden;
+        }
 
         /// <summary>
         /// A page with media of its own is a SingleVideoInfo; one without that links to pages with

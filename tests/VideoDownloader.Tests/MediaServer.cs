@@ -16,6 +16,7 @@ namespace VideoDownloader.Tests
     {
         private readonly HttpListener _listener = new HttpListener();
         private readonly Dictionary<string, (string Type, byte[] Body)> _routes = new Dictionary<string, (string, byte[])>();
+        private readonly Dictionary<string, int> _statuses = new Dictionary<string, int>();
         private readonly string _prefix;
 
         public MediaServer()
@@ -39,6 +40,14 @@ namespace VideoDownloader.Tests
         public void Add(string path, string type, byte[] body)
         {
             lock (_routes) _routes["/" + path] = (type, body);
+        }
+
+        /// <summary>
+        /// A path that answers only this status (one not added answers 404).
+        /// </summary>
+        public void Status(string path, int status)
+        {
+            lock (_routes) _statuses["/" + path] = status;
         }
 
         public void Dispose()
@@ -72,7 +81,7 @@ namespace VideoDownloader.Tests
                 lock (_routes) found = _routes.TryGetValue(context.Request.Url.AbsolutePath, out route);
                 if (!found)
                 {
-                    context.Response.StatusCode = 404;
+                    lock (_routes) context.Response.StatusCode = _statuses.TryGetValue(context.Request.Url.AbsolutePath, out var status) ? status : 404;
                     context.Response.Close();
                     return;
                 }

@@ -104,6 +104,27 @@ namespace VideoDownloader.Tests
         }
 
         [Fact]
+        public void Login_APageAnswering401_EndsAsAPrivateVideo_TheLoginOfItsSiteShowsTheStandInsAnswer()
+        {
+            _server.Status("private.html", 401);
+            var main = Main(_manager);
+            LoginViewModel login = null;
+            main.LoginRequested += viewModel => login = viewModel;
+            var row = Parsing(_server.Url("private.html"));
+            row.SiteID = SiteID.Facebook;
+
+            OnUi(() => _manager.Add(row));
+            WaitFor(() => login != null);
+            Assert.Equal(("Private video", "Log in to Facebook"), (row.Error.ToString(), login.WindowTitle));
+
+            login.Login = "user";
+            login.PasswordString = "secret";
+            login.DownloadCommand.Execute(null);
+            Assert.True(login.AppServerErrorVisibility);
+            Assert.False(login.IsLoggingIn);
+        }
+
+        [Fact]
         public void Toast_AsksToCloseAfterItsTime()
         {
             var toast = new PopupMessageViewModel(PopupMessageType.TaskCompleted, "video", TimeSpan.FromMilliseconds(50), null);

@@ -15,6 +15,8 @@ namespace VideoDownloader.Enums
         VideoNotFound,
         [LocalizableDescription("TaskErrorDetectProblem")]
         DetectProblem,
+        [LocalizableDescription("TaskErrorDetectProblemPrivateVideo")]
+        PrivateVideo,
         [LocalizableDescription("TaskErrorConnectionProblem")]
         ConnectionProblem,
         [LocalizableDescription("TaskErrorSaveFileProblem")]

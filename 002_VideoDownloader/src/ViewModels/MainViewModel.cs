@@ -151,6 +151,12 @@ namespace VideoDownloader.ViewModels
         /// </summary>
         public event Action<string, PopupMessageType, string, bool> DownloadEnded;
 
+        /// <summary>
+        /// A page whose site asks for a login: the login's view model for that site, which the main
+        /// window shows. Its login goes through LogIn.
+        /// </summary>
+        public event Action<LoginViewModel> LoginRequested;
+
         public bool IsPremiumPackActivated
         {
             get { return _isPremiumPackActivated; }
@@ -260,6 +266,8 @@ namespace VideoDownloader.ViewModels
             // A page read from the browser or the clipboard brings the window forward for its choice.
             parsingViewModel.QualitySelectionRequested += (sender, args) =>
                 Mediator<ViewModelMessage>.Instance.NotifyColleagues(ViewModelMessage.MainWindowActivateRequested);
+            // A private video asks for the login of its site.
+            parsingViewModel.LoginRequested += (sender, args) => LoginRequested?.Invoke(new LoginViewModel(UserSettings, parsingViewModel.SiteID));
         }
 
         public void SubscribeToTaskViewModels(ITaskViewModel viewModel)

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Windows;
 using Common;
 using Common.Mediator;
+using Common.Tools;
 using VideoDownloader.Services;
 using VideoDownloader.ViewModels;
 using ViewModelMessage = RalsaBex.ViewModelMessage;
@@ -23,7 +24,10 @@ namespace VideoDownloader.Views
             InitializeComponent();
             _MainView = this;
             DataContextChanged += (sender, args) =>
+            {
                 Main.DownloadEnded += (title, type, file, isLast) => Dispatcher.BeginInvoke(new Action(() => PopupMessageQueueService.AddMessage(title, type, file, isLast)));
+                Main.LoginRequested += login => Dispatcher.BeginInvoke(new Action(() => ShowLogin(login)));
+            };
             Mediator<ViewModelMessage>.Instance.Register(args => Dispatcher.BeginInvoke(new Action(() => Activate())), ViewModelMessage.MainWindowActivateRequested);
         }
 
@@ -43,6 +47,17 @@ namespace VideoDownloader.Views
                 _history = new HistoryView { Owner = this, DataContext = Main.CreateHistoryViewModel() };
             }
             _history.Show();
+        }
+
+        /// <summary>
+        /// The view model reaches its window through the registry to close it after a login.
+        /// </summary>
+        private void ShowLogin(LoginViewModel login)
+        {
+            var view = new LoginView { Owner = this, DataContext = login };
+            ViewRegistry.Instance.Register(login, view);
+            view.ShowDialog();
+            ViewRegistry.Instance.Unregister(login);
         }
 
         /// <summary>
