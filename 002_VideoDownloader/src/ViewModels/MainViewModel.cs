@@ -174,6 +174,12 @@ namespace VideoDownloader.ViewModels
         /// </summary>
         public event Action<string, PopupMessageType, string, bool> DownloadEnded;
 
+        /// <summary>
+        /// A page whose site asks for a login: the login's view model for that site, which the main
+        /// window shows. Its login goes through LogIn.
+        /// </summary>
+        public event Action<LoginViewModel> LoginRequested;
+
         public bool IsPremiumPackActivated
         {
             get { return _isPremiumPackActivated; }
@@ -318,6 +324,8 @@ namespace VideoDownloader.ViewModels
                 Mediator<ViewModelMessage>.Instance.NotifyColleagues(ViewModelMessage.MainWindowActivateRequested);
             // The picker's result has become the download's row by then.
             parsingViewModel.QualitySelectionRequested += (sender, args) => parsingViewModel.SelectViewModel.Closed += ShowRemoveBrandingNoticeIfNeeded;
+            // A private video asks for the login of its site.
+            parsingViewModel.LoginRequested += (sender, args) => LoginRequested?.Invoke(new LoginViewModel(UserSettings, parsingViewModel.SiteID));
         }
 
         /// <summary>
