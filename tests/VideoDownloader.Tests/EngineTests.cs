@@ -50,9 +50,10 @@ namespace VideoDownloader.Tests
         protected class Disk : IFolderInfoService
         {
             private readonly double _freeBytes;
-            public Disk(double freeBytes) { _freeBytes = freeBytes; }
+            private readonly bool _holdsTemp;
+            public Disk(double freeBytes, bool holdsTemp = true) { _freeBytes = freeBytes; _holdsTemp = holdsTemp; }
             public double AvailableFreeSpace(string path) => _freeBytes;
-            public bool TempFolderIsOnSameSystemDisk(string path) => true;
+            public bool TempFolderIsOnSameSystemDisk(string path) => _holdsTemp;
             public void CheckPath(string path) { }
             public DateTime GetCreationTime(string path) => DateTime.Now;
         }

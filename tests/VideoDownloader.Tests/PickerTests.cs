@@ -44,6 +44,22 @@ namespace VideoDownloader.Tests
             protected override void ShowNoFreeSpace(FreeSpaceCheckingResult checkingResult) => Refusals.Add(checkingResult);
         }
 
+        /// <summary>
+        /// The picker of a video of one quality, set to the plain download into the test's folder.
+        /// </summary>
+        private Picker PlainDownload(string title, int duration, long size, Wizards wizards, Disk disk, List<AbstractSelectionResult> results)
+        {
+            var info = new SingleVideoInfo { m_url = _server.Url(title + ".html"), m_title = title, m_duration = duration };
+            info.VideoLink.Add(new QualityInfo { m_url = _server.Url(title + ".mp4"), m_qualityID = 1, m_size = size });
+            var picker = new Picker(info, _settings, DurationConstraint(), wizards) { FolderInfoService = disk };
+            // No folder while choosing: the size estimate checks for a Windows path first.
+            picker.OutputFile.Directory = null;
+            picker.OnlyDownloadOption = true;
+            picker.OutputFile.Directory = _folder;
+            picker.Closed += results.Add;
+            return picker;
+        }
+
         [Fact]
         public void ConversionOfferEndedUnpaid_ThePickerGoesBackToThePlainDownload_WhichWorks()
         {
@@ -76,20 +92,14 @@ namespace VideoDownloader.Tests
         [Fact]
         public void LongVideo_HeldUntilTheDurationOfferCompletes_RefusedWithoutFreeSpace()
         {
-            var info = new SingleVideoInfo { m_url = _server.Url("long.html"), m_title = "Long", m_duration = 240 };
-            info.VideoLink.Add(new QualityInfo { m_url = _server.Url("long.mp4"), m_qualityID = 1 });
             var wizards = new Wizards();
-            var picker = new Picker(info, _settings, DurationConstraint(), wizards) { FolderInfoService = new Disk(0) };
-            picker.OutputFile.Directory = null;
-            picker.OnlyDownloadOption = true;
-            picker.OutputFile.Directory = _folder;
             var results = new List<AbstractSelectionResult>();
-            picker.Closed += results.Add;
+            var picker = PlainDownload("Long", 240, 0, wizards, new Disk(0), results);
 
             picker.DownloadCommand.Execute(null);
             Assert.Equal((FvdPremiumPackPurchaseFormSource.VideoDurationConstraint, 0), (wizards.Source.Value, picker.Refusals.Count));
             wizards.Complete();
-            Assert.Equal(FreeSpaceCheckingResult.NoFreeSpaceOnTempPath, Assert.Single(picker.Refusals));
+            Assert.Equal(FreeSpaceCheckingResult.NoFreeSpaceOnOutputPath, Assert.Single(picker.Refusals));
             Assert.Empty(results);
 
             picker.FolderInfoService = new Disk(1e12);
@@ -97,6 +107,20 @@ namespace VideoDownloader.Tests
             Assert.Empty(results);
             wizards.Complete();
             Assert.Equal(Path.Combine(_folder, "Long.mp4"), Assert.IsType<VideoSelectionResult>(Assert.Single(results)).OutputPath);
+        }
+
+        [Fact]
+        public void PlainDownload_RefusedByAnOutputDiskWithoutTheSpace_AnEmptyFolderIsNotOffered()
+        {
+            var results = new List<AbstractSelectionResult>();
+            var picker = PlainDownload("Clip", 1, 30 * 1024, new Wizards(), new Disk(1024, holdsTemp: false), results);
+
+            picker.DownloadCommand.Execute(null);
+            Assert.Equal(FreeSpaceCheckingResult.NoFreeSpaceOnOutputPath, Assert.Single(picker.Refusals));
+            Assert.Empty(results);
+
+            picker.OutputFile.Directory = "";
+            Assert.False(picker.DownloadCommand.CanExecute(null));
         }
     }
 }

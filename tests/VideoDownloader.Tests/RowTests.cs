@@ -79,7 +79,7 @@ namespace VideoDownloader.Tests
             OnUi(() => Bound(failed, "RetryCommand").Execute(null));
             WaitFor(() => row.IsFinished && failed.IsFinished);
 
-            Assert.Subset(notices.ToHashSet(), new[] { "IsWorking", "IsPaused", "IsFinished" }.ToHashSet());
+            Assert.Subset(notices.ToHashSet(), new[] { "IsWorking", "IsPaused", "IsFinished", "PlayFileCommand", "OpenFolderCommand" }.ToHashSet());
             Assert.Contains("IsFailed", failedNotices);
             Assert.True(Bound(row, "PlayFileCommand").CanExecute(null));
             File.Delete(Path.Combine(_folder, "long.mp4"));
@@ -119,7 +119,7 @@ namespace VideoDownloader.Tests
             OnUi(() => Bound(row, "RetryCommand").Execute(null));
             WaitFor(() => two.IsFinished && row.IsFinished);
             Assert.Subset(notices.ToHashSet(), new[] { "IsWorking", "IsFinished" }.ToHashSet());
-            Assert.Contains("IsFinished", twoNotices);
+            Assert.Subset(twoNotices.ToHashSet(), new[] { "IsFinished", "PlayCommand", "OpenFolderCommand" }.ToHashSet());
             Assert.True(two.PlayCommand.CanExecute(null));
 
             OnUi(() => row.RemoveCommand.Execute(row));

@@ -48,6 +48,18 @@ namespace VideoDownloader.Tests
         }
 
         [Fact]
+        public void Options_TheSavedDownloadCount_ShowsInTheMainWindowsPicker()
+        {
+            var main = Main(_manager);
+            var options = main.CreateOptionsViewModel(() => { });
+            options.SelectedDownloadCount = "3";
+
+            options.SaveCommand.Execute(null);
+
+            Assert.Equal("3", main.SpeedLimitViewModel.SelectedCount);
+        }
+
+        [Fact]
         public void Options_AnAccountAdded_IsKeptForItsSite_SaveAndCancelCloseTheDropOut()
         {
             var closing = "";

@@ -47,7 +47,8 @@ namespace VideoDownloader.Services
                 throw new ArgumentNullException("link");
             }
 
-            _action = result.SelectedAction;
+            // The picker's choice, as the action the task ends with.
+            _action = result.SelectedAction.ToLastTaskAction();
             _conversionType = result.OutputType.ToConversionType();
             // The output folder is the directory part of the chosen output file path.
             _outputFolder = System.IO.Path.GetDirectoryName(result.OutputPath);

@@ -4,8 +4,7 @@ using VideoDownloader.Settings;
 namespace VideoDownloader.ViewModels
 {
     /// <summary>
-    /// Automatic downloading: a copied address is downloaded at once, in the quality and with the
-    /// action the settings name.
+    /// The automatic-download setting, as an unfinished download keeps it.
     /// </summary>
     public class AutomationViewModel : ViewModelBase
     {
@@ -16,19 +15,9 @@ namespace VideoDownloader.ViewModels
             _userSettings = userSettings;
         }
 
-        /// <summary>
-        /// The main window's switch; the choice is kept in the registry at once.
-        /// </summary>
         public bool IsAutomationEnabled
         {
             get { return _userSettings.IsAutomationEnabled; }
-            set
-            {
-                if (value == _userSettings.IsAutomationEnabled) return;
-                _userSettings.IsAutomationEnabled = value;
-                _userSettings.SaveToRegistry();
-                OnPropertyChanged("IsAutomationEnabled");
-            }
         }
     }
 }

@@ -134,9 +134,12 @@ namespace VideoDownloader.ViewModels
             RequestClose.Execute(result);
         }
 
+        /// <summary>
+        /// A download waits for a quality and a folder.
+        /// </summary>
         protected override bool DownloadCanExecute()
         {
-            return SelectedLink() != null;
+            return SelectedLink() != null && !string.IsNullOrEmpty(OutputFile.Directory);
         }
 
         protected override bool IsNothingSelect()

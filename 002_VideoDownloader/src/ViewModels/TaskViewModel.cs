@@ -104,6 +104,8 @@ namespace VideoDownloader.ViewModels
                 OnPropertyChanged("IsFinished");
                 OnPropertyChanged("IsWorking");
                 OnPropertyChanged("IsPaused");
+                OnPropertyChanged("PlayFileCommand");
+                OnPropertyChanged("OpenFolderCommand");
             }
         }
 

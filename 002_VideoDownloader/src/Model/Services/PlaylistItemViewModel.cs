@@ -24,6 +24,8 @@ namespace VideoDownloader.Model.Services
                 OnPropertyChanged("IsFinished");
                 OnPropertyChanged("IsFailed");
                 OnPropertyChanged("IsConverting");
+                OnPropertyChanged("PlayCommand");
+                OnPropertyChanged("OpenFolderCommand");
             };
             subtask.ActionChanged += (sender, e) => OnPropertyChanged("IsConverting");
         }

@@ -211,11 +211,12 @@ namespace VideoDownloader.ViewModels.CustomControls
         }
 
         /// <summary>
-        /// Raises change notices for every derived property, because they all read the download
-        /// manager directly and hold no state of their own.
+        /// Takes the count from the download manager, then raises change notices for every derived
+        /// property, because the others read the manager directly.
         /// </summary>
         private void CollectionChanged()
         {
+            _currentCountLimit = _downloadManager.MaxDownloadsString;
             OnPropertyChanged("SpeedLimitItemSource");
             OnPropertyChanged("DownloadLimitItemSource");
             OnPropertyChanged("SelectedItemValueCountLimit");
