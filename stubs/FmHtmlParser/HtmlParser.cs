@@ -1,8 +1,9 @@
 // Stands for the maker's page parser (FmHtmlParser), which is not available here: a small working
 // replacement with no rules for any one site. It reads what a page itself shows: its title,
 // thumbnail, duration and description from the page's meta data, each media link (<video>,
-// <source>, <audio>, og:video, links to media files) as a quality, and a page with no media of its
-// own that links to video pages of its site as the list of them. A page that answers 401 or 403 is a
+// <source>, <audio>, og:video, links to media files) as a quality, its size the Content-Length that
+// the media's server gives to a HEAD request (0, not known, when it gives none or doesn't answer),
+// and a page with no media of its own that links to video pages of its site as the list of them. A page that answers 401 or 403 is a
 // private video of its site, which asks for a login. It has no site logins: each login ends as if
 // the site's login server were not found.
 using System;
@@ -269,8 +270,29 @@ namespace FmHtmlParser
                     m_url = url,
                     m_qualityID = qualityId,
                     m_codecID = extension == ".mp3" ? CodecID.MPEGAUDIO : extension == ".m4a" || extension == ".aac" ? CodecID.AAC : CodecID.Unknown,
+                    m_size = Length(url),
                     m_video = new VideoFrame { Width = width, Height = height }
                 };
+            }
+
+            /// <summary>
+            /// The media's length as its server gives it before a download; 0 when not known.
+            /// </summary>
+            private static long Length(string url)
+            {
+                try
+                {
+                    var request = WebRequest.Create(url);
+                    request.Method = "HEAD";
+                    using (var response = request.GetResponse())
+                    {
+                        return Math.Max(response.ContentLength, 0);
+                    }
+                }
+                catch (WebException)
+                {
+                    return 0;
+                }
             }
 
             private static Dictionary<string, string> Attributes(string text)

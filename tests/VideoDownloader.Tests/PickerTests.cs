@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using FMDownloaderSDK;
+using FmHtmlParser;
 using Monetization.Wizards.Downloader;
 using VideoDownloader.Model;
 using VideoDownloader.Model.Conversion;
@@ -45,12 +46,15 @@ namespace VideoDownloader.Tests
         }
 
         /// <summary>
-        /// The picker of a video of one quality, set to the plain download into the test's folder.
+        /// The picker of a served video of one quality as the page parser reads it, set to the plain
+        /// download into the test's folder.
         /// </summary>
-        private Picker PlainDownload(string title, int duration, long size, Wizards wizards, Disk disk, List<AbstractSelectionResult> results)
+        private Picker PlainDownload(string title, int duration, int size, Wizards wizards, Disk disk, List<AbstractSelectionResult> results)
         {
-            var info = new SingleVideoInfo { m_url = _server.Url(title + ".html"), m_title = title, m_duration = duration };
-            info.VideoLink.Add(new QualityInfo { m_url = _server.Url(title + ".mp4"), m_qualityID = 1, m_size = size });
+            _server.Page(title + ".html", $"<html><head><title>{title}</title><meta property=\"og:video:duration\" content=\"{duration}\"></head>"
+                + $"<body><video src=\"{title}.mp4\"></video></body></html>");
+            _server.Add(title + ".mp4", "video/mp4", Bytes(size));
+            var info = Assert.IsType<SingleVideoInfo>(new HtmlParser().Parse(_server.Url(title + ".html")));
             var picker = new Picker(info, _settings, DurationConstraint(), wizards) { FolderInfoService = disk };
             // No folder while choosing: the size estimate checks for a Windows path first.
             picker.OutputFile.Directory = null;
@@ -114,6 +118,7 @@ namespace VideoDownloader.Tests
         {
             var results = new List<AbstractSelectionResult>();
             var picker = PlainDownload("Clip", 1, 30 * 1024, new Wizards(), new Disk(1024, holdsTemp: false), results);
+            Assert.Equal(30, picker.QualityLinks.SelectedLink.Size);
 
             picker.DownloadCommand.Execute(null);
             Assert.Equal(FreeSpaceCheckingResult.NoFreeSpaceOnOutputPath, Assert.Single(picker.Refusals));
