@@ -611,8 +611,9 @@ namespace VideoDownloader
             Mediator<ViewModelMessage>.Instance.Register(CloseHostConnection, ViewModelMessage.ApplicationClosing);
 
             // A mutex that already exists is only logged; startup goes on either way. The mutex is
-            // kept for the program's life.
-            _workingMutex = new Mutex(true, @"Global\DownloaderWorkingMutex", out var createdNew);
+            // kept for the program's life and owned by the UI thread, which outlives this one.
+            var createdNew = false;
+            RunInUiThreadSync(() => _workingMutex = new Mutex(true, @"Global\DownloaderWorkingMutex", out createdNew));
             if (!createdNew)
             {
                 Logger.Warn("Couldn't create mutex.");

@@ -195,6 +195,15 @@ namespace VideoDownloader.Tests
             Assert.False(File.Exists(Path.Combine(_folder, "c.mp4")));
         }
 
+        [Fact]
+        public void SpeedLimitList_StartingUnlimited_OffersTheFixedLimits()
+        {
+            var list = new DynamicSpeedLimitList(DynamicSpeedLimitList.SpeedUnlimitedString);
+
+            var limits = Enumerable.Range(1, 10).Reverse().Select(i => (i * 100).ToString());
+            Assert.Equal(new[] { DynamicSpeedLimitList.SpeedUnlimitedString, "" }.Concat(limits), list.GetList());
+        }
+
         private string Generated(string name, string source)
         {
             var path = Path.Combine(_folder, name);

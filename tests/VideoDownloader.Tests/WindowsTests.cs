@@ -35,6 +35,11 @@ namespace VideoDownloader.Tests
             };
             options.SelectedSpeed = options.LimitSpeeds.Single(speed => speed.Name == "2048");
             options.SelectedDownloadCount = "3";
+            var notices = "";
+            options.PropertyChanged += (sender, args) => notices += args.PropertyName + " ";
+            options.SelectProxyCommand.Execute("no");
+            options.SelectProxyCommand.Execute("manual");
+            Assert.Equal(2, notices.Split(' ').Count(name => name == "ProxyDisabled"));
 
             options.SaveCommand.Execute(null);
             UserSettings.Instance.Reset();

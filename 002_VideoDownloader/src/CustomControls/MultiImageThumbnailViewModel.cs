@@ -27,10 +27,6 @@ namespace VideoDownloader.CustomControls {
             this.SetThumbnails();
         }
 
-        /// <summary>
-        /// Unlike the url constructor, no placeholder is added here, so an empty collection leaves
-        /// the list empty and SetThumbnails then fails on index 0.
-        /// </summary>
         public MultiImageThumbnailViewModel(IEnumerable<Bitmap> covers) {
             this._coverCollection = covers;
 
@@ -42,6 +38,9 @@ namespace VideoDownloader.CustomControls {
         private void InitThumbnails() {
             // Take(4) caps the grid at four; extra images are never used.
             this._thumbnails = this._coverCollection.Take(4).ToList();
+            if (_thumbnails.Count == 0) {
+                _thumbnails.Add(Resources.noImg);
+            }
         }
 
         private Bitmap LoadImage(string url) {
@@ -64,7 +63,7 @@ namespace VideoDownloader.CustomControls {
             }
 
             // The placeholder guarantees at least one entry, so SetThumbnails can always read
-            // index 0 on this path.
+            // index 0.
             if (_thumbnails.Count == 0) {
                 _thumbnails.Add(Resources.noImg);
             }

@@ -98,6 +98,8 @@ namespace VideoDownloader.Models
         {
             Mediator.Mediator.Instance.NotifyColleagues(ViewModelMessage.MediaFileStatusChanged, MediaFileStatus.Opening);
             _url = url;
+            // A cancel drops the workers; they are made again for the next open.
+            if (_openWorker == null || _detectWorker == null) InitializeOpenDetectWorkers();
             _openWorker.RunWorkerAsync();
         }
 
@@ -156,8 +158,7 @@ namespace VideoDownloader.Models
             if (e.Cancelled)
             {
                 Trace.WriteLine("Parser open cancelled.");
-                // A cancelled open drops the worker, so Open cannot run again on this instance
-                // until Reopen rebuilds the workers.
+                // A cancelled open drops the worker; the next Open or Reopen makes new workers.
                 _openWorker = null;
                 _parser = null;
                 result = ParsingResult.CancelParsing;
@@ -314,8 +315,8 @@ namespace VideoDownloader.Models
             // whitespace-only result falls back to Untitled.
             Title = MakeSafeName(_videoInfo.m_title);
             if (string.IsNullOrWhiteSpace(Title)) Title = DravotoCommon.Untitled;
-            Trace.WriteLine("Ссылка на thumbnail: {0}", _imageUrl ?? "null");
             _imageUrl = _videoInfo.m_thumbnail;
+            Trace.WriteLine("Ссылка на thumbnail: {0}", _imageUrl ?? "null");
             Site = _parser.MediaInfo.m_siteID;
             IsAdult = Site.IsAdult();
             SetCover();
@@ -481,8 +482,11 @@ namespace VideoDownloader.Models
                 }
 
                 response = (HttpWebResponse) request.GetResponse();
-                // The Bitmap is created before the finally block closes the response.
-                return new Bitmap(response.GetResponseStream());
+                // The Bitmap reads a copy of the image, as it keeps its stream for its lifetime and
+                // the finally block closes the response.
+                var image = new System.IO.MemoryStream();
+                response.GetResponseStream().CopyTo(image);
+                return new Bitmap(image);
             }
             catch (Exception ex)
             {
@@ -516,7 +520,7 @@ namespace VideoDownloader.Models
             _parser = new HtmlParser(url);
             // A running open is cancelled and waited for; then fresh workers are made, because the
             // cancel handler nulls _openWorker.
-            if (_openWorker.IsBusy)
+            if (_openWorker != null && _openWorker.IsBusy)
             {
                 _openWorker.CancelAsync();
                 while (_openWorker.IsBusy)

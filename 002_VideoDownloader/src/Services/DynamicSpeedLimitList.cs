@@ -90,7 +90,9 @@ namespace VideoDownloader.Services
             // Step multipliers, applied in this order. Each is scaled by GetModifiedDelta, so
             // larger speeds get coarser steps.
             _deltasForSpeedLimitCollection = new List<int> { 1, 1, 5, 10, 25, 50 };
-            CurrentSpeedLimitString = currentSpeed;
+            // Set directly, so that an unlimited (0) start, equal to the field's default, still builds its list.
+            _currentSpeed = StringToIntSpeedLimitsConverter(currentSpeed);
+            ChangeSpeedLimitCollection();
         }
 
         #endregion Constructors

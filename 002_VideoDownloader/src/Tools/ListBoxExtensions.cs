@@ -1,5 +1,6 @@
 namespace VideoDownloader.Tools
 {
+    using System.Collections.Generic;
     using System.Collections.Specialized;
     using System.Windows;
     using System.Windows.Controls;
@@ -21,10 +22,10 @@ namespace VideoDownloader.Tools
                 new UIPropertyMetadata(false, OnIsAutoscrolledChanged));
 
         /// <summary>
-        /// One shared field serves every list box, so the handler only ever scrolls the list box
-        /// whose property changed last.
+        /// The list box of each watched item source, so the handler scrolls the list box whose
+        /// collection changed.
         /// </summary>
-        private static ListBox _listBox;
+        private static readonly Dictionary<object, ListBox> _listBoxes = new Dictionary<object, ListBox>();
 
         /// <summary>
         /// Subscribes only if the item source raises change notifications; a plain list or an Items
@@ -33,17 +34,19 @@ namespace VideoDownloader.Tools
         private static void OnIsAutoscrolledChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             bool value = (bool) e.NewValue;
-            _listBox = d as ListBox;
-            if (_listBox == null) return;
-            INotifyCollectionChanged changeNotifiableSource = _listBox.Items.SourceCollection as INotifyCollectionChanged;
+            var listBox = d as ListBox;
+            if (listBox == null) return;
+            INotifyCollectionChanged changeNotifiableSource = listBox.Items.SourceCollection as INotifyCollectionChanged;
             if (changeNotifiableSource != null)
             {
                 if (value)
                 {
+                    _listBoxes[changeNotifiableSource] = listBox;
                     changeNotifiableSource.CollectionChanged += ListBoxDataCollectionChanged;
                 }
                 else
                 {
+                    _listBoxes.Remove(changeNotifiableSource);
                     changeNotifiableSource.CollectionChanged -= ListBoxDataCollectionChanged;
                 }
             }
@@ -51,8 +54,9 @@ namespace VideoDownloader.Tools
 
         private static void ListBoxDataCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (_listBox == null) return;
-            var listBoxItems = _listBox.Items;
+            ListBox listBox;
+            if (!_listBoxes.TryGetValue(sender, out listBox)) return;
+            var listBoxItems = listBox.Items;
 
             object item = null;
             switch (e.Action)
@@ -106,7 +110,7 @@ namespace VideoDownloader.Tools
                 // Makes the chosen item current before scrolling so selection and view stay in
                 // step.
                 listBoxItems.MoveCurrentTo(item);
-                _listBox.ScrollIntoView(item);
+                listBox.ScrollIntoView(item);
             }
         }
     }

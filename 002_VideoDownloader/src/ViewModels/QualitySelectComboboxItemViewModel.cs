@@ -151,6 +151,7 @@ namespace VideoDownloader.ViewModels
             // here: under the default cache option, BitmapImage may still read it after EndInit.
             var stream = new System.IO.MemoryStream();
             bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+            stream.Position = 0;
 
             bitmapImage.BeginInit();
             bitmapImage.StreamSource = stream;

@@ -40,12 +40,15 @@ namespace VideoDownloader.ViewModels.CustomControls
         }
 
         /// <summary>
-        /// Keeps at most four bitmaps; unlike the URL path there is no placeholder, so an empty
-        /// sequence leaves the list empty.
+        /// Keeps at most four bitmaps; like the URL path, an empty sequence gets the placeholder.
         /// </summary>
         private void InitThumbnails()
         {
             _thumbnails = _coverCollection.Take(4).ToList();
+            if (_thumbnails.Count == 0)
+            {
+                _thumbnails.Add(Resources.noImg);
+            }
         }
 
         private Bitmap LoadImage(string url)
@@ -73,8 +76,7 @@ namespace VideoDownloader.ViewModels.CustomControls
                 _thumbnails.Add(cover);
             }
 
-            // Guarantees at least one entry so SetThumbnails can always read index zero for the
-            // URL constructor.
+            // Guarantees at least one entry so SetThumbnails can always read index zero.
             if (_thumbnails.Count == 0)
             {
                 _thumbnails.Add(Resources.noImg);
@@ -89,7 +91,6 @@ namespace VideoDownloader.ViewModels.CustomControls
         {
             if (_thumbnails.Count < 4)
             {
-                // Throws for an empty list, which only the bitmap constructor can produce.
                 MainCover = _thumbnails[0];
                 IsFourOrMoreVideos = false;
                 return;

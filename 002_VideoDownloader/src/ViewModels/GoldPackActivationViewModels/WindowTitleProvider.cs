@@ -38,16 +38,13 @@ namespace VideoDownloader.ViewModels.GoldPackActivationViewModels
         }
 
         /// <summary>
-        /// Title is recomputed only when IsInstalling changes, so DefaultTitle or InstallingTitle
-        /// must be set before IsInstalling is toggled, or Title keeps the old text.
+        /// Title is recomputed when IsInstalling or either title text changes.
         /// </summary>
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
-            if (e.Property == IsInstallingProperty)
+            if (e.Property == IsInstallingProperty || e.Property == DefaultTitleProperty || e.Property == InstallingTitleProperty)
             {
-                // With IsInstalling left at its default false and never set, Title stays at its
-                // own default and never takes DefaultTitle.
-                Title = (bool)e.NewValue ? InstallingTitle : DefaultTitle;
+                Title = IsInstalling ? InstallingTitle : DefaultTitle;
             }
             base.OnPropertyChanged(e);
         }
