@@ -216,14 +216,13 @@ namespace RalsaBex
                 .Permit(Trigger.PremiumPackPurchaseFormShown, State.TwoPricesPremiumPackShown)
                 .OnExit(OnPurchaseFormShownOnHelp);          
 
-            // Re-entry exits and enters the state again, so every repeated Download click raises
-            // the duration event again. Closing the popup also raises it, because the exit handler
-            // runs on that transition as well.
+            // Re-entry exits and enters the state again, and closing the popup exits it too; only
+            // the exit to the purchase form raises the "shown" event.
             _stateMachine.Configure(State.VideoDurationConstraintPopupShown)
                 .PermitReentry(Trigger.UserClickedDownloadButtonOnSelectQualityForm)
                 .Permit(Trigger.PremiumPackPurchaseFormShown, State.TwoPricesPremiumPackShown)
                 .Permit(Trigger.UserClickedCloseOnVideoDurationConstraintPopupWindow, State.Initial)
-                .OnExit(OnPurchaseFormShownAfterClickOnVideoDurationConstraintView);
+                .OnExit(transition => { if (transition.Trigger == Trigger.PremiumPackPurchaseFormShown) OnPurchaseFormShownAfterClickOnVideoDurationConstraintView(); });
           
 
             // Conversion leads to its own two-price state so that button clicks there raise the

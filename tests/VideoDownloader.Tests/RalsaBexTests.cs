@@ -97,6 +97,8 @@ namespace VideoDownloader.Tests
         [InlineData("UserClickedBannerOnDownload,PremiumPackPurchaseFormShown", "PurchaseFormShownOnDownload")]
         [InlineData("UserSelectLimitedSpeed,PremiumPackPurchaseFormShown", "PurchaseFormShownOnSelectSpeed")]
         [InlineData("UserClickedDownloadButtonOnSelectQualityForm,PremiumPackPurchaseFormShown", "PurchaseFormShownAfterClickOnVideoDurationConstraintView")]
+        [InlineData("UserClickedDownloadButtonOnSelectQualityForm,UserClickedDownloadButtonOnSelectQualityForm", "")]
+        [InlineData("UserClickedDownloadButtonOnSelectQualityForm,UserClickedCloseOnVideoDurationConstraintPopupWindow", "")]
         [InlineData(ConversionForm, "PurchaseFormShownOnSelectPremiumConversionFormat")]
         [InlineData(MainForm + "UserClickedPayPalOneYearButtonOnTwoPricesWindow", "PayPalOneYearClickedOnTwoPricesWindow")]
         [InlineData(MainForm + "UserClickedCardOneYearButtonOnTwoPricesWindow", "CardOneYearClickedOnTwoPricesWindow")]
