@@ -191,11 +191,14 @@ namespace Analytics.Google
             // The task is registered before the continuation is attached, so a fast-finishing
             // request cannot be removed before it is added.
             AddRunningRequest(runningRequestTask);
-            // This runs on both success and failure, so every request leaves the pending list.
+            // This runs on both success and failure, so every request leaves the pending list and
+            // its form and answer are disposed.
             runningRequestTask.ContinueWith((task) =>
             {
                 var isSuccess = task.IsFaulted;
                 RemoveRunningRequest(runningRequestTask);
+                googleAnalyticsContent.Dispose();
+                if (task.Status == TaskStatus.RanToCompletion) task.Result.Dispose();
             });
         }
 

@@ -66,8 +66,8 @@ namespace Analytics.Google.DSL
         }
 
         /// <summary>
-        /// Drops trailing characters until the ASCII byte count fits; null and empty pass through
-        /// unchanged.
+        /// Drops trailing characters until the UTF-8 byte count, that of the posted form, fits;
+        /// null and empty pass through unchanged.
         /// </summary>
         private string TrimStringToFitASCIIBytesLength(string source, int length)
         {
@@ -76,13 +76,13 @@ namespace Analytics.Google.DSL
                 return source;
             }
 
-            // In ASCII each character counts as one byte, so a 600-character action is cut to its
-            // first 500 characters.
+            // An ASCII character counts as one byte, so a 600-character ASCII action is cut to its
+            // first 500 characters; a non-ASCII one counts two to four.
             var characters = source.ToCharArray();
             var stringLength = characters.Length;
             // The loop recounts bytes on each pass, so the cost grows with the square of the
             // excess length.
-            while (Encoding.ASCII.GetByteCount(characters, 0, stringLength) > length)
+            while (Encoding.UTF8.GetByteCount(characters, 0, stringLength) > length)
             {
                 --stringLength;
             }
