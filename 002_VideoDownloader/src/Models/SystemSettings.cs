@@ -209,6 +209,10 @@ namespace VideoDownloader.Models
                 // initialization error.
                 throw;
             }
+            finally
+            {
+                regedit.Close();
+            }
         }
 
         /// <summary>
@@ -217,7 +221,7 @@ namespace VideoDownloader.Models
         /// </summary>
         private static void LoadLocalMachineSettings(SystemSettings settings)
         {
-            RegistryKey rkey;
+            RegistryKey rkey = null;
             bool cultureIsSupported;
             try
             {
@@ -243,6 +247,10 @@ namespace VideoDownloader.Models
             {
                 settings.Culture = SupportedCulture.en_US.GetDescription();
                 settings.UseRealtimeExtractIfAvailable = DefaultValueUseRealtimeExtract;
+            }
+            finally
+            {
+                rkey?.Close();
             }
         }
 

@@ -68,6 +68,7 @@ namespace VideoDownloader.Services
             messageViewModel.QuickCloseRequest += (sender) =>
             {
                 messageViewModel.HideAnimationType = Dravoto.CustomControls.AnimationType.None;
+                ViewModelToViewDictionary.Remove(messageViewModel);
                 messageView.AnimatedClose();
             };
             messageViewModel.ShowRequest += (sender) => messageView.Show();
@@ -153,6 +154,8 @@ namespace VideoDownloader.Services
             {
                 if (ViewModelToViewDictionary.TryGetValue((PopupMessageViewModel)sender, out messageView))
                 {
+                    // A closed notice's window is no longer held.
+                    ViewModelToViewDictionary.Remove((PopupMessageViewModel)sender);
                     messageView.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                     {
                         messageView.AnimatedClose();

@@ -337,7 +337,7 @@ namespace VideoDownloader.Settings
         {
             // The date is saved with the invariant culture and parsed the same way; an unparsable
             // value falls back to today.
-            var lastUpdateString = regedit.GetValue(LastUpdateCheckKey, DateTime.Today.ToString());
+            var lastUpdateString = regedit.GetValue(LastUpdateCheckKey, DateTime.Today.ToString(CultureInfo.InvariantCulture));
             DateTime result;
             CultureInfo provider = CultureInfo.InvariantCulture;
             bool parsed = DateTime.TryParse(lastUpdateString, provider, DateTimeStyles.None, out result);

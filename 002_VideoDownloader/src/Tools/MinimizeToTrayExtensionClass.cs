@@ -10,16 +10,14 @@ namespace VideoDownloader.Tools
     internal static class MinimizeToTrayExtensionClass
     {
         /// <summary>
-        /// Holds one MinimizeToTray per window; entries are never removed, so a window stays
-        /// referenced after it closes.
+        /// Holds one MinimizeToTray per window; a window's entry is removed when it closes.
         /// </summary>
         private static Dictionary<Window, MinimizeToTray> _list = new Dictionary<Window, MinimizeToTray>();
 
         public static void EnableHideToTray(this Window window)
         {
             // The first call only registers the window, because the constructor already
-            // subscribes. Later calls subscribe again, and calling Enable twice without Disable
-            // subscribes the handler twice.
+            // subscribes. Later calls subscribe again, once however often Enable is called.
             if (_list.ContainsKey(window))
             {
                 MinimizeToTray minimizeToTray;
@@ -55,6 +53,8 @@ namespace VideoDownloader.Tools
                 if (window == null) return;
                 _window = window;
                 _window.StateChanged += HandleStateChanged;
+                // A closed window's tray icon goes, and the window is no longer held.
+                _window.Closed += (sender, e) => { _notifyIcon?.Dispose(); _list.Remove(_window); };
             }
 
             private void HandleStateChanged(object sender, EventArgs e)
@@ -92,6 +92,7 @@ namespace VideoDownloader.Tools
 
             public void Enable()
             {
+                _window.StateChanged -= HandleStateChanged;
                 _window.StateChanged += HandleStateChanged;
             }
 

@@ -725,6 +725,7 @@ namespace VideoDownloader.ViewModels
                 this._userSettings.IsAdultProtecionEnabled = false;
                 this._userSettings.MasterPassword = string.Empty;
             }
+            ViewRegistry.Instance.Unregister(viewModel);
         }
 
         private void LockAdultSitesExecute()

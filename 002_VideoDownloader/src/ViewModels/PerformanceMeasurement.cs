@@ -15,9 +15,8 @@ namespace VideoDownloader.ViewModels
 
         public PerformanceMeasurement(string filename)
         {
-            // OpenOrCreate does not truncate, so a shorter run leaves the tail of an older file
-            // after the new text.
-            var stream = new FileStream(filename, FileMode.OpenOrCreate);
+            // Create empties an older file, so no tail of a longer run is left after the new text.
+            var stream = new FileStream(filename, FileMode.Create);
             _writer = new StreamWriter(stream);
             _stopwatch = new Stopwatch();
 

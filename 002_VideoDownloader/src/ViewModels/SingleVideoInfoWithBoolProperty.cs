@@ -109,11 +109,11 @@ namespace VideoDownloader.ViewModels
         {
             string args;
             // If the file is gone, explorer opens its folder instead. If the folder is gone too,
-            // nothing happens.
+            // or the path has none yet, nothing happens.
             if (!File.Exists(_outputPath))
             {
-                string folder = Path.GetDirectoryName(_outputPath);
-                if (folder != null && !Directory.Exists(folder))
+                string folder = string.IsNullOrEmpty(_outputPath) ? null : Path.GetDirectoryName(_outputPath);
+                if (!Directory.Exists(folder))
                 {
                     return;  
                 }
