@@ -19,7 +19,7 @@ namespace Analytics.Google
         /// Several tracking ids split events across properties, so choose the matching one when
         /// adding a case.
         /// </summary>
-        private const string GoldPackSalesPipeline = "UA-00000000-10";
+        private const string GoldPackSalesPipelineTrackingId = "UA-00000000-10";
         private const string FvcExperimentsTrackingId = "UA-00000000-54";
         private const string FvdPremiumPackTrackingId = "UA-00000000-48";
         private const string NPS = "NPS";
@@ -74,22 +74,22 @@ namespace Analytics.Google
             {
                 case FeedbackSentEvent feedbackSentEvent:
                     // The rating integer is sent as the label, so a rate of 9 becomes "9".
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, NPS, "send_feedback", feedbackSentEvent.Rate.ToString());
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, NPS, "send_feedback", feedbackSentEvent.Rate.ToString());
                     break;
                 case FeedbackBannerClosedEvent feedbackBannerClosedEvent:
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, NPS, "close_banner");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, NPS, "close_banner");
                     break;
                 case FeedbackBannerShownEvent feedbackBannerShownEvent:
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, NPS, "show_banner");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, NPS, "show_banner");
                     break;
                 case LicenseKeyActivatedInCommonActivationWindowEvent licenseActivatedInWindowEvent:
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, CommonActivationWindow, "activation");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, CommonActivationWindow, "activation");
                     break;
                 case CommonActivationWindowClosedEvent commonActivationWindowClosedEvent:
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, CommonActivationWindow, "close_window");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, CommonActivationWindow, "close_window");
                     break;
                 case ToolbarActivateKeyButtonClickedEvent toolbarButtonClickedEvent:
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, CommonActivationWindow, "show_window");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, CommonActivationWindow, "show_window");
                     break;
                 case ExperimentWatermarkOnAppStartEvent experimentWatermarkEvent:
                     // The value already carries the "6_v2_" prefix added by the event.
@@ -100,66 +100,66 @@ namespace Analytics.Google
                     break;
                 case GiraffeSpeedPackShowFormEvent speedPackShowFormEvent:
                     // The label is a fixed literal, whatever form was actually shown.
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, SpeedPack, "sale_speed_pack", "show_speed_pack_purchase_form_45%");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, SpeedPack, "sale_speed_pack", "show_speed_pack_purchase_form_45%");
                     break;
                 case GiraffeSpeedPackSaleEvent speedPackSaleEvent:
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, SpeedPack, "sale_speed_pack", speedPackSaleEvent.CodePaymentSystem);
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, SpeedPack, "sale_speed_pack", speedPackSaleEvent.CodePaymentSystem);
                     break;
                 case LicenseServerStatusInaccessibilityEvent licenseServerInaccessibilityEvent:
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, LicenseServerStatusInaccessibility, "host_server_changed");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, LicenseServerStatusInaccessibility, "host_server_changed");
                     break;
                 case GoldPackShowPurchaseFromMenuEvent showPurchaseFromMenuEvent:
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, SalesPipeline, "show_gold_purchase_form", "2_prices_help");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, SalesPipeline, "show_gold_purchase_form", "2_prices_help");
                     break;
                 case GoldPackShowPurchaseFromAdsEvent showPurchaseFromAdsEvent:
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, SalesPipeline, "show_gold_purchase_form", "2_prices_main_banner_install");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, SalesPipeline, "show_gold_purchase_form", "2_prices_main_banner_install");
                     break;
                 case GoldPackShowPurchaseFromDvdEvent showPurchaseFromDvdEvent:
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, SalesPipeline, "show_gold_purchase_form", "2_prices_DVD");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, SalesPipeline, "show_gold_purchase_form", "2_prices_DVD");
                     break;
                 case GoldPackShowPurchaseFromConversionEvent showPurchaseFromConversionEvent:
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, SalesPipeline, "show_gold_purchase_form", "2_prices_conversion");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, SalesPipeline, "show_gold_purchase_form", "2_prices_conversion");
                     break;
                 // Plain purchase-form views carry no label, unlike the source-specific cases
                 // above.
                 case GoldPackShowPurchaseEvent showPurchaseEvent:
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, SalesPipeline, "show_gold_purchase_form");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, SalesPipeline, "show_gold_purchase_form");
                     break;
                 case GoldPackShowPurchaseFromCustomWatermarkEvent showPurchaseEvent:
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, CustomWatermark, "show_purchase_form");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, CustomWatermark, "show_purchase_form");
                     break;
                 case CustomWatermarkShowBannerEvent watermarkShowBannerEvent:
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, CustomWatermark, "show_banner");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, CustomWatermark, "show_banner");
                     break;
                 case GoldPackFastSpringOneYearClickEvent goldPackFastSpringOneYearClickEvent:
                     // Price clicks go under Custom Watermark or Sales Pipeline, depending on the
                     // event flag; the action names the price tier, and the label names the payment
                     // method.
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, GetCategoryForCustomWatermarkTaggedEvent(goldPackFastSpringOneYearClickEvent), "gold_9_price_selected", "card");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, GetCategoryForCustomWatermarkTaggedEvent(goldPackFastSpringOneYearClickEvent), "gold_9_price_selected", "card");
                     break;
                 case GoldPackFastSpringUnlimitedClickEvent goldPackFastSpringUnlimitedClickEvent:
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, GetCategoryForCustomWatermarkTaggedEvent(goldPackFastSpringUnlimitedClickEvent), "gold_19_price_selected", "card");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, GetCategoryForCustomWatermarkTaggedEvent(goldPackFastSpringUnlimitedClickEvent), "gold_19_price_selected", "card");
                     break;
                 case GoldPackPayPalOneYearClickEvent goldPackPayPalOneYearClickEvent:
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, GetCategoryForCustomWatermarkTaggedEvent(goldPackPayPalOneYearClickEvent), "gold_9_price_selected", "paypal");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, GetCategoryForCustomWatermarkTaggedEvent(goldPackPayPalOneYearClickEvent), "gold_9_price_selected", "paypal");
                     break;
                 case GoldPackPayPalUnlimitedClickEvent goldPackPayPalUnlimitedClickEvent:
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, GetCategoryForCustomWatermarkTaggedEvent(goldPackPayPalUnlimitedClickEvent), "gold_19_price_selected", "paypal");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, GetCategoryForCustomWatermarkTaggedEvent(goldPackPayPalUnlimitedClickEvent), "gold_19_price_selected", "paypal");
                     break;
                 case ExperimentPriceTier2EuroEvent experimentPriceEvent:
                     SendGoogleAnalyticsEvent(FvcExperimentsTrackingId, Tier2PriceEuro, experimentPriceEvent.CurrencyVariant);
                     break;
                 case ReactivateKeyShowEvent reactivateKeyShowedEvent:
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, ReactivateKey, "show_button");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, ReactivateKey, "show_button");
                     break;
                 case ReactivateKeySuccessEvent reactivateKeySuccessEvent:
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, ReactivateKey, "show_success");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, ReactivateKey, "show_success");
                     break;
                 case ReactivateKeyFailedEvent reactivateKeyFailedEvent:
-                    SendGoogleAnalyticsEvent(GoldPackSalesPipeline, ReactivateKey, "show_fail");
+                    SendGoogleAnalyticsEvent(GoldPackSalesPipelineTrackingId, ReactivateKey, "show_fail");
                     break;
                 case YoutubeParsingFailedEvent youtubeParsingFailedEvent:
-                    // The failing URL becomes the label; the builder trims it to 500 ASCII bytes,
+                    // The failing URL becomes the label; the builder trims it to 500 bytes,
                     // and the error message is not sent.
                     SendGoogleAnalyticsEvent(FvdPremiumPackTrackingId, ParsingErrors, "parse", youtubeParsingFailedEvent.ErrorUrl);
                     break;
@@ -195,7 +195,6 @@ namespace Analytics.Google
             // its form and answer are disposed.
             runningRequestTask.ContinueWith((task) =>
             {
-                var isSuccess = task.IsFaulted;
                 RemoveRunningRequest(runningRequestTask);
                 googleAnalyticsContent.Dispose();
                 if (task.Status == TaskStatus.RanToCompletion) task.Result.Dispose();

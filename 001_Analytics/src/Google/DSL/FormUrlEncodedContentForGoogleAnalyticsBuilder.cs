@@ -43,7 +43,7 @@ namespace Analytics.Google.DSL
         /// </summary>
         public FormUrlEncodedContentForGoogleAnalyticsBuilder WithCategory(string category)
         {
-            _category = TrimStringToFitASCIIBytesLength(category, 150);
+            _category = TrimStringToFitUtf8BytesLength(category, 150);
             return this;
         }
 
@@ -52,7 +52,7 @@ namespace Analytics.Google.DSL
         /// </summary>
         public FormUrlEncodedContentForGoogleAnalyticsBuilder WithAction(string action)
         {
-            _action = TrimStringToFitASCIIBytesLength(action, 500);
+            _action = TrimStringToFitUtf8BytesLength(action, 500);
             return this;
         }
 
@@ -61,7 +61,7 @@ namespace Analytics.Google.DSL
         /// </summary>
         public FormUrlEncodedContentForGoogleAnalyticsBuilder WithLabel(string label)
         {
-            _label = TrimStringToFitASCIIBytesLength(label, 500);
+            _label = TrimStringToFitUtf8BytesLength(label, 500);
             return this;
         }
 
@@ -69,7 +69,7 @@ namespace Analytics.Google.DSL
         /// Drops trailing characters until the UTF-8 byte count, that of the posted form, fits;
         /// null and empty pass through unchanged.
         /// </summary>
-        private string TrimStringToFitASCIIBytesLength(string source, int length)
+        private string TrimStringToFitUtf8BytesLength(string source, int length)
         {
             if (string.IsNullOrEmpty(source))
             {
