@@ -17,12 +17,12 @@ namespace GAnalytics
     /// Passes hits on to the collector it wraps only while its condition holds, asked at every
     /// send.
     /// </summary>
-    public class CondititonAnalyticsSender : AnalyticsCollectorBase
+    public class ConditionAnalyticsSender : AnalyticsCollectorBase
     {
         private readonly AnalyticsCollectorBase _collector;
         private readonly Func<bool> _condition;
 
-        public CondititonAnalyticsSender(AnalyticsCollectorBase collector, Func<bool> condition,
+        public ConditionAnalyticsSender(AnalyticsCollectorBase collector, Func<bool> condition,
             IDictionary<ApplicationEvents, Func<IParameter>> mapping, IDictionary<ApplicationEvents, ParamsFunc> mappingWithParams)
             : base(mapping, mappingWithParams)
         {
@@ -42,7 +42,7 @@ namespace GAnalytics
     /// <summary>
     /// Sends only when the user allowed statistics both when it was built and at the send.
     /// </summary>
-    public class UserAllowedAnalyticsSender : CondititonAnalyticsSender
+    public class UserAllowedAnalyticsSender : ConditionAnalyticsSender
     {
         public UserAllowedAnalyticsSender(AnalyticsCollectorBase collector, bool isAllowed, Func<bool> isAllowedNow,
             IDictionary<ApplicationEvents, Func<IParameter>> mapping)

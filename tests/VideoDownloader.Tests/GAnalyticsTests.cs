@@ -84,7 +84,7 @@ namespace VideoDownloader.Tests
                 UserID = Guid.NewGuid(), Version = "1.2", CurrentApplicationShortName = "FVD", IsStatisticsInstalled = true
             };
             var mappings = new FvdAnalyticsMappings();
-            var collector = new VideoDuationConstraintAnalyticsCollectorProvider(mappings.GetGoogleAnalyticsMapping(),
+            var collector = new VideoDurationConstraintAnalyticsCollectorProvider(mappings.GetGoogleAnalyticsMapping(),
                 mappings.GetGoogleAnalyticsParametrizedMapping()).GetInstance();
 
             collector.Send(ApplicationEvents.ShowRemoveBrandingBannerPositive);

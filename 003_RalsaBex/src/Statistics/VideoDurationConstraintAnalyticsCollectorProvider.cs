@@ -14,13 +14,13 @@ namespace RalsaBex.Statistics
     /// Lazily builds one analytics collector per provider instance and reuses it on every later
     /// call.
     /// </summary>
-    public class VideoDuationConstraintAnalyticsCollectorProvider : IAnalyticsCollectorProvider
+    public class VideoDurationConstraintAnalyticsCollectorProvider : IAnalyticsCollectorProvider
     {
         private readonly IDictionary<ApplicationEvents, Func<IParameter>> _gaMapping;
         private readonly IDictionary<ApplicationEvents, AnalyticsCollectorBase.ParamsFunc> _gaMappingWithParams;
         private AnalyticsCollectorBase _collector;
 
-        public VideoDuationConstraintAnalyticsCollectorProvider(
+        public VideoDurationConstraintAnalyticsCollectorProvider(
             IDictionary<ApplicationEvents, Func<IParameter>> gaMapping, 
             IDictionary<ApplicationEvents, AnalyticsCollectorBase.ParamsFunc> gaMappingWithParams)
         {
@@ -34,7 +34,7 @@ namespace RalsaBex.Statistics
           // Built on first call only; not guarded against concurrent first calls. The wrappers
           // gate sending on IsStatisticsInstalled. The lambdas re-read it each time, while the
           // plain argument captures its value at build time.
-          return _collector ?? (_collector = new CondititonAnalyticsSender(
+          return _collector ?? (_collector = new ConditionAnalyticsSender(
           new UserAllowedAnalyticsSender(
               SessionedGAnalyticsCollector.Create(
                   "UA-XXXXXXXX-XX",

@@ -23,7 +23,7 @@ namespace GAnalytics.GAnalytics
         /// </summary>
         public static AnalyticsCollectorBase GetForRemoveBrandingSalesPipelineGAnalyticsCollector(IOptions options, ApplicationSettings applicationSettings)
         {
-            return new CondititonAnalyticsSender(GetForPremiumPackSalesPipeline(applicationSettings), () => !options.PremiumPackActivated, null, null);
+            return new ConditionAnalyticsSender(GetForPremiumPackSalesPipeline(applicationSettings), () => !options.PremiumPackActivated, null, null);
         }
     }
 }
