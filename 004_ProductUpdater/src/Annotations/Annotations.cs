@@ -34,7 +34,7 @@ namespace ProductUpdater.Annotations
 		/// <summary>
 		/// Equals 7, combining Access, Assign and InstantiatedWithFixedConstructorSignature.
 		/// </summary>
-		Default = 1 | 2 | 4,
+		Default = Access | Assign | InstantiatedWithFixedConstructorSignature,
 		Access = 1,
 		Assign = 2,
 		InstantiatedWithFixedConstructorSignature = 4,
@@ -51,7 +51,7 @@ namespace ProductUpdater.Annotations
 		/// <summary>
 		/// Shares the value 1 with Itself, so the two cannot be told apart at run time.
 		/// </summary>
-		Default = 1,
+		Default = Itself,
 		Itself = 1,
 		Members = 2,
 		/// <summary>

@@ -16,22 +16,22 @@ namespace Common.Tools
 
         const string _prefixFirst = "first_";
 
-        public static string BuildEventName(AnalyticsEventType eventType,bool _isNotWithFirstPrefix)
+        public static string BuildEventName(AnalyticsEventType eventType,bool isNotWithFirstPrefix)
         {
-            string _eventNameMain = "";
+            string eventNameMain = "";
 
             switch (eventType)
             {
                 case AnalyticsEventType.ShowFakeInMainWindow:
-                    _eventNameMain = _shownFakeUpdateMainWindowBanner;
+                    eventNameMain = _shownFakeUpdateMainWindowBanner;
                     break;
 
                 case AnalyticsEventType.ClickFakeInMainWindow:
-                    _eventNameMain = _clickFakeUpdateMainWindowBanner;
+                    eventNameMain = _clickFakeUpdateMainWindowBanner;
                     break;
 
                 case AnalyticsEventType.CloseFakeInMainWindow:
-                    _eventNameMain = _closeFakeUpdateMainWindowBanner;
+                    eventNameMain = _closeFakeUpdateMainWindowBanner;
                     break;
                 // An enum value outside the three cases leaves the main name empty, so the result
                 // is "" or just "first_".
@@ -43,10 +43,10 @@ namespace Common.Tools
             // The flag is inverted: passing false adds the prefix, so
             // BuildEventName(ClickFakeInMainWindow, false) gives
             // "first_clicked_fake_update_tray_banner_", and true gives it without "first_".
-            if (!_isNotWithFirstPrefix)
-                return _prefixFirst + _eventNameMain;
+            if (!isNotWithFirstPrefix)
+                return _prefixFirst + eventNameMain;
             else
-                return _eventNameMain;
+                return eventNameMain;
 
                 
         }
