@@ -26,13 +26,7 @@ namespace VideoDownloader.Mediator
             }
         }
 
-        /// <summary>
-        /// The lock object is never taken here, so Register and NotifyColleagues are not
-        /// synchronized.
-        /// </summary>
-        private volatile Object _locker = new Object();
-
-        private MultiDictionary<Enums.ViewModelMessage, Action<Object>> _linksList = new MultiDictionary<Enums.ViewModelMessage, Action<Object>>();
+        private MultiDictionary<Enums.ViewModelMessage, Action<Object>> _callbacks = new MultiDictionary<Enums.ViewModelMessage, Action<Object>>();
 
         /// <summary>
         /// Registrations are never removed and the same callback may be added twice, running twice
@@ -40,7 +34,7 @@ namespace VideoDownloader.Mediator
         /// </summary>
         public void Register(Action<Object> callback, Enums.ViewModelMessage message)
         {
-            this._linksList.Add(message, callback);
+            this._callbacks.Add(message, callback);
         }
 
 
@@ -49,9 +43,9 @@ namespace VideoDownloader.Mediator
         /// </summary>
         public void NotifyColleagues(Enums.ViewModelMessage message, Object args)
         {
-            if (this._linksList.ContainsKey(message))
+            if (this._callbacks.ContainsKey(message))
             {
-                foreach (var callback in this._linksList[message])
+                foreach (var callback in this._callbacks[message])
                 {
                     callback(args);
                 }

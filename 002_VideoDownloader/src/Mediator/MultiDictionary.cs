@@ -14,13 +14,13 @@ namespace VideoDownloader.Mediator
         /// </summary>
         public void Add(TKey key, TValue newItem)
         {
-            KeyExist(key);
+            EnsureKey(key);
             this[key].Add(newItem);
         }
 
         public void AddRange(TKey key, IEnumerable<TValue> items)
         {
-            KeyExist(key);
+            EnsureKey(key);
             this[key].AddRange(items);
         }
 
@@ -60,7 +60,7 @@ namespace VideoDownloader.Mediator
         /// <summary>
         /// Ensures the key has a non-null list, also repairing a key that was stored with null.
         /// </summary>
-        private void KeyExist(TKey key)
+        private void EnsureKey(TKey key)
         {
             if (ContainsKey(key))
             {

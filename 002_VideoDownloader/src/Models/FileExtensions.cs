@@ -17,41 +17,41 @@ namespace VideoDownloader.Models
         /// </summary>
         public static string GetDialogFilter(string extension)
         {
-            string extenstionFilter;
+            string extensionFilter;
             switch (extension)
             {
                 case Extension_FLV:
-                    extenstionFilter = "FLV|*";
+                    extensionFilter = "FLV|*";
                     break;
                 case Extension_MP4:
-                    extenstionFilter = "MP4|*";
+                    extensionFilter = "MP4|*";
                     break;
                 case Extension_3GP:
-                    extenstionFilter = "3GP|*";
+                    extensionFilter = "3GP|*";
                     break;
                 case Extension_AVI:
-                    extenstionFilter = "AVI|*";
+                    extensionFilter = "AVI|*";
                     break;
                 case Extension_MKV:
-                    extenstionFilter = "MKV|*";
+                    extensionFilter = "MKV|*";
                     break;
                 case Extension_AAC:
-                    extenstionFilter = "AAC|*";
+                    extensionFilter = "AAC|*";
                     break;
                 case Extension_AMR:
-                    extenstionFilter = "AMR|*";
+                    extensionFilter = "AMR|*";
                     break;
                 case Extension_MP3:
-                    extenstionFilter = "MP3|*";
+                    extensionFilter = "MP3|*";
                     break;
                 default:
-                    extenstionFilter = string.Empty;
+                    extensionFilter = string.Empty;
                     break;
             }
 
-            if (!string.IsNullOrEmpty(extenstionFilter))
+            if (!string.IsNullOrEmpty(extensionFilter))
             {
-                return string.Format(extenstionFilter + "{0}", extension);
+                return string.Format(extensionFilter + "{0}", extension);
             }
 
             return string.Empty;

@@ -162,9 +162,7 @@ namespace VideoDownloader.Models
                 (int)FM_TrackType.FM_TRACK_VIDEO, 0);
 
             //set codec name
-            var fmFormatVideo = new FormatCodecVideo();
-            fmFormatVideo.CodecBSTR = videoCodecPreset.CodecSTR;
-            FormatCodecVideo outputCodecVideo = fmFormatVideo;
+            var outputCodecVideo = new FormatCodecVideo { CodecBSTR = videoCodecPreset.CodecSTR };
 
             //set resolution
             int origWidth = 0;
@@ -315,7 +313,7 @@ namespace VideoDownloader.Models
             _audioProfileManager.CodecsGUID = preset.Audio.CodecSTR;
             _audioProfileManager.SetFilter();
             var channelsInByte = _audioProfileManager.GetChannels();
-            List<int> channels = channelsInByte.Select(channela => (int)channela).ToList();
+            List<int> channels = channelsInByte.Select(channel => (int)channel).ToList();
             return OutputValue(channels, outputChannels,
                                preset.Audio.Channels.Min, preset.Audio.Channels.Max);
         }
@@ -430,9 +428,9 @@ namespace VideoDownloader.Models
             _audioProfileManager.SamplePerSec = sampleRate;
             _audioProfileManager.BitsPerSample = (byte)sampleSize;
             _audioProfileManager.SetFilter();
-            var biteratesInByte = _audioProfileManager.GetBytesPerSec();
+            var bitrates = _audioProfileManager.GetBytesPerSec();
 
-            return OutputValue(biteratesInByte, origAudioBitrate, preset.Audio.Bitrate.Min,
+            return OutputValue(bitrates, origAudioBitrate, preset.Audio.Bitrate.Min,
                                preset.Audio.Bitrate.Max);
         }
 
@@ -792,32 +790,32 @@ namespace VideoDownloader.Models
 
             if (possibleValues.Count == 0)
                 return origValue;
-            List<FrameRateStruct> frSamplesPerSecs = new List<FrameRateStruct>(possibleValues);//clone
+            List<FrameRateStruct> sortedFrameRates = new List<FrameRateStruct>(possibleValues);//clone
             FrameRateComparer comparer = new FrameRateComparer();
-            frSamplesPerSecs.Sort(comparer);
-            var out_ = new FrameRateStruct();
+            sortedFrameRates.Sort(comparer);
+            var frameRate = new FrameRateStruct();
 
-            out_.TimeDen = frSamplesPerSecs.First().TimeDen;
-            out_.TimeNum = frSamplesPerSecs.First().TimeNum;
+            frameRate.TimeDen = sortedFrameRates.First().TimeDen;
+            frameRate.TimeNum = sortedFrameRates.First().TimeNum;
 
-            for (int i = 0; i < frSamplesPerSecs.Count; i++)
+            for (int i = 0; i < sortedFrameRates.Count; i++)
             {
-                if (frSamplesPerSecs[i].Quotient < minValue)
+                if (sortedFrameRates[i].Quotient < minValue)
                 {
-                    out_.TimeDen = origValue.TimeDen;
-                    out_.TimeNum = origValue.TimeNum;
+                    frameRate.TimeDen = origValue.TimeDen;
+                    frameRate.TimeNum = origValue.TimeNum;
                     continue;
                 }
-                if (frSamplesPerSecs[i].Quotient > maxValue && maxValue > 0)
+                if (sortedFrameRates[i].Quotient > maxValue && maxValue > 0)
                     break;
-                out_.TimeDen = frSamplesPerSecs[i].TimeDen;
-                out_.TimeNum = frSamplesPerSecs[i].TimeNum;
-                if (frSamplesPerSecs[i].TimeDen == origValue.TimeDen && frSamplesPerSecs[i].TimeNum == origValue.TimeNum)
+                frameRate.TimeDen = sortedFrameRates[i].TimeDen;
+                frameRate.TimeNum = sortedFrameRates[i].TimeNum;
+                if (sortedFrameRates[i].TimeDen == origValue.TimeDen && sortedFrameRates[i].TimeNum == origValue.TimeNum)
                         break;
-                    if (frSamplesPerSecs[i].Quotient > origValue.Quotient)
+                    if (sortedFrameRates[i].Quotient > origValue.Quotient)
                         break;
             }
-            return out_;
+            return frameRate;
         }
 
         /// <summary>
@@ -827,20 +825,20 @@ namespace VideoDownloader.Models
         /// <returns>FormatFile.</returns>
         private FormatFile GetFileFormat(FormatFile sourceFormat)
         {
-            var _fileFormat = new FormatFile();
+            var fileFormat = new FormatFile();
             if (!string.IsNullOrWhiteSpace(_selectedPreset.FormatFile.Format))
-                _fileFormat.FormatBSTR = _selectedPreset.FormatFile.Format;
-            _fileFormat.Comment = "www.dravoto.com";
+                fileFormat.FormatBSTR = _selectedPreset.FormatFile.Format;
+            fileFormat.Comment = "www.dravoto.com";
             if (sourceFormat != null)
             {
-                _fileFormat.Album = sourceFormat.Album;
-                _fileFormat.Artist = sourceFormat.Artist;
-                _fileFormat.Author = sourceFormat.Author;
-                _fileFormat.Title = sourceFormat.Title;
-                _fileFormat.Track = sourceFormat.Track;
-                _fileFormat.Year = sourceFormat.Year;
+                fileFormat.Album = sourceFormat.Album;
+                fileFormat.Artist = sourceFormat.Artist;
+                fileFormat.Author = sourceFormat.Author;
+                fileFormat.Title = sourceFormat.Title;
+                fileFormat.Track = sourceFormat.Track;
+                fileFormat.Year = sourceFormat.Year;
             }
-            return _fileFormat;
+            return fileFormat;
         }
 
         private Preset GetPreset()
@@ -940,7 +938,7 @@ namespace VideoDownloader.Models
                 if(progress == -1)
                 {
                     _convertTimer.Stop();
-                    if(IsOutputuFileExists())
+                    if(IsOutputFileExists())
                         OnConversionEnded();
                     return;
                 }
@@ -952,7 +950,7 @@ namespace VideoDownloader.Models
             }
         }
 
-        private bool IsOutputuFileExists()
+        private bool IsOutputFileExists()
         {
             if (! File.Exists(_outFile))
             {
@@ -967,10 +965,10 @@ namespace VideoDownloader.Models
 
         private void OnProgressChanged(int progress)
         {
-            var converterProgessChanged = ProgressChanged;
-            if(converterProgessChanged != null)
+            var handler = ProgressChanged;
+            if(handler != null)
             {
-                converterProgessChanged(progress);
+                handler(progress);
             }
         }
 

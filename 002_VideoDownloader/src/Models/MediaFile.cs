@@ -46,7 +46,7 @@ namespace VideoDownloader.Models
         private readonly List<Account> _youtubeAccounts;
         private readonly List<Account> _facebookAccounts;
         private readonly List<Account> _nicovideoAccounts;
-        private int _accountConter;
+        private int _accountCounter;
         private bool _isNotSavedAccount;
         private bool _isPrivateVideo;
         private Account _currentAccount;
@@ -214,7 +214,7 @@ namespace VideoDownloader.Models
 
         /// <summary>
         /// Walks the saved accounts of the current Site in list order, one per call; returns null
-        /// once the list is exhausted or for any other site. _accountConter is shared by all three
+        /// once the list is exhausted or for any other site. _accountCounter is shared by all three
         /// lists and never reset here.
         /// </summary>
         private Account GetNextLoginPassword()
@@ -224,24 +224,24 @@ namespace VideoDownloader.Models
             switch (Site)
             {
                 case SiteID.Youtube:
-                    if (_accountConter < _youtubeAccounts.Count)
+                    if (_accountCounter < _youtubeAccounts.Count)
                     {
-                        account = _youtubeAccounts[_accountConter];
-                        _accountConter++;
+                        account = _youtubeAccounts[_accountCounter];
+                        _accountCounter++;
                     }
                     break;
                 case SiteID.Facebook:
-                    if (_accountConter < _facebookAccounts.Count)
+                    if (_accountCounter < _facebookAccounts.Count)
                     {
-                        account = _facebookAccounts[_accountConter];
-                        _accountConter++;
+                        account = _facebookAccounts[_accountCounter];
+                        _accountCounter++;
                     }
                     break;
                 case SiteID.NicoVideo:
-                    if (_accountConter < _nicovideoAccounts.Count)
+                    if (_accountCounter < _nicovideoAccounts.Count)
                     {
-                        account = _nicovideoAccounts[_accountConter];
-                        _accountConter++;
+                        account = _nicovideoAccounts[_accountCounter];
+                        _accountCounter++;
                     }
                     break;
             }

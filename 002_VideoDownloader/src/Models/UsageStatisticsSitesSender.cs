@@ -21,7 +21,7 @@ namespace VideoDownloader.Models
         /// </summary>
         public void Send(string link)
         {
-            var uri = (Uri)null;
+            Uri uri;
             Uri.TryCreate(link, UriKind.Absolute, out uri);
             if (uri != null)
             {

@@ -35,7 +35,6 @@ namespace VideoDownloader.Settings
         // user settings keys
         private const string SavedFoldersSeparator = "/r/n";
 
-        private const int DefaultProxyPort = 80;
 
         private const string HideToTrayKey = "HideToTray";
         private const string ShowPopupsKey = "ShowPopups";
@@ -60,7 +59,7 @@ namespace VideoDownloader.Settings
 
         private const string FacebookAccountsCountString = "FacebookAccountsCount";
 
-        private const string FacebookAccountLoginSting = "FacebookAccountL_{0}";
+        private const string FacebookAccountLoginString = "FacebookAccountL_{0}";
 
         private const string FacebookAccountPasswordString = "FacebookAccountP_{0}";
 
@@ -215,7 +214,7 @@ namespace VideoDownloader.Settings
         private static void LoadFacebookAccounts(Regedit accountsRegedit, UserSettings settings)
         {
             int facebookAccountsCount = accountsRegedit.GetValue(FacebookAccountsCountString, 1);
-            LoadAccounts(accountsRegedit, facebookAccountsCount, settings.Accounts, SiteID.Facebook, FacebookAccountLoginSting, FacebookAccountPasswordString);
+            LoadAccounts(accountsRegedit, facebookAccountsCount, settings.Accounts, SiteID.Facebook, FacebookAccountLoginString, FacebookAccountPasswordString);
         }
 
         private static void LoadNicovideoAccounts(Regedit accountsRegedit, UserSettings settings)
@@ -239,13 +238,13 @@ namespace VideoDownloader.Settings
             for (int i = 0; i < accountsCount; i++)
             {
                 string login = accountsRegedit.GetValue(string.Format(loginRegistryString, i), string.Empty);
-                var passworBytes = accountsRegedit.GetValue(string.Format(passwordRegistryString, i), new byte[0]);
+                var passwordBytes = accountsRegedit.GetValue(string.Format(passwordRegistryString, i), new byte[0]);
                 // A slot is skipped when the login is empty, the password bytes are missing, or
                 // they decrypt to an empty string, so the list can hold fewer entries than the
                 // count.
-                if (!string.IsNullOrEmpty(login) && passworBytes.Length > 0)
+                if (!string.IsNullOrEmpty(login) && passwordBytes.Length > 0)
                 {
-                    string password = passworBytes.UnprotectByDPAPI();
+                    string password = passwordBytes.UnprotectByDPAPI();
                     if (!string.IsNullOrEmpty(password))
                     {
                         var account = new Account(login, password, site);
@@ -365,12 +364,12 @@ namespace VideoDownloader.Settings
 
             bool authorization = regedit.GetValue(ProxyAuthorizationRequiredKey, false);
             string login = regedit.GetValue(ProxyLoginKey, string.Empty);
-            var passworBytes = regedit.GetValue(ProxyPasswordKey, new byte[0]);
+            var passwordBytes = regedit.GetValue(ProxyPasswordKey, new byte[0]);
             string password = string.Empty;
             // An empty stored blob means no password; DPAPI decryption is only tried on real data.
-            if (passworBytes.Length > 0)
+            if (passwordBytes.Length > 0)
             {
-                password = passworBytes.UnprotectByDPAPI();
+                password = passwordBytes.UnprotectByDPAPI();
             }
 
             settings.Proxy = new Proxy(address, port, login, password, authorization);
@@ -380,12 +379,12 @@ namespace VideoDownloader.Settings
         /// An empty stored string stands for first run: the standard user folders that exist on
         /// this machine are used instead.
         /// </summary>
-        private static List<string> InitializeSavedFolders(string allSavedFoldesIntoString, UserSettings settings)
+        private static List<string> InitializeSavedFolders(string savedFoldersString, UserSettings settings)
         {
-            if (string.IsNullOrEmpty(allSavedFoldesIntoString))
+            if (string.IsNullOrEmpty(savedFoldersString))
             {
                 System.Diagnostics.Trace.WriteLine("Saved folders is emty. Loading standart folders");
-                var standartFolders = new List<string>()
+                var standardFolders = new List<string>()
                 {
                     Environment.GetFolderPath(Environment.SpecialFolder.MyVideos),
                     Environment.GetFolderPath(Environment.SpecialFolder.Personal),
@@ -393,7 +392,7 @@ namespace VideoDownloader.Settings
                     Environment.GetFolderPath(Environment.SpecialFolder.Desktop)
                 };
                 var existingFolders = new List<string>();
-                foreach (string folder in standartFolders)
+                foreach (string folder in standardFolders)
                 {
                     if (Directory.Exists(folder))
                     {
@@ -408,7 +407,7 @@ namespace VideoDownloader.Settings
                 // Invalid path characters are turned into spaces before splitting so no saved
                 // entry holds a character Path rejects.
                 char[] invalidChars = Path.GetInvalidPathChars();
-                var builder = new StringBuilder(allSavedFoldesIntoString);
+                var builder = new StringBuilder(savedFoldersString);
                 foreach (char invalidCharacter in invalidChars)
                 {
                     builder.Replace(invalidCharacter, ' ');
@@ -497,7 +496,7 @@ namespace VideoDownloader.Settings
         public void SaveToRegistry()
         {
             bool commonSettingsSaved = SaveCommonSettings(GeneralRegistryKey);
-            bool accountsSettingsSaved = SaveAccountsSetings(GeneralRegistryKey);
+            bool accountsSettingsSaved = SaveAccountsSettings(GeneralRegistryKey);
             if (commonSettingsSaved && accountsSettingsSaved)
             {
                 OnSettingsSaved(new EventArgs());
@@ -525,11 +524,10 @@ namespace VideoDownloader.Settings
                 commonRegedit.SetValue(ShowPopupsKey, ShowPopups);
                 commonRegedit.SetValue(HideAdultThumbsKey, HideAdultThumbs);
                 commonRegedit.SetValue(MakeAdultVideoHiddenKey, MakeAdultVideoHidden);
-                commonRegedit.SetValue(LastSelectedVideoKey, (int)LastSelectedQuality);
+                commonRegedit.SetValue(LastSelectedVideoKey, LastSelectedQuality);
                 commonRegedit.SetValue(LastSelectedActionKey, (int)LastSelectedAction);
                 commonRegedit.SetValue(LastSelectedConversionKey, (int)LastSelectedConversion);
-                var invariatn = CultureInfo.InvariantCulture;
-                commonRegedit.SetValue(LastUpdateCheckKey, LastUpdateCheck.ToString(invariatn));
+                commonRegedit.SetValue(LastUpdateCheckKey, LastUpdateCheck.ToString(CultureInfo.InvariantCulture));
                 commonRegedit.SetValue(MaxSavedFoldersKey, MaxSavedFolders);
                 commonRegedit.SetValue(LastSelectedOptionsTabKey, LastSelectedOptionsTab);
 
@@ -589,7 +587,7 @@ namespace VideoDownloader.Settings
             return string.IsNullOrEmpty(password) ? new byte[0] : password.ProtectByDPAPI();
         }
 
-        private bool SaveAccountsSetings(string generalPathKey)
+        private bool SaveAccountsSettings(string generalPathKey)
         {
             string accountsKeyString = GetRegistryPath(generalPathKey) + "\\Accounts";
             // The whole accounts subtree is deleted first so slots beyond the new counts do not
@@ -611,7 +609,7 @@ namespace VideoDownloader.Settings
                 accountsRegedit.SetValue(FacebookAccountsCountString, FacebookAccounts.Count);
                 for (int i = 0; i < FacebookAccounts.Count; i++)
                 {
-                    accountsRegedit.SetValue(string.Format(FacebookAccountLoginSting, i), FacebookAccounts[i].Login);
+                    accountsRegedit.SetValue(string.Format(FacebookAccountLoginString, i), FacebookAccounts[i].Login);
                     accountsRegedit.SetValue(string.Format(FacebookAccountPasswordString, i), FacebookAccounts[i].Password.ProtectByDPAPI());
                 }
 

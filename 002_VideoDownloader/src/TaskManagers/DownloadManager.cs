@@ -15,7 +15,6 @@ using VideoDownloader.Model.TaskManagers;
 using VideoDownloader.Model.TaskManagers.ActionQueues;
 using VideoDownloader.Model.Tasks;
 using VideoDownloader.ViewModels;
-using MainTask = VideoDownloader.Model.Tasks.ATask;
 using VideoDownloader.Services;
 using VideoDownloader.Settings;
 using TaskCollection = VideoDownloader.Model.TaskManagers.TaskCollection<VideoDownloader.Model.Tasks.ITask>;

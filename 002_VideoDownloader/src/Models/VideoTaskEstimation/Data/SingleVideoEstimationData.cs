@@ -21,7 +21,7 @@ namespace VideoDownloader.Models.VideoTaskEstimation.Data
 
         public TimeSpan EstimatedTime => _task.EstimatedTime;
 
-        public TaskAction CurrentAction => (_task as IMultipleActions).CurrentAction; 
+        public TaskAction CurrentAction => _task.CurrentAction; 
         
         public TaskAction SelectedAction => (_task as ISubtask).Info.SelectedAction;
 
