@@ -872,10 +872,9 @@ namespace VideoDownloader
         /// </summary>
         private IExecutor GetExecutor()
         {
-            var executor = _launchType == LaunchType.Normal
+            return _launchType == LaunchType.Normal
                 ? (IExecutor) new AsyncExecutor()
                 : new SyncExecutor();
-            return executor;
         }
 
         private ILinkGenerator CreateFastSpringLinkGenerator()
@@ -949,7 +948,7 @@ namespace VideoDownloader
         {
             // No popup window is created in an integration scenario; the factory returns null
             // instead.
-            var presenter = new SuperSaleSuccesActivationPopUpPresenter(_launchType == LaunchType.Normal
+            var presenter = new SuperSaleSuccessActivationPopUpPresenter(_launchType == LaunchType.Normal
                 ? new Func<SuperSaleSuccessActivationPopUpView>(() => new SuperSaleSuccessActivationPopUpView())
                 : () => null);
 
@@ -1011,8 +1010,7 @@ namespace VideoDownloader
             mapping.MapWindow(typeof(IPaidFunctionalityAttentionPopupViewModel), typeof(global::Monetization.Views.RemoveBrandingAttentionPopup));
             mapping.MapPopup(typeof(IGiftViewModel), typeof(UnlimitedDownloadsGiftPopupView));
 
-            var navigator = _navigatorFactory.GetNavigator(mapping);
-            return navigator;
+            return _navigatorFactory.GetNavigator(mapping);
         }
 
         /// <summary>

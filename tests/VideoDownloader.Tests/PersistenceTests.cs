@@ -101,8 +101,8 @@ namespace VideoDownloader.Tests
         public void PlaylistFolder_IsOfferedAgainForTheSamePlaylist()
         {
             var id = "list-" + System.Guid.NewGuid();
-            new PlaylistXmlReader().AddPlaylistToPlaylistDictionaty(id, _folder);
-            new PlaylistXmlReader().AddPlaylistToPlaylistDictionaty(id, Path.Combine(_folder, "again"));
+            new PlaylistXmlReader().AddPlaylistToPlaylistDictionary(id, _folder);
+            new PlaylistXmlReader().AddPlaylistToPlaylistDictionary(id, Path.Combine(_folder, "again"));
 
             Assert.Equal(Path.Combine(_folder, "again"), new PlaylistXmlReader().GetPlaylistDictionary()[id]);
         }

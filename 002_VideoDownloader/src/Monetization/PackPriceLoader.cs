@@ -101,7 +101,7 @@ namespace VideoDownloader.Monetization
             }
             catch
             {
-                Trace.WriteLine("Failed to raise 'ErrorOccured' evens");
+                Trace.WriteLine("Failed to raise 'ErrorOccured' events");
             }
         }
 
@@ -114,7 +114,7 @@ namespace VideoDownloader.Monetization
             }
             catch
             {
-                Trace.WriteLine("Failed to raise 'ErrorOccured' evens");
+                Trace.WriteLine("Failed to raise 'PriceLoaded' events");
             }
         }
 

@@ -193,16 +193,16 @@ namespace VideoDownloader.Services
         /// </summary>
         private ObservableCollection<string> CreateStringCollection(List<int> speedLimits)
         {
-            ObservableCollection<string> _stringSpeedLimits = new ObservableCollection<string>();
+            ObservableCollection<string> stringSpeedLimits = new ObservableCollection<string>();
 
-            foreach (string temp in speedLimits.ConvertAll(IntToStringSpeedLimitsConverter))
+            foreach (string speedLimitText in speedLimits.ConvertAll(IntToStringSpeedLimitsConverter))
             {
-                _stringSpeedLimits.Add(temp);
+                stringSpeedLimits.Add(speedLimitText);
             }
-            _stringSpeedLimits.Insert(0, string.Empty);
-            _stringSpeedLimits.Insert(0, SpeedUnlimitedString);
+            stringSpeedLimits.Insert(0, string.Empty);
+            stringSpeedLimits.Insert(0, SpeedUnlimitedString);
 
-            return _stringSpeedLimits;
+            return stringSpeedLimits;
         }
 
         private static bool IsSpeedUnlimited(string value)
@@ -255,10 +255,10 @@ namespace VideoDownloader.Services
         {
             _newSLimitElementBeforeCurrent = _currentSpeed;
             _newSLimitElementAfterCurrent = _currentSpeed;
-            foreach (int limit in _deltasForSpeedLimitCollection)
+            foreach (int deltaMultiplier in _deltasForSpeedLimitCollection)
             {
-                AddElementBeforeCurrent(limit * GetModifiedDelta(_currentSpeed));
-                AddElementAfterCurrent(limit * GetModifiedDelta(_currentSpeed));
+                AddElementBeforeCurrent(deltaMultiplier * GetModifiedDelta(_currentSpeed));
+                AddElementAfterCurrent(deltaMultiplier * GetModifiedDelta(_currentSpeed));
             }
         }
 

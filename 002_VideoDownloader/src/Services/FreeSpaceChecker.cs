@@ -177,7 +177,7 @@ namespace VideoDownloader.Services
             get
             {
                 // Example: 2,097,152 reported free gives 2048.
-                return ((double)InfoService.AvailableFreeSpace(this.TempFolder)) / 1024;
+                return InfoService.AvailableFreeSpace(this.TempFolder) / 1024;
             }
         }
 
@@ -185,7 +185,7 @@ namespace VideoDownloader.Services
         {
             get
             {
-                return ((double)InfoService.AvailableFreeSpace(_outputFolder)) / 1024;
+                return InfoService.AvailableFreeSpace(_outputFolder) / 1024;
             }
         }
 

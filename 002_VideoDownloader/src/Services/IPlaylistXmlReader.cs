@@ -8,6 +8,6 @@ namespace VideoDownloader.Services
    public interface IPlaylistXmlReader
    {
        SerializableDictionary<string, string> GetPlaylistDictionary();
-       void AddPlaylistToPlaylistDictionaty(string id, string outputDirectory);
+       void AddPlaylistToPlaylistDictionary(string id, string outputDirectory);
    }
 }

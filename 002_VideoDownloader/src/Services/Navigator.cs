@@ -71,8 +71,7 @@ namespace VideoDownloader.Services
 
         public void Close<T>(T viewModel)
         {
-            var typeModelToClose = typeof(T);
-            Close(typeModelToClose);
+            Close(typeof(T));
         }
 
         /// <summary>

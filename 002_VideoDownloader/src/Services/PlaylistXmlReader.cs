@@ -34,8 +34,8 @@ namespace VideoDownloader.Services
         public SerializableDictionary<string, string> GetPlaylistDictionary()
         {
             var dictionary = new SerializableDictionary<string, string>();
-            List<DictionaryElement> readedList = ReadXmlDictionary();
-            foreach (DictionaryElement dictionaryElement in readedList)
+            List<DictionaryElement> elements = ReadXmlDictionary();
+            foreach (DictionaryElement dictionaryElement in elements)
             {
                 dictionary.Add(dictionaryElement.Key, dictionaryElement.Value);
             }
@@ -46,7 +46,7 @@ namespace VideoDownloader.Services
         /// A null or empty id is ignored. An existing id has its folder replaced, and a new id is
         /// appended.
         /// </summary>
-        public void AddPlaylistToPlaylistDictionaty(string id, string outputDirectory)
+        public void AddPlaylistToPlaylistDictionary(string id, string outputDirectory)
         {
             if (string.IsNullOrEmpty(id))
             {
@@ -54,23 +54,23 @@ namespace VideoDownloader.Services
             }
 
             bool isAdded = false;
-            DictionaryElement dictElement = new DictionaryElement {Key = id, Value = outputDirectory};
-            List<DictionaryElement> readedList = ReadXmlDictionary();
+            DictionaryElement newElement = new DictionaryElement {Key = id, Value = outputDirectory};
+            List<DictionaryElement> elements = ReadXmlDictionary();
 
             // Only the first entry with a matching key is updated.
-            foreach (DictionaryElement dictionaryElement in readedList.Where(dictionaryElement => dictionaryElement.Key == dictElement.Key))
+            foreach (DictionaryElement dictionaryElement in elements.Where(dictionaryElement => dictionaryElement.Key == newElement.Key))
             {
-                dictionaryElement.Value = dictElement.Value;
+                dictionaryElement.Value = newElement.Value;
                 isAdded = true;
                 break;
             }
             if (!isAdded)
             {
-                readedList.Add(dictElement);
+                elements.Add(newElement);
             }
 
             // Rewrites the whole file on every add.
-            WriteXmlDictionary(readedList);
+            WriteXmlDictionary(elements);
         }
 
         /// <summary>
@@ -79,21 +79,21 @@ namespace VideoDownloader.Services
         /// </summary>
         private List<DictionaryElement> ReadXmlDictionary()
         {
-            List<DictionaryElement> suppopsedList;
+            List<DictionaryElement> elements;
             try
             {
-                var xmlSerializerGroup = new XmlSerializer(typeof(List<DictionaryElement>));
-                using (var readerGroup = new StreamReader(_playlistDictionaryPath))
-                using (var xmlReader = XmlReader.Create(readerGroup, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
+                var serializer = new XmlSerializer(typeof(List<DictionaryElement>));
+                using (var streamReader = new StreamReader(_playlistDictionaryPath))
+                using (var xmlReader = XmlReader.Create(streamReader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
                 {
-                    suppopsedList = (List<DictionaryElement>)xmlSerializerGroup.Deserialize(xmlReader);
+                    elements = (List<DictionaryElement>)serializer.Deserialize(xmlReader);
                 }
             }
             catch (Exception)
             {
-                suppopsedList = new List<DictionaryElement>();
+                elements = new List<DictionaryElement>();
             }
-            return suppopsedList;
+            return elements;
         }
 
         private void WriteXmlDictionary(List<DictionaryElement> dictionary)
@@ -102,11 +102,11 @@ namespace VideoDownloader.Services
             FilenameTools.EnsureFolder(_defaultPlaylistsHistoryPath);
             try
             {
-                var xmlSerializerGroup = new XmlSerializer(typeof(List<DictionaryElement>));
+                var serializer = new XmlSerializer(typeof(List<DictionaryElement>));
                 // Passing false overwrites the file instead of appending to it.
-                using (var writerGroup = new StreamWriter(_playlistDictionaryPath, false))
+                using (var streamWriter = new StreamWriter(_playlistDictionaryPath, false))
                 {
-                    xmlSerializerGroup.Serialize(writerGroup, dictionary);
+                    serializer.Serialize(streamWriter, dictionary);
                 }
             }
             catch (Exception exception)

@@ -23,7 +23,7 @@ namespace VideoDownloader.Services
         /// </summary>
         public static int ClosingTime { get; set; }
         public static int MaxMessagesCount { get; set; }
-        public static Size BottomLeftIndent { get; set; }
+        public static Size BottomRightIndent { get; set; }
 
         #endregion Properties
 
@@ -46,7 +46,7 @@ namespace VideoDownloader.Services
 
             ClosingTime = 5000;
             MaxMessagesCount = 4;
-            BottomLeftIndent = new Size(3, 2);
+            BottomRightIndent = new Size(3, 2);
         }
 
         #endregion Constructors
@@ -99,10 +99,10 @@ namespace VideoDownloader.Services
             // Once the queue is full, the notice created earliest gives up its slot. On equal
             // times the lowest index is replaced.
             DateTime oldestCreationTime = MessageQueue.Min(message => message.CreationTime);
-            int insertsIndex = MessageQueue.FindIndex(message => message.CreationTime == oldestCreationTime);
+            int oldestIndex = MessageQueue.FindIndex(message => message.CreationTime == oldestCreationTime);
 
-            MessageQueue[insertsIndex] = messageViewModel;
-            SetPosition(messageView, insertsIndex);
+            MessageQueue[oldestIndex] = messageViewModel;
+            SetPosition(messageView, oldestIndex);
             messageViewModel.Show();
         }
 
@@ -138,8 +138,8 @@ namespace VideoDownloader.Services
         {
             messageView.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
             {
-                messageView.Left = SystemParameters.WorkArea.Right - messageView.Width - BottomLeftIndent.Width;
-                messageView.Top = SystemParameters.WorkArea.Bottom - (numberInQueue + 1) * messageView.Height - BottomLeftIndent.Height;
+                messageView.Left = SystemParameters.WorkArea.Right - messageView.Width - BottomRightIndent.Width;
+                messageView.Top = SystemParameters.WorkArea.Bottom - (numberInQueue + 1) * messageView.Height - BottomRightIndent.Height;
             }));
         }
 

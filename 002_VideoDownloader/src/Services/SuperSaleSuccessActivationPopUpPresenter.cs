@@ -9,22 +9,22 @@ namespace VideoDownloader.Services
     /// <summary>
     /// Shows the super-sale activation success view as a dialog.
     /// </summary>
-    public class SuperSaleSuccesActivationPopUpPresenter : IPresenter
+    public class SuperSaleSuccessActivationPopUpPresenter : IPresenter
     {
-        private readonly Func<SuperSaleSuccessActivationPopUpView> _superSaleNotificationPopupViewCreator;
+        private readonly Func<SuperSaleSuccessActivationPopUpView> _successPopupViewCreator;
         private NonRectWindow _window;
 
         public event EventHandler PopupShown;
 
-        public SuperSaleSuccesActivationPopUpPresenter(
-            Func<SuperSaleSuccessActivationPopUpView> superSaleNotificationPopupViewCreator)
+        public SuperSaleSuccessActivationPopUpPresenter(
+            Func<SuperSaleSuccessActivationPopUpView> successPopupViewCreator)
         {
-            _superSaleNotificationPopupViewCreator = superSaleNotificationPopupViewCreator;
+            _successPopupViewCreator = successPopupViewCreator;
         }
         public void ShowIfNeeded()
         {
             // A null factory, or a factory that returns null, means nothing is shown.
-            _window = _superSaleNotificationPopupViewCreator?.Invoke();
+            _window = _successPopupViewCreator?.Invoke();
             if (_window != null)
                 DialogShowHelper.ShowWindowAsDialog(_window);
         }

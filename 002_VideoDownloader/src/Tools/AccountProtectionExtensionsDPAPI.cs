@@ -11,13 +11,13 @@ namespace VideoDownloader.Tools
         /// Encrypts a UTF-8 string for the current Windows user; only that user profile can read it
         /// back. Returns null when protection fails.
         /// </summary>
-        public static byte[] ProtectByDPAPI(this string stringToEncypt)
+        public static byte[] ProtectByDPAPI(this string stringToEncrypt)
         {
-            if (String.IsNullOrEmpty(stringToEncypt))
+            if (String.IsNullOrEmpty(stringToEncrypt))
             {
                 throw new ArgumentException("Input string is null or empty");
             }
-            var data = Encoding.UTF8.GetBytes(stringToEncypt);
+            var data = Encoding.UTF8.GetBytes(stringToEncrypt);
             if (data.Length <= 0)
             {
                 return null;

@@ -12,16 +12,16 @@ namespace VideoDownloader.Tools
         /// <summary>
         /// Holds one MinimizeToTray per window; a window's entry is removed when it closes.
         /// </summary>
-        private static Dictionary<Window, MinimizeToTray> _list = new Dictionary<Window, MinimizeToTray>();
+        private static Dictionary<Window, MinimizeToTray> _trayHelpersByWindow = new Dictionary<Window, MinimizeToTray>();
 
         public static void EnableHideToTray(this Window window)
         {
             // The first call only registers the window, because the constructor already
             // subscribes. Later calls subscribe again, once however often Enable is called.
-            if (_list.ContainsKey(window))
+            if (_trayHelpersByWindow.ContainsKey(window))
             {
                 MinimizeToTray minimizeToTray;
-                _list.TryGetValue(window, out minimizeToTray);
+                _trayHelpersByWindow.TryGetValue(window, out minimizeToTray);
                 if (minimizeToTray != null)
                 {
                     minimizeToTray.Enable();
@@ -30,15 +30,15 @@ namespace VideoDownloader.Tools
             }
             else
             {
-                _list.Add(window, new MinimizeToTray(window));
+                _trayHelpersByWindow.Add(window, new MinimizeToTray(window));
             }
         }
 
         public static void DisableHideToTray(this Window window)
         {
-            if (!_list.ContainsKey(window)) return;
+            if (!_trayHelpersByWindow.ContainsKey(window)) return;
             MinimizeToTray minimizeToTray;
-            _list.TryGetValue(window, out minimizeToTray);
+            _trayHelpersByWindow.TryGetValue(window, out minimizeToTray);
             if (minimizeToTray != null) minimizeToTray.Disable();
         }
 
@@ -54,7 +54,7 @@ namespace VideoDownloader.Tools
                 _window = window;
                 _window.StateChanged += HandleStateChanged;
                 // A closed window's tray icon goes, and the window is no longer held.
-                _window.Closed += (sender, e) => { _notifyIcon?.Dispose(); _list.Remove(_window); };
+                _window.Closed += (sender, e) => { _notifyIcon?.Dispose(); _trayHelpersByWindow.Remove(_window); };
             }
 
             private void HandleStateChanged(object sender, EventArgs e)

@@ -37,7 +37,7 @@ namespace VideoDownloader.ViewModels
     private FMDownloaderSDK.SiteID _site;
     private string _login;
     private string _passwordString;
-    private bool _caspLockVisibility;
+    private bool _capsLockVisibility;
     private bool _errorLoginVisibility;
     private bool _showPassword;
     private bool _appServerErrorVisibility;
@@ -201,10 +201,10 @@ namespace VideoDownloader.ViewModels
     /// </summary>
     public bool CapsLockVisibility
     {
-      get { return _caspLockVisibility; }
+      get { return _capsLockVisibility; }
       set
       {
-        _caspLockVisibility = value;
+        _capsLockVisibility = value;
         OnPropertyChanged(nameof(CapsLockVisibility));
       }
     }

@@ -61,7 +61,7 @@ namespace VideoDownloader.ViewModels
         private readonly string _buttonType;
         private readonly IPlaylistXmlReader _reader;
         private readonly IUserSettings _userSettings;
-        private readonly Analytics.IAnalytics _analitycs;
+        private readonly Analytics.IAnalytics _analytics;
         private readonly IVideoDurationConstraint _videoDurationConstraint;
         private readonly IPremiumPackSellingWizardFactory _premiumPackSellingWizardFactory;
         private readonly ApplicationSettings _applicationSettings;
@@ -116,7 +116,7 @@ namespace VideoDownloader.ViewModels
             AnalyticsCollectorBase conversionFormatAnalyticsCollector,
             IBusinessFeature premiumConvertionFeature,
             IUserSettings userSettings,
-            Analytics.IAnalytics analitycs,
+            Analytics.IAnalytics analytics,
             IVideoDurationConstraint videoDurationConstraint,
             IPremiumPackSellingWizardFactory premiumPackSellingWizardFactory,
             ApplicationSettings applicationSettings)
@@ -128,7 +128,7 @@ namespace VideoDownloader.ViewModels
             _applicationSettings = applicationSettings;
             _videoDurationConstraint = videoDurationConstraint;
             _premiumPackSellingWizardFactory = premiumPackSellingWizardFactory;
-            _analitycs = analitycs;
+            _analytics = analytics;
 
             // A list of playlists or a channel is flattened into one plain playlist, so the rest
             // of the class deals with a single video list.
@@ -166,7 +166,7 @@ namespace VideoDownloader.ViewModels
 
             // Must run before CreateCollections so the folder scan uses the folder this playlist
             // was saved to last time.
-            SetOutputFolderIsPlaylistWasDownloaded();
+            SetOutputFolderIfPlaylistWasDownloaded();
             CreateCollections();
             SetLastActionAndConversion();
 
@@ -706,11 +706,11 @@ namespace VideoDownloader.ViewModels
         private void SecondListCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             OnPropertyChanged("AllTracksNumber");
-            var bws = sender as ObservableCollection<SingleVideoInfoWithBoolProperty>;
+            var alreadyDownloadedTracks = sender as ObservableCollection<SingleVideoInfoWithBoolProperty>;
 
-            if (bws != null)
+            if (alreadyDownloadedTracks != null)
             {
-                EarlyDownloadedVideos = bws.Count;
+                EarlyDownloadedVideos = alreadyDownloadedTracks.Count;
             }
 
             UpdateEstimatedVideoSize();
@@ -789,30 +789,30 @@ namespace VideoDownloader.ViewModels
         {
             // The first visible item sets the reference state. Any item that differs makes the
             // header mixed.
-            var allChekedState = getCurrentState();
+            var allCheckedState = GetCurrentState();
 
             if (AvailableToDownloadTracksCollection.Any(
-                data => allChekedState != data.Checked)
+                data => allCheckedState != data.Checked)
                 )
             {
                 IsAllChecked = null;
             }
             else if (!AlreadyDownloadedTracksCollectionVisibility)
             {
-                IsAllChecked = allChekedState;
+                IsAllChecked = allCheckedState;
             }
             else if (AlreadyDownloadedTracksCollection.Any(
-                data => allChekedState != data.Checked))
+                data => allCheckedState != data.Checked))
             {
                 IsAllChecked = null;
             }
             else
             {
-                IsAllChecked = allChekedState;
+                IsAllChecked = allCheckedState;
             }
         }
 
-        private bool getCurrentState()
+        private bool GetCurrentState()
         {
             // With no available items, the first already-downloaded item is the reference. With
             // both lists empty the state is false.
@@ -881,14 +881,14 @@ namespace VideoDownloader.ViewModels
         /// </summary>
         private double CalcVideoSize(double duration)
         {
-            var s = new OutputSizeEstimator(null);
+            var sizeEstimator = new OutputSizeEstimator(null);
 
             if (SelectedAction == TaskAction.OnlyDownload)
             {
-                return s.DefaultVideoSize(new[] { duration }, SelectedQuality.Quality, ConversionType.None);
+                return sizeEstimator.DefaultVideoSize(new[] { duration }, SelectedQuality.Quality, ConversionType.None);
             }
 
-            return s.DefaultVideoSize(new[] { duration }, SelectedQuality.Quality, SelectedConversionType);
+            return sizeEstimator.DefaultVideoSize(new[] { duration }, SelectedQuality.Quality, SelectedConversionType);
         }
 
         /// <summary>
@@ -935,7 +935,7 @@ namespace VideoDownloader.ViewModels
             SaveTypeAndFolders();
             // Remembers the folder under the playlist id, so the next visit to this playlist
             // reopens the same folder and finds its saved files.
-            _reader.AddPlaylistToPlaylistDictionaty(_originalListVideoInfo.m_videoID, OutputFile.Directory);
+            _reader.AddPlaylistToPlaylistDictionary(_originalListVideoInfo.m_videoID, OutputFile.Directory);
             SetViewClosedByRequest();
 
             var isSoundOnly = selectedQuality == PlaylistQuality.SoundOnly;
@@ -950,7 +950,7 @@ namespace VideoDownloader.ViewModels
 
             // EstimatedVideoSize is scaled by 1024 and truncated to a whole number. Duration is
             // the sum of ticks of checked items. For example, 2:00 and 3:30 give 00:05:30.
-            _analitycs.HandleEvent(new StartPlaylistDownloadEvent(width, height)
+            _analytics.HandleEvent(new StartPlaylistDownloadEvent(width, height)
             {
                 Format = selectedQuality.GetFormat(),
                 Size = (long)(EstimatedVideoSize * 1024),
@@ -966,7 +966,7 @@ namespace VideoDownloader.ViewModels
             _preparedSingleVideoInfos
                 .Where(t => t.Checked)
                 .ForEach(t =>
-                    _analitycs.HandleEvent(
+                    _analytics.HandleEvent(
                         new StartDownloadEvent(selectedQuality.GetFormat(), t.DurationTimeSpan.ToString(), width, height,
                             (long)(t.Size * 1024))));
 
@@ -1003,22 +1003,20 @@ namespace VideoDownloader.ViewModels
         {
             // Union drops items that appear in both lists, so no video is queued twice. Available
             // items come first, then already-downloaded ones.
-            var earlyDownloadedTracks = AvailableToDownloadTracksCollection
+            var checkedTracks = AvailableToDownloadTracksCollection
                 .Union(AlreadyDownloadedTracksCollection)
                 .Where(property => property.Checked)
                 .Select(property => property.Info);
 
-            var res = new ListVideoInfo
+            return new ListVideoInfo
             {
                 m_redirectUrl = _originalListVideoInfo.m_redirectUrl,
                 m_siteID = _originalListVideoInfo.m_siteID,
                 m_thumbnail = _originalListVideoInfo.m_thumbnail,
                 m_title = _originalListVideoInfo.m_title,
                 m_url = _originalListVideoInfo.m_url,
-                m_videoInfo = earlyDownloadedTracks.ToList()
+                m_videoInfo = checkedTracks.ToList()
             };
-
-            return res;
         }
 
         protected override bool IsNothingSelect()
@@ -1026,7 +1024,7 @@ namespace VideoDownloader.ViewModels
             return false;
         }
 
-        private void SetOutputFolderIsPlaylistWasDownloaded()
+        private void SetOutputFolderIfPlaylistWasDownloaded()
         {
             if (string.IsNullOrEmpty(_originalListVideoInfo.m_videoID))
             {

@@ -50,18 +50,18 @@ namespace VideoDownloader.ViewModels
         private readonly ApplicationSettings _applicationSettings;
         private Common.Commands.DelegateCommand _removeSelectedTaskCommand;
         private PlaylistItemViewModel _selectedItem;
-        private Common.Commands.DelegateCommand _openTaskCommand;
+        private Common.Commands.DelegateCommand _openFolderCommand;
         private DelegateCommand<PlaylistItemViewModel> _removeItemCommand;
         private Common.Commands.DelegateCommand _removeAllItemsCommand;
         private Common.Commands.DelegateCommand _removeSelectedItemsCommand;
         private Common.Commands.DelegateCommand _retryCommand;
-        private Common.Commands.DelegateCommand _pauseAllTasksCommand;
-        private Common.Commands.DelegateCommand _resumeAllTaskCommand;
+        private Common.Commands.DelegateCommand _pauseCommand;
+        private Common.Commands.DelegateCommand _resumeCommand;
         private Common.Commands.DelegateCommand _taskMoveUpCommand;
         private Common.Commands.DelegateCommand _taskMoveDownCommand;
         private Common.Commands.DelegateCommand _taskMoveTopCommand;
         private Common.Commands.DelegateCommand _taskMoveBottomCommand;
-        private ICommand _testItemCommand;
+        private ICommand _testCommand;
         private TaskAction _currentAction;
         private readonly PlaylistTask _task;
         private State _state;
@@ -185,7 +185,7 @@ namespace VideoDownloader.ViewModels
                               });
             // This raises an initial Reset, which fills the track counts, size, duration and
             // progress from the freshly built items.
-            SubcribeToItemCollectionEvents();
+            SubscribeToItemCollectionEvents();
 
             CurrentAction = _task.CurrentAction;
             State = _task.State;
@@ -196,7 +196,7 @@ namespace VideoDownloader.ViewModels
         /// By default a Reset is raised right after attaching, so the stats reflect the current
         /// items.
         /// </summary>
-        private void SubcribeToItemCollectionEvents(bool sendEvent = true)
+        private void SubscribeToItemCollectionEvents(bool sendEvent = true)
         {
             _items.CollectionChanged += TasksCollectionChanged;
             if (sendEvent)
@@ -205,7 +205,7 @@ namespace VideoDownloader.ViewModels
             }
         }
 
-        private void UnSubcribeFromItemCollectionEvents()
+        private void UnsubscribeFromItemCollectionEvents()
         {
             _items.CollectionChanged -= TasksCollectionChanged;
         }
@@ -366,7 +366,7 @@ namespace VideoDownloader.ViewModels
         {
 	        // Collection events are detached for the batch so stats and the empty check run once
 	        // at the end, not once per removed item.
-	        UnSubcribeFromItemCollectionEvents();
+	        UnsubscribeFromItemCollectionEvents();
 
             // Copy the selection first, because removing items from _items can change ChoosenItems
             // while the loop runs.
@@ -381,7 +381,7 @@ namespace VideoDownloader.ViewModels
 
 			// Reattaching raises a Reset by default, which recounts the stats and removes this
 			// view model if every item was removed.
-			SubcribeToItemCollectionEvents();
+			SubscribeToItemCollectionEvents();
         }
 
         public ICommand RetryCommand
@@ -410,7 +410,7 @@ namespace VideoDownloader.ViewModels
 
         public ICommand TestCommand
         {
-            get { return _testItemCommand ?? (_testItemCommand = new DelegateCommand(Test)); }
+            get { return _testCommand ?? (_testCommand = new DelegateCommand(Test)); }
         }
 
         private void Test()
@@ -420,12 +420,12 @@ namespace VideoDownloader.ViewModels
 
         public ICommand PauseCommand
         {
-            get { return _pauseAllTasksCommand ?? (_pauseAllTasksCommand = new DelegateCommand(Pause)); }
+            get { return _pauseCommand ?? (_pauseCommand = new DelegateCommand(Pause)); }
         }
 
         public ICommand ResumeCommand
         {
-            get { return _resumeAllTaskCommand ?? (_resumeAllTaskCommand = new DelegateCommand(Resume)); }
+            get { return _resumeCommand ?? (_resumeCommand = new DelegateCommand(Resume)); }
         }
 
         public ICommand PrepareToDragDropCommand
@@ -435,7 +435,7 @@ namespace VideoDownloader.ViewModels
 
         public ICommand OpenFolderCommand
         {
-            get { return _openTaskCommand ?? (_openTaskCommand = new DelegateCommand(OpenFolderExecute)); }
+            get { return _openFolderCommand ?? (_openFolderCommand = new DelegateCommand(OpenFolderExecute)); }
         }
 
         private void OpenFolderExecute()

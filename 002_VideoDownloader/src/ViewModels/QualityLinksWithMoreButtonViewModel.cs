@@ -19,10 +19,10 @@ namespace VideoDownloader.ViewModels
         public QualityLinksWithMoreButtonViewModel(List<Link> links, IUserSettings userSettings)
             : base(IsNeedToShowVideoSize(links))
         {
-            InitalizeOriginalLinks(links, userSettings);
+            InitializeOriginalLinks(links, userSettings);
         }
 
-        private void InitalizeOriginalLinks(List<Link> links, IUserSettings userSettings)
+        private void InitializeOriginalLinks(List<Link> links, IUserSettings userSettings)
         {            
             // Sorts the caller's list in place, in descending order, so the highest link by
             // Link.CompareTo comes first.

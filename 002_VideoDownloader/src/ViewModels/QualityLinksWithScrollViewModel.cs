@@ -23,10 +23,10 @@ namespace VideoDownloader.ViewModels
         {
             _goodQualitiesCount = goodQualitiesCount;
 
-            InitalizeLinks(links);
+            InitializeLinks(links);
 
             SetSelectedLink(links, userSettings);
-            // Has to run after InitalizeLinks, because the two collections are null before it.
+            // Has to run after InitializeLinks, because the two collections are null before it.
             // Union keeps the main links first and drops duplicates.
             Links = OriginalLinks.Union(UselessQualitiesLinks).ToList();
         }
@@ -41,7 +41,7 @@ namespace VideoDownloader.ViewModels
                 );
         }
 
-        private void InitalizeLinks(List<Link> links)
+        private void InitializeLinks(List<Link> links)
         {
             _originalLinks = new ObservableCollection<Link>();
             _uselessQualitiesLinks = new ObservableCollection<Link>();

@@ -128,7 +128,7 @@ namespace VideoDownloader.Monetization.Builders
         {
             // The plain pack is built first because both branches return it, either directly or as
             // the pack that the discount adapter wraps.
-            var premiumPack = CreateRemoveBrandingPack(premiumPackLicenseChecker);
+            var removeBrandingPack = CreateRemoveBrandingPack(premiumPackLicenseChecker);
 
             // If the feature does not apply or there is no internet connection, the plain pack is
             // used. The connection check runs only when the feature applies, because || stops at
@@ -137,13 +137,13 @@ namespace VideoDownloader.Monetization.Builders
             {
                 // The lambda returns the same captured instance each time, so repeated CreatePack
                 // calls share one pack.
-                return new PackFactory(() => premiumPack);
+                return new PackFactory(() => removeBrandingPack);
             }
 
             // This uses the factory's own feature field, not the giraffeFeature argument. That
             // field later decides whether the adapter shows its install flow.
             return new GiraffeAdaptedPackFactory(_fvdGiraffeForPremiumPackFeature,
-                () => premiumPack, 
+                () => removeBrandingPack, 
                 _premiumPackPaymentActicationViewModelFactory, 
                 _giraffePremiumPackPaymentFactory,
                 DorteTra.WndNameInstallPremiumPack, 

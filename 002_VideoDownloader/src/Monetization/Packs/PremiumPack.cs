@@ -75,9 +75,9 @@ namespace VideoDownloader.Monetization.Packs
         {
             // The factory returned here is handed to the base install routine, which supplies the
             // view model switching callback.
-            var fabricMethod = InstallViewModelsFactory(differentOriginEventActionStringBuilder);
+            var createInstallViewModelsFactory = InstallViewModelsFactory(differentOriginEventActionStringBuilder);
 
-            InstallInternal(fabricMethod, owner);
+            InstallInternal(createInstallViewModelsFactory, owner);
         }
 
         protected override Func<Action<Common.ViewModels.ViewModelBase>, IPackInstallViewModelsFactory> CreateInstallViewModelsFactory(

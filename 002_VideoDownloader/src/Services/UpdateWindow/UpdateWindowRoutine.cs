@@ -42,13 +42,13 @@ namespace VideoDownloader.Services.UpdateWindow
                 var contentDeterminator = new ContentDeterminator(remoteRetriever, localRetriever, settingsValidator);
                 var webSettings = new WebSettings(contentDeterminator.GetContent());
                 var registrySettings = new RegistrySettings("DorteTra");
-                var instalationDetector = new NotificationAfterInstallationDetector(registrySettings);
-                var localInstaller = new OnlineInstallerRunner(LanguageMapper.ResolveLanguage(System.Globalization.CultureInfo.CurrentCulture));
-                var onlineInstaller = new OnlineInstallerUpdaterFactory(instalationDetector, localInstaller, new QuickVideoDownloaderShutdown(System.Windows.Application.Current));
+                var installationDetector = new NotificationAfterInstallationDetector(registrySettings);
+                var installerRunner = new OnlineInstallerRunner(LanguageMapper.ResolveLanguage(System.Globalization.CultureInfo.CurrentCulture));
+                var installerUpdaterFactory = new OnlineInstallerUpdaterFactory(installationDetector, installerRunner, new QuickVideoDownloaderShutdown(System.Windows.Application.Current));
                 // A new random GUID is used as the client id on every call. Sending depends on
                 // IsStatisticsInstalled at the time of each send.
                 AnalyticsCollectorBase analyticsCollector = GAnalyticsAsyncCollector.Create("UA-00000000-0", Guid.NewGuid().ToString(), () => _applicationSettings.IsStatisticsInstalled, observableCollection: null, visitPageParamsFunc: null);
-                var updateWindowModel = new UpdateWindowModel(webSettings.Settings["Start_Product_Update"], registrySettings, new CurrentTimeProvider(), onlineInstaller.CreateInstance(), instalationDetector, _applicationSettings, analyticsCollector);
+                var updateWindowModel = new UpdateWindowModel(webSettings.Settings["Start_Product_Update"], registrySettings, new CurrentTimeProvider(), installerUpdaterFactory.CreateInstance(), installationDetector, _applicationSettings, analyticsCollector);
                 var updateWindowViewModel = new UpdateWindowViewModel(registrySettings, updateWindowModel, new CurrentTimeProvider());
                 var updateWindow = new UpdateWindowPresenter(updateWindowViewModel);
                 // Clicking update records the click for IsUpdateButtonClicked and closes the

@@ -20,13 +20,13 @@ namespace VideoDownloader.ViewModels.Packs.Factories
     {
         private readonly ISaleStateMachine _saleStateMachine;
         private readonly IPackTwoPricesProvider _packPricesProvider;
-        private readonly ITwoPricesPaymentProvider _twoPricesTwoPricesPaymentProvider;
+        private readonly ITwoPricesPaymentProvider _twoPricesPaymentProvider;
 
         public FvdRemoveBrandingPackPackInstallViewModelsFactory(ActivationViewModelBase activationViewModel,
             Action<ViewModelBase> changeViewModel,
             IProcessStarter processStarter,
             IPackTwoPricesProvider packPricesProvider,
-            ITwoPricesPaymentProvider twoPricesTwoPricesPaymentProvider,
+            ITwoPricesPaymentProvider twoPricesPaymentProvider,
             IGAnalyticsCategorizedCollector googleAnalyticsCategorizedCollector,
             AnalyticsCollectorBase bannedKeysAnalyticsCollector,
             ISaleStateMachine saleStateMachine,
@@ -35,14 +35,14 @@ namespace VideoDownloader.ViewModels.Packs.Factories
         {
             _saleStateMachine = saleStateMachine;
             _packPricesProvider = packPricesProvider;
-            _twoPricesTwoPricesPaymentProvider = twoPricesTwoPricesPaymentProvider;
+            _twoPricesPaymentProvider = twoPricesPaymentProvider;
         }
 
         public override ViewModelBase CreateStartingViewModel()
         {
             // Title is set by an object initializer, so it is applied after the view model's
             // constructor has run.
-            return new InstallTwoPricesRemoveBrandingStartingViewModel(this, _changeViewModel, _packPricesProvider, _twoPricesTwoPricesPaymentProvider, _saleStateMachine)
+            return new InstallTwoPricesRemoveBrandingStartingViewModel(this, _changeViewModel, _packPricesProvider, _twoPricesPaymentProvider, _saleStateMachine)
             {
                 Title = DorteTra.WndNameInstallPremiumPack
             };

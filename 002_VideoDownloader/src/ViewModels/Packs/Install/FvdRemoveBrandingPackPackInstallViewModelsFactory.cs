@@ -20,21 +20,21 @@ namespace VideoDownloader.ViewModels.Packs.Install
         /// <summary>
         /// Keys are ints whose meaning is set by the starting screen that reads them.
         /// </summary>
-        private readonly Dictionary<int, IWebPayment> _paypalPaymentConatiner;
-        private readonly Dictionary<int, IWebPayment> _fastspringPaymentConatiner;
+        private readonly Dictionary<int, IWebPayment> _paypalPaymentContainer;
+        private readonly Dictionary<int, IWebPayment> _fastspringPaymentContainer;
 
-        public FvdRemoveBrandingPackPackInstallViewModelsFactory(ActivationViewModelBase activationViewModel, System.Action<ViewModelBase> changeViewModel, GAnalytics.GAnalytics.IGAnalyticsCategorizedCollector googleAnalyticsCategorizedCollector, IProcessStarter processStarter, AnalyticsCollectorBase bannedKeysAnalyticsCollector, AnalyticsCollectorBase removeBrandAnalyticsCollector, Dictionary<int, IWebPayment> paypalPaymentConatiner, Dictionary<int, IWebPayment> fastspringPaymentConatiner) : base(activationViewModel, changeViewModel, googleAnalyticsCategorizedCollector, processStarter, bannedKeysAnalyticsCollector)
+        public FvdRemoveBrandingPackPackInstallViewModelsFactory(ActivationViewModelBase activationViewModel, System.Action<ViewModelBase> changeViewModel, GAnalytics.GAnalytics.IGAnalyticsCategorizedCollector googleAnalyticsCategorizedCollector, IProcessStarter processStarter, AnalyticsCollectorBase bannedKeysAnalyticsCollector, AnalyticsCollectorBase removeBrandAnalyticsCollector, Dictionary<int, IWebPayment> paypalPaymentContainer, Dictionary<int, IWebPayment> fastspringPaymentContainer) : base(activationViewModel, changeViewModel, googleAnalyticsCategorizedCollector, processStarter, bannedKeysAnalyticsCollector)
         {
             _removeBrandAnalyticsCollector = removeBrandAnalyticsCollector;
-            _paypalPaymentConatiner = paypalPaymentConatiner;
-            _fastspringPaymentConatiner = fastspringPaymentConatiner;
+            _paypalPaymentContainer = paypalPaymentContainer;
+            _fastspringPaymentContainer = fastspringPaymentContainer;
         }
 
         public override ViewModelBase CreateStartingViewModel()
         {
             // The country and both tables go to the screen, which chooses among the prices; the
             // null base payment fields are never passed on.
-            return new InstallTwoPricesRemoveBrandingStartingViewModel(this, _changeViewModel, GeoIpCountryGetter.Instance.CurrentCountry, _paypalPaymentConatiner, _fastspringPaymentConatiner, _removeBrandAnalyticsCollector) { Title = DorteTra.WndNameInstallRemoveBranding };
+            return new InstallTwoPricesRemoveBrandingStartingViewModel(this, _changeViewModel, GeoIpCountryGetter.Instance.CurrentCountry, _paypalPaymentContainer, _fastspringPaymentContainer, _removeBrandAnalyticsCollector) { Title = DorteTra.WndNameInstallRemoveBranding };
         }
     }
 }
