@@ -196,7 +196,7 @@ namespace VideoDownloader.Models
                 // Only the default link is localized; a URL stored by the user is kept as it is.
                 if (changelog == DefaultChangelogURL)
                 {
-                    changelog = MakeHistoryLink(new CultureInfo(settings.Culture), changelog);
+                    changelog = MakeChangelogLink(new CultureInfo(settings.Culture), changelog);
                 }
 
                 settings.ChangelogURL = changelog;
@@ -258,7 +258,7 @@ namespace VideoDownloader.Models
         /// For non-English cultures the last two letters of the name pick the path, so "de-DE"
         /// gives ".../de/downloader_changelog/?from=app".
         /// </summary>
-        private static string MakeHistoryLink(CultureInfo culture, string baseLink)
+        private static string MakeChangelogLink(CultureInfo culture, string baseLink)
         {
             var link = culture.Name;
             var result = baseLink;

@@ -11,18 +11,18 @@ using ViewModelMessage = RalsaBex.ViewModelMessage;
 namespace VideoDownloader.Views
 {
     /// <summary>
-    /// The main window; _MainView is the one that is open, the owner of the program's dialogs.
+    /// The main window; Current is the one that is open, the owner of the program's dialogs.
     /// </summary>
     public partial class MainView : Window
     {
-        public static MainView _MainView;
+        public static MainView Current;
         private HistoryView _history;
         private bool _isClosing;
 
         public MainView(ApplicationSettings applicationSettings)
         {
             InitializeComponent();
-            _MainView = this;
+            Current = this;
             DataContextChanged += (sender, args) =>
             {
                 Main.DownloadEnded += (title, type, file, isLast) => Dispatcher.BeginInvoke(new Action(() => PopupMessageQueueService.AddMessage(title, type, file, isLast)));

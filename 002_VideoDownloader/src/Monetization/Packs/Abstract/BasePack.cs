@@ -33,7 +33,7 @@ namespace VideoDownloader.Monetization.Packs.Abstract
             var mainView = new InstallPackMainView
             {
                 DataContext = mainViewModel,
-                Owner = (owner as Window) ?? MainView._MainView
+                Owner = (owner as Window) ?? MainView.Current
             };
             mainViewModel.ActivationCompleted += mainView.CloseWindow;
             mainView.ShowDialog();
